@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+namespace EvneDor.Ribbit.LoadBalancing {
+	public class GetServerList : SelnoRelRequest {
+		#region Generated Data
+		public GetServerList () {}
+		protected override void SerialiseMembers (Dictionary<string, object> json) {
+			base.SerialiseMembers (json);
+			// The tag is the only content this request adds; it must follow the base call to take
+			// precedence.
+			json["$classname"] = "EvneDor.Ribbit.LoadBalancing.GetServerList";
+		}
+		public override void Deserialise (Dictionary<string, object> json) {
+			// No fields of its own, so reading defers entirely to the base.
+			base.Deserialise (json);
+		}
+		#endregion
+	}
+}

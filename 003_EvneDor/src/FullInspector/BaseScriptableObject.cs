@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace FullInspector {
+    /// <summary>
+    /// Same binding as BaseBehavior, for scriptable objects.
+    /// </summary>
+    public abstract class BaseScriptableObject : BaseScriptableObject<FullSerializerSerializer> {
+    }
+}

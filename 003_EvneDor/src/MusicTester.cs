@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MusicTester : MonoBehaviour {
+
+	void Update () 
+	{
+	
+	}
+}
