@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine.iOS;
 #endif
 using System;
-using MoonBug.Notifications;
 
 // Core Singleton for game
 

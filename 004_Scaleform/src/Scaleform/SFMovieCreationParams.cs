@@ -6,7 +6,8 @@ namespace Scaleform
 {
 	/// <summary>
 	/// Offsets are fixed for the native reader, which expects 64 bytes in all; moving, resizing or
-	/// reordering any field shifts what the plugin reads.
+	/// reordering any field shifts what the plugin reads. The name reference sits after them, at an
+	/// offset that a 64-bit reference can take without overlapping the int fields.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Pack = 4)]
 	public struct SFMovieCreationParams
@@ -73,7 +74,7 @@ namespace Scaleform
 			IsPad0 = IsPad1 = IsPad2 = false;
 		}
 	
-		[FieldOffset(0)]
+		[FieldOffset(64)]
 		public string MovieName;
 		[FieldOffset(4)]
 		public int OX;

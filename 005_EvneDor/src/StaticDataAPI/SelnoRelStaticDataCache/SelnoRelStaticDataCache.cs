@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using EvneDor.MiniJSON; // necessary for casting response dictionary to Dictionary<string,object> for deserialising.
+using MiniJSON; // necessary for casting response dictionary to Dictionary<string,object> for deserialising.
 
 using EvneDor.StaticDataAPI.Core;
 
@@ -217,7 +217,7 @@ namespace EvneDor.StaticDataAPI.SelnoRelStaticDataCache
                 readStream.Close();
                 
                 // get StaticData dictionary - this is what we will use for the Editor copy of data
-                Dictionary<string, object> sockDict = (Dictionary<string, object>)EvneDor.MiniJSON.Json.Deserialize(lResponse);
+                Dictionary<string, object> sockDict = (Dictionary<string, object>)MiniJSON.Json.Deserialize(lResponse);
 
                 // build a GetStaticDataResponse Json clone from the raw StaticData
                 Dictionary<string, object> retDict = new Dictionary<string, object>();

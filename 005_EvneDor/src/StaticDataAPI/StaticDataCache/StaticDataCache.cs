@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using EvneDor.MiniJSON;
+using MiniJSON;
 
 namespace EvneDor.StaticDataAPI.StaticDataCache
 {

@@ -1,0 +1,170 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Start
+{
+    /// <summary>
+    /// The start: does what the Unity player would. It registers the scene table, loads the first scene, and then
+    /// reads typed lines from stdin, each an input event the engine, NGUI or the Flash movie would deliver:
+    ///   call &lt;Type&gt; &lt;Method&gt; [args...]   a button's handler on the active component of that type
+    ///   flash &lt;Method&gt; [args...]          the Flash movie calling that ScaleformMovie callback
+    ///   tap &lt;object name&gt;                a touch on that object (runs the two frames of the touch)
+    ///   frames &lt;n&gt;, wait &lt;seconds&gt;, pause, resume, quit (also at the end of input)
+    /// Options: --data DIR (the device's data folder), --server HOST:PORT (the game server), --scene NAME.
+    /// </summary>
+    public static class Program
+    {
+        public const string DefaultServer = "127.0.0.1:5080";
+
+        /// <summary>The game server's HOST:PORT; the scene's network manager is pointed at it.</summary>
+        public static string Server { get; private set; }
+
+        public static int Main(string[] args)
+        {
+            string data = "data", server = DefaultServer, scene = Scenes.First;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (i + 1 < args.Length && args[i] == "--data") data = args[++i];
+                else if (i + 1 < args.Length && args[i] == "--server") server = args[++i];
+                else if (i + 1 < args.Length && args[i] == "--scene") scene = args[++i];
+                else
+                {
+                    Console.Error.WriteLine("usage: start [--data DIR] [--server HOST:PORT] [--scene NAME]");
+                    return 2;
+                }
+            }
+            Engine.DataPath = Path.GetFullPath(data);
+            Server = server;
+            Scenes.Register();
+            if (!Engine.HasScene(scene))
+            {
+                Console.Error.WriteLine("no scene named " + scene);
+                return 2;
+            }
+            Engine.LoadScene(scene);
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
+                Console.WriteLine("> " + line.Trim());
+                if (!Execute(Split(line))) break;
+            }
+            Engine.Quit();
+            return 0;
+        }
+
+        /// <summary>Runs one typed line; false when it asks to quit.</summary>
+        private static bool Execute(List<string> words)
+        {
+            string[] rest = words.Skip(1).ToArray();
+            switch (words[0])
+            {
+                case "frames": Engine.RunFrames(int.Parse(rest[0], CultureInfo.InvariantCulture)); return true;
+                case "wait": Engine.RunSeconds(float.Parse(rest[0], CultureInfo.InvariantCulture)); return true;
+                case "quit": return false;
+                case "pause": Engine.Pause(true); return true;
+                case "resume": Engine.Pause(false); return true;
+                case "call": if (rest.Length >= 2) Call(rest[0], rest[1], rest.Skip(2).ToArray()); else Console.WriteLine("call: needs <Type> <Method>"); return true;
+                case "flash": if (rest.Length >= 1) Flash(rest[0], rest.Skip(1).ToArray()); else Console.WriteLine("flash: needs <Method>"); return true;
+                case "tap": Tap(string.Join(" ", rest)); return true;
+                default: Console.WriteLine("unknown input: " + words[0]); return true;
+            }
+        }
+
+        /// <summary>Words separated by spaces; "quoted text" is one word.</summary>
+        private static List<string> Split(string line)
+        {
+            List<string> words = new List<string>();
+            int i = 0;
+            while (i < line.Length)
+            {
+                if (char.IsWhiteSpace(line[i])) { i++; continue; }
+                if (line[i] == '"')
+                {
+                    int end = line.IndexOf('"', i + 1);
+                    if (end < 0) end = line.Length;
+                    words.Add(line.Substring(i + 1, end - i - 1));
+                    i = end + 1;
+                }
+                else
+                {
+                    int end = i;
+                    while (end < line.Length && !char.IsWhiteSpace(line[end])) end++;
+                    words.Add(line.Substring(i, end - i));
+                    i = end;
+                }
+            }
+            return words;
+        }
+
+        /// <summary>A type of the game (or its stand-ins) by its name or full name.</summary>
+        internal static Type GameType(string name)
+        {
+            return typeof(Engine).Assembly.GetTypes().FirstOrDefault(t => t.FullName == name)
+                ?? typeof(Engine).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsNested);
+        }
+
+        private static void Call(string typeName, string methodName, string[] args)
+        {
+            Type type = GameType(typeName);
+            UnityEngine.Object target = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
+            if (target == null)
+            {
+                Console.WriteLine("call: no active " + typeName);
+                return;
+            }
+            Invoke(target, methodName, args);
+        }
+
+        private static void Invoke(object target, string methodName, string[] args)
+        {
+            MethodInfo method = null;
+            for (Type t = target.GetType(); t != null && method == null; t = t.BaseType)
+                method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+            if (method == null)
+            {
+                Console.WriteLine("call: " + target.GetType().Name + " has no method " + methodName + " taking " + args.Length + " argument(s)");
+                return;
+            }
+            try
+            {
+                ParameterInfo[] ps = method.GetParameters();
+                object result = method.Invoke(target, ps.Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
+                IEnumerator routine = result as IEnumerator;
+                MonoBehaviour owner = target as MonoBehaviour;
+                if (routine != null && owner != null) owner.StartCoroutine(routine);
+            }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+        }
+
+        internal static object Convert(string text, Type type)
+        {
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text, true);
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        private static void Flash(string method, string[] args)
+        {
+            Type input = GameType("Scaleform.StandIn.FlashInput");
+            if (input == null) { Console.WriteLine("flash: the Scaleform stand-in is not built"); return; }
+            input.GetMethod("Call").Invoke(null, new object[] { method, args });
+        }
+
+        private static void Tap(string objectName)
+        {
+            GameObject target = GameObject.Find(objectName);
+            if (target == null) { Console.WriteLine("tap: no active object named " + objectName); return; }
+            Engine.Tap(target);
+            Engine.RunFrames(2);
+        }
+    }
+}

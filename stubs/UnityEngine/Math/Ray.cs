@@ -1,0 +1,22 @@
+// Stand-in for the Unity engine (UnityEngine): Ray, a half-line from an origin along a unit direction.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Ray
+    {
+        private Vector3 m_Origin;
+        private Vector3 m_Direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            m_Origin = origin;
+            m_Direction = direction.normalized;
+        }
+
+        public Vector3 origin { get { return m_Origin; } }
+        /// <summary>Of length 1 (or zero): the constructor normalises it.</summary>
+        public Vector3 direction { get { return m_Direction; } }
+    }
+}

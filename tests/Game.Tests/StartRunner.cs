@@ -1,0 +1,49 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace Game.Tests
+{
+    /// <summary>Runs the start (start/) as the program runs: a process fed typed lines on stdin.</summary>
+    internal static class StartRunner
+    {
+        /// <summary>A new, empty data folder: one device.</summary>
+        public static string NewDevice()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>Runs the start on that data folder with the typed lines; returns what it printed.</summary>
+        public static string Run(string dataDir, string input, params string[] options)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            info.ArgumentList.Add(typeof(Start.Program).Assembly.Location);
+            info.ArgumentList.Add("--data");
+            info.ArgumentList.Add(dataDir);
+            foreach (string option in options) info.ArgumentList.Add(option);
+            using (Process process = Process.Start(info))
+            {
+                Task<string> output = process.StandardOutput.ReadToEndAsync();
+                Task<string> errors = process.StandardError.ReadToEndAsync();
+                process.StandardInput.Write(input);
+                process.StandardInput.Close();
+                if (!process.WaitForExit(180000))
+                {
+                    process.Kill(true);
+                    throw new TimeoutException("the start did not finish:\n" + output.Result);
+                }
+                if (process.ExitCode != 0) throw new Exception("the start failed (" + process.ExitCode + "):\n" + errors.Result + output.Result);
+                return output.Result + errors.Result;
+            }
+        }
+    }
+}
