@@ -48,7 +48,7 @@ public class LerpValueControl {
         _lerpTimer = lerpDuration * Mathf.Clamp01(initValue);
         _isLerping = true;
     }
-    public void ForceValue(float value, bool continueLerp) {
+    public void ForceValue(float value, bool continueLerp = false) {
         value = Mathf.Clamp01(value);
         _isLerping = continueLerp;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using RSP.MobileNetworking;
 using System.Linq;
 
 using Vuforia;
@@ -12,7 +11,9 @@ public class ARTestController : TouchableObjectController, IUserDefinedTargetEve
 {
     public enum Mode {
         Tracking,
-        Scanning
+        Scanning,
+        Cam,
+        Area = Tracking
     };
 
     public static ARTestController instance { get; private set; }
@@ -380,6 +381,7 @@ public class ARTestController : TouchableObjectController, IUserDefinedTargetEve
     void _EnterScreenshotMode()
     {    
         _screenshotMode = true;
+        currentMode = Mode.Cam;
     }
     
     #region save screenshot
@@ -592,6 +594,17 @@ public class ARTestController : TouchableObjectController, IUserDefinedTargetEve
     public void ARCameraButtonPressed()
     {
         _EnterScreenshotMode();
+    }
+
+    /// <summary>
+    /// Toggles the camera torch; the state only changes when the device accepts the switch.
+    /// </summary>
+    public void ARLightButtonPressed()
+    {
+        if (CameraDevice.Instance != null && CameraDevice.Instance.SetFlashTorchMode(!_flashlightOn))
+        {
+            _flashlightOn = !_flashlightOn;
+        }
     }
     #endregion
 

@@ -23,8 +23,8 @@ public sealed class ApplicationInfo
 		get {return _instance;}
 	}
 
-	public string version {get; internal set;}
-	public DateTime firstRunDate {get; internal set;}
+	public string version {get; set;}
+	public DateTime firstRunDate {get; set;}
 
 	public ApplicationInfo() {}
 

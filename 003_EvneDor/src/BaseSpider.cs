@@ -542,7 +542,7 @@ public class BaseSpider : TouchableObject
         return _isSpecialIdling || _specialIdleDelay > 0;
     }
 
-    public void PerformSpecial(SpecialIdleAnims anim, bool rewardable)
+    public void PerformSpecial(SpecialIdleAnims anim, bool rewardable = false)
     {
         _isSpecialIdling = true;
         _isIdle = true;

@@ -182,7 +182,7 @@ public class ChangeScene : SingletonMonoBehaviour<ChangeScene>
 	}
 
 
-	public void GameToMenus(bool lToRoster)
+	public void GameToMenus(bool lToRoster = true)
 	{
 		// Stored before the delegates because both the load and return actions read it later, when
 		// the loading screen calls them.

@@ -26,6 +26,7 @@ public class CrateDeliveryController : TouchableObjectController {
 	public	static bool			AllowFreeRoam = true;
 	private bool				_allowOffScreenStart = true;
 	public bool					IsSpiderReleased { get { return _hasReleasedSpider; } }
+	public bool					isMoulting { get { return SingletonMonoBehaviour<SpiderDataController>.Instance.m_SpiderData.m_IsMolting; } }
 	private bool				_hasReleasedSpider;
 	private bool				_goalSystemInformed;
 	/// <summary>

@@ -13,6 +13,7 @@ public class DailyPopup : UISlideCard
 
     public void StartPopup( bool lIncreaseMultiplier )
     {
+        m_PlayerHasChosen = false;
         m_DailyReward.Init(lIncreaseMultiplier);
 
         NotificationHelper.CancelNotification(m_NOTIFICATION_ID_iOS, m_NOTIFICATION_ID_ANDROID);

@@ -32,6 +32,16 @@ public class DailyPrizeCrateGame : BaseObject {
 	private Vector3 m_HideOffset = Vector3.up * 100f;
 	private bool m_EnableCrateTap = false;
 	private List<string> m_SelectedPrizes = new List<string>();
+	/// <summary>
+	/// The Flash prize panel when the game was started from the Flash menus; it then shows the
+	/// prizes instead of the NGUI daily popup.
+	/// </summary>
+	private Scaleform.GFx.Value m_ScaleformObject;
+	
+	public void SetScaleformObject(Scaleform.GFx.Value scaleformObject)
+	{
+		m_ScaleformObject = scaleformObject;
+	}
 	
 	/// <summary>
 	/// Only one instance is kept. A later copy destroys itself without running base.CustomAwake.
@@ -192,6 +202,12 @@ public class DailyPrizeCrateGame : BaseObject {
 
 	private void TriggerPrizeUIForCrate (int crateIndex)
 	{
+		if (m_ScaleformObject != null)
+		{
+			TriggerPrizeOnScaleform(crateIndex);
+			return;
+		}
+		
 		// Check for a prize
 		int lId = UnityEngine.Random.Range(0, m_SelectedPrizes.Count);
 		Vector2 lPosition = cam.WorldToViewportPoint(crates[crateIndex].transform.position);
@@ -273,6 +289,54 @@ public class DailyPrizeCrateGame : BaseObject {
 		if (m_SelectedPrizes.Count == 0 && m_PrizeBaseValue != -1)
 		{
 			StartCoroutine(ApplyMultiplier(m_PrizeBaseValue));
+		}
+	}
+	
+	/// <summary>
+	/// Flash version of the reveal: the panel gets "x|y|gold|YES/NO" (viewport position from the
+	/// top, raised by UI_OFFSET, and whether this is the chosen crate). The chosen crate's gold
+	/// is the base the streak multiplies once every prize is out.
+	/// </summary>
+	private void TriggerPrizeOnScaleform(int crateIndex)
+	{
+		int lId = UnityEngine.Random.Range(0, m_SelectedPrizes.Count);
+		Vector2 lPosition = cam.WorldToViewportPoint(crates[crateIndex].transform.position);
+		string[] lPrize = m_SelectedPrizes[lId].Split('|');
+		bool lChosen = selectedCrate == crates[crateIndex];
+		
+		m_ScaleformObject.Invoke("ShowPrize", lPosition.x + "|" + (1f - lPosition.y + UI_OFFSET) + "|" + lPrize[1] + "|" + (lChosen ? "YES" : "NO"));
+		
+		if (lChosen && lPrize[0].Equals("Gold"))
+		{
+			m_PrizeBaseValue = int.Parse(lPrize[1]);
+		}
+		
+		m_SelectedPrizes.RemoveAt(lId);
+		
+		StartCoroutine(SlideCrate(crateIndex));
+		
+		if (m_SelectedPrizes.Count == 0 && m_PrizeBaseValue != -1)
+		{
+			StartCoroutine(ApplyScaleformMultiplier(m_PrizeBaseValue));
+		}
+	}
+	
+	/// <summary>
+	/// Flash version of the multiplier: the gold times the saved day streak (1 to 7) is credited
+	/// and the panel is told the total.
+	/// </summary>
+	private IEnumerator ApplyScaleformMultiplier(int baseValue)
+	{
+		int lStreak = Mathf.Clamp(Player.instance.data.GetInt("successive_days"), 1, 7);
+		
+		yield return new WaitForSeconds(0.5f);
+		
+		int lAwarded = Tapsad.instance.AwardSoftCurrency(baseValue * lStreak, Player.instance.doubleGold);
+		m_ScaleformObject.Invoke("ShowPrizeTotal", lAwarded + "|" + lStreak);
+		
+		if (ScaleformMovie.instance != null)
+		{
+			ScaleformMovie.instance.SendCurrency();
 		}
 	}
 	

@@ -2,7 +2,7 @@
 
 using System.IO;
 using UnityEngine;
-using GalsaRo.Utility;
+using EvneDor.Utility;
 using System;
 
 /// <summary>

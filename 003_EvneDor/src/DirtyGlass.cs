@@ -52,6 +52,8 @@ public class DirtyGlass : SingletonMonoBehaviour<DirtyGlass>
 		get;
 		private set;
 	}
+	public bool isCleaning { get { return m_IsCleaning; } }
+	public static DirtyGlass instance { get { return Instance; } }
 	/// <summary>
 	/// Null until the first StartScreenCleaning call. After that it is reused and reset to all
 	/// false on each start.

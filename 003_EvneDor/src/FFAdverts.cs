@@ -470,6 +470,7 @@ public class FFAdverts : MonoBehaviour
 		Complete = 0,
 		Failed = 1,
 		Unknown = 2,
+		Cached = 3,
 	}
 
 	public void AdvertComplete(bool success = true)

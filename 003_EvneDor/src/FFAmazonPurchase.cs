@@ -109,6 +109,7 @@ public class FFAmazonPurchase : IAndroidStore
 	  _unavailableSkus = unavailableSkus;
 	  
 	  AmazonIAP.Log("itemDataRequestFinishedEvent. unavailable skus: " + unavailableSkus.Count + ", avaiable items: " + availableItems.Count);
+	  FFAndroidIAP.instance.OnAndroidItemDataReceived();
 	}
 
 	// fires when a purchase fails
@@ -119,6 +120,7 @@ public class FFAmazonPurchase : IAndroidStore
 	        delegate(string btn) {
 
 	        });
+	    FFAndroidIAP.instance.OnAndroidItemPurchaseFailed(reason);
 	}
 	
 	// fires when a purchase is completed

@@ -183,7 +183,7 @@ public class FriendsLvl : MonoBehaviour
 	{
 		// Without a connection the button does nothing; with one the quest popup closes while
 		// login runs.
-		if (BELTARIACore.HasNetConnection)
+		if (RSPCore.HasNetConnection)
 		{
 			FFFacebook.Login(VelreLorFacebook.READ_PERMISSIONS);
 			UI.Instance.QuestsPopup.StopPopup();

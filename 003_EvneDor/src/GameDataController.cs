@@ -405,28 +405,28 @@ public class GameDataController {
 		bool integritrityCheck = true;
 
 		// Checks against the checksum RSPSaveFile just recorded in memory for this slot.
-		status = GoalSystem.ValidateFile(fn, indexData.GetChecksum(fn));
+		status = (IOStatusCode)GoalSystem.ValidateFile(fn, indexData.GetChecksum(fn));
 
 		if(status != IOStatusCode.Succeeded) {
 			Debug.LogError("Goal data failed validation: " + status);
 			integritrityCheck = false;
 		}
 
-		status = Player.PlayerStats.ValidateFile(fn2, indexData.GetChecksum(fn2));
+		status = (IOStatusCode)Player.PlayerStats.ValidateFile(fn2, indexData.GetChecksum(fn2));
 
 		if(status != IOStatusCode.Succeeded) {
 			Debug.LogError("Stats data failed validation: " + status);
 			integritrityCheck = false;
 		}
 
-		status = PlayerInformationData.ValidateFile(fn3, indexData.GetChecksum(fn3));
+		status = (IOStatusCode)PlayerInformationData.ValidateFile(fn3, indexData.GetChecksum(fn3));
 
 		if(status != IOStatusCode.Succeeded) {
 			Debug.LogError("Info data failed validation: " + status);
 			integritrityCheck = false;
 		}
 
-		status = SpiderInfoDatabase.ValidateFile(fn4, indexData.GetChecksum(fn4));
+		status = (IOStatusCode)SpiderInfoDatabase.ValidateFile(fn4, indexData.GetChecksum(fn4));
 
 		if(status != IOStatusCode.Succeeded) {
 			Debug.LogError("Spider data failed validation: " + status);

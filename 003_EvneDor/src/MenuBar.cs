@@ -142,7 +142,7 @@ public class MenuBar : MonoBehaviour
         }
     }
 
-    public void OpenBar(System.Action lCallback)
+    public void OpenBar(System.Action lCallback = null)
     {
         m_Callback = lCallback;
         // An empty bar never opens. The callback still runs straight away through OnTweenComplete.
@@ -165,7 +165,7 @@ public class MenuBar : MonoBehaviour
 
     }
 
-    public void CloseBar(System.Action lCallback)
+    public void CloseBar(System.Action lCallback = null)
     {
         m_Callback = lCallback;
         if (m_IsOpen)

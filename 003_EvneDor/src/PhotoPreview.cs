@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GalsaRo.Utility;
+using EvneDor.Utility;
 using System;
 
 /// <summary>

@@ -13,13 +13,13 @@ public class PlayerInformationData
 	[System.Xml.Serialization.XmlIgnore]
 	public bool Enabled;
 	
-	public SerializableDictionary<string, string>   StringData { get; private set; }
-	public SerializableDictionary<string, int[]>    IntArrayData { get; private set; }
-	public SerializableDictionary<string, float>    FloatData { get; private set; }
-	public SerializableDictionary<string, bool>     BoolData { get; private set; }
-	public SerializableDictionary<string, int>      Ints { get; private set; }
-	public SerializableDictionary<string, List<int>> DynamicIntData { get; private set; }
-	public SerializableDictionary<string, long>     LongData { get; private set; }
+	public SerializableDictionary<string, string>   StringData { get; set; }
+	public SerializableDictionary<string, int[]>    IntArrayData { get; set; }
+	public SerializableDictionary<string, float>    FloatData { get; set; }
+	public SerializableDictionary<string, bool>     BoolData { get; set; }
+	public SerializableDictionary<string, int>      Ints { get; set; }
+	public SerializableDictionary<string, List<int>> DynamicIntData { get; set; }
+	public SerializableDictionary<string, long>     LongData { get; set; }
 	
 	public PlayerInformationData()
 	{

@@ -39,9 +39,9 @@ public class QuestLog : MonoBehaviour
 	{
 		ClearGrid();
 		
-		// Goals are split on "|", each into "~" fields: name, stars, gold, gems, status. Fewer
-		// than five fields throws while building the tile.
-		string[] goals = GoalSystem.instance.GetActiveGoalString().Split('|');
+		// Goals are split on "|", each into "~" fields: name, stars, gold, gems, status. An empty
+		// goal string gives no tiles.
+		string[] goals = GoalSystem.instance.GetActiveGoalString().Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
         for (int i = 0; i < goals.Length; i++)
         {

@@ -15,7 +15,7 @@ public class QuestPopup : UISlideCard
 	public void StartPopup()
 	{
 		// Opening is logged only when analytics is enabled.
-		if (BELTARIACore.useAnalytics)
+		if (RSPCore.useAnalytics)
 		{
 			SpidersMetrics.LogEvent("Quests Opened", false);
 		}

@@ -31,6 +31,62 @@ public class RSPCore : GameCore
 
 	public static bool scaleformReadyForLoading = false;
 
+	/// <summary>
+	/// The netter the adverts ask for their priorities with; Init makes one for the game server
+	/// unless a test scene has set its own.
+	/// </summary>
+	public static SpidersFuzzNetter fuzznet;
+
+	/// <summary>
+	/// True from a curtain-closing scene change until the closed curtains load the next scene.
+	/// </summary>
+	public static bool curtainsClosing { get; private set; }
+
+	/// <summary>
+	/// Scene asked for by the last scene change (a name from the scene table below).
+	/// </summary>
+	public string sceneToLoad = string.Empty;
+
+	/// <summary>
+	/// True while a scene change is under way; the movie clears it as the curtains open.
+	/// </summary>
+	public bool loading;
+
+	/// <summary>
+	/// The Flash-era scenes by name, matched ignoring case, and the menu the movie shows in each.
+	/// </summary>
+	private static readonly Dictionary<string, CurrentScene> _sceneTable = new Dictionary<string, CurrentScene>(StringComparer.OrdinalIgnoreCase)
+	{
+		{ "mainMenu",     CurrentScene.MainMenu },
+		{ "SpiderUnlock", CurrentScene.SpiderUnlock },
+		{ "ARScene",      CurrentScene.AR },
+		{ "TRUScan",      CurrentScene.TRUScan },
+	};
+
+	private static readonly Dictionary<CurrentScene, string> _menuTable = new Dictionary<CurrentScene, string>
+	{
+		{ CurrentScene.MainMenu,     "MainMenu" },
+		{ CurrentScene.SpiderUnlock, "SpiderUnlock" },
+		{ CurrentScene.AR,           "AR" },
+		{ CurrentScene.TRUScan,      "TRUScan" },
+	};
+
+	/// <summary>
+	/// Files a rooted Android or jailbroken iOS device has and a stock one has not.
+	/// </summary>
+	private static readonly string[] _jailbreakPaths =
+	{
+		"/system/bin/su",
+		"/system/xbin/su",
+		"/sbin/su",
+		"/system/sd/xbin/su",
+		"/data/local/bin/su",
+		"/data/local/xbin/su",
+		"/system/app/Superuser.apk",
+		"/Applications/Cydia.app",
+		"/private/var/lib/apt",
+	};
+
 	public bool enableVideoReward;
 	public static bool spiderStoreOpen;
 	public bool triggerRateMsg;
@@ -79,6 +135,14 @@ public class RSPCore : GameCore
 		}
 	}
 
+	/// <summary>
+	/// The camera that holds the Flash movie.
+	/// </summary>
+	public ScaleformCam scaleform
+	{
+		get { return ScaleformCam.instance; }
+	}
+
 	public static RSPCore instance
 	{
 		get
@@ -125,6 +189,7 @@ public class RSPCore : GameCore
 		triggerRateMsg = true;
 		XmlStorage.logToConsole = false;
 		Resources.UnloadUnusedAssets();
+		currentScene = _SceneFor(Application.loadedLevelName);
 	}
 
 
@@ -289,6 +354,143 @@ public class RSPCore : GameCore
 	{
 	}
 
+	/// <summary>
+	/// Tracks the scene shown, whichever way it was loaded.
+	/// </summary>
+	void OnLevelWasLoaded(int level)
+	{
+		previousScene = currentScene;
+		currentScene = _SceneFor(Application.loadedLevelName);
+	}
+
+	private void _ResumeAudioOnReturn()
+	{
+		SetAudioEnabled(true);
+	}
+
+	/// <summary>
+	/// Off silences the music; on plays it again unless the player has muted audio.
+	/// </summary>
+	public void SetAudioEnabled(bool enabled)
+	{
+		if (enabled)
+		{
+			BackgroundMusicManager.Resume();
+		}
+		else
+		{
+			BackgroundMusicManager.Stop();
+		}
+	}
+
+	#region Scene transitions
+
+	private static CurrentScene _SceneFor(string sceneName)
+	{
+		CurrentScene scene;
+		if (!string.IsNullOrEmpty(sceneName) && _sceneTable.TryGetValue(sceneName, out scene))
+		{
+			return scene;
+		}
+		return CurrentScene.Unknown;
+	}
+
+	private static string _MenuFor(string sceneName)
+	{
+		string menu;
+		return _menuTable.TryGetValue(_SceneFor(sceneName), out menu) ? menu : sceneName;
+	}
+
+	/// <summary>
+	/// The scene name as the scene table holds it, so "MainMenu" loads "mainMenu".
+	/// </summary>
+	private static string _SceneName(string sceneName)
+	{
+		foreach (string name in _sceneTable.Keys)
+		{
+			if (name.Equals(sceneName, StringComparison.OrdinalIgnoreCase))
+			{
+				return name;
+			}
+		}
+		return sceneName;
+	}
+
+	/// <summary>
+	/// Closes the curtains on the current scene; the movie reports them closed through
+	/// OnTransitionInEnd, and ActOnClosedCurtains then loads the scene.
+	/// </summary>
+	public void TriggerSceneTransition(string sceneName)
+	{
+		sceneToLoad = _SceneName(sceneName);
+		curtainsClosing = true;
+		loading = true;
+		scaleform.movie.LoadNewMenu(_MenuFor(sceneToLoad));
+	}
+
+	/// <summary>
+	/// Swaps the menu at once and loads the scene without the curtains.
+	/// </summary>
+	public void TriggerQuickSceneTransition(string sceneName)
+	{
+		sceneToLoad = _SceneName(sceneName);
+		loading = true;
+		scaleform.movie.LoadNewMenuInstantly(_MenuFor(sceneToLoad));
+		Application.LoadLevel(sceneToLoad);
+	}
+
+	/// <summary>
+	/// Loads the scene asked for behind the closed curtains, then tells the movie it is ready so
+	/// the curtains open on it.
+	/// </summary>
+	public void ActOnClosedCurtains()
+	{
+		curtainsClosing = false;
+		Application.LoadLevel(sceneToLoad);
+		StartCoroutine(_ReportLevelLoaded());
+	}
+
+	private IEnumerator _ReportLevelLoaded()
+	{
+		// The level is swapped at the end of this frame; its objects have woken by the next one.
+		yield return null;
+		if (scaleform != null && scaleform.movie != null)
+		{
+			scaleform.movie.SendLevelLoadProgress(1f);
+		}
+	}
+
+	#endregion
+
+	#region Device integrity
+
+	/// <summary>
+	/// True when any su binary, superuser app or jailbreak file is present on the device.
+	/// </summary>
+	public static bool IsDeviceJailbroken()
+	{
+		foreach (string path in _jailbreakPaths)
+		{
+			if (System.IO.File.Exists(path) || System.IO.Directory.Exists(path))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Ends the process at once, without quit handlers or a save, after the save data failed its
+	/// integrity checks.
+	/// </summary>
+	public static void AttemptForceCrash()
+	{
+		Debug.LogError("Save data failed its integrity check, forcing a crash.");
+		Environment.FailFast("Save data failed its integrity check.");
+	}
+
+	#endregion
+
 	public override string GetAppVersion()
 	{
 		return RSPCore.APP_VERSION;
@@ -297,6 +499,11 @@ public class RSPCore : GameCore
 	// Do all the core initialization and declarations
 	public void Init()
 	{
+		if (fuzznet == null)
+		{
+			fuzznet = new SpidersFuzzNetter(new List<string> { EvneDor.FuzzNetterManager.ServerAddress });
+		}
+
 		FFFacebook fbController = GameObject.Find("FacebookController").AddComponent<FFFacebook>();
 		if(fbController != null)
 			FFFacebook.Init();

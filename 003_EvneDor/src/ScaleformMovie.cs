@@ -223,7 +223,7 @@ public class ScaleformMovie : Movie
                 }
             }
 
-            SaleDataManager.DestroyAllDisplayUpdaters();
+            SalesController.DestroyAllDisplayUpdaters();
         }
 
         // SPIDER SPAWNING/CHANGE SCENARIOS
@@ -955,7 +955,7 @@ public class ScaleformMovie : Movie
     /// </summary>
     public void GotoActiveSale()
     {
-        List<string> activeSales = SaleDataManager.GetActiveSaleItemIDS();
+        List<string> activeSales = SalesController.GetActiveSaleItemIDS();
         Debug.LogWarning("GotoActiveSale()... active sales: " + activeSales.Count);
         SpiderInfoDatabase.SpiderUnlockData spider = SpiderInfoDatabase.GetUnlockedData(activeSales[UnityEngine.Random.Range(0, activeSales.Count)]);
         if(spider != null)
@@ -1291,7 +1291,7 @@ public class ScaleformMovie : Movie
         }
         BackFlowHelper.isGoldStore = true;
         BackgroundMusicManager.ChangeTrack("UIRealMoneyShop");
-        SaleDataManager.instance.PollForSalesData();
+        SalesController.Instance.PollForSalesData();
 
         MainMenu.instance.TriggerVideoButton(true);
     }
@@ -1394,7 +1394,7 @@ public class ScaleformMovie : Movie
     /// </summary>
     public bool ForceSaleAdvert()
     {
-        return System.DateTime.Now.Ticks - RSPCore.launchTick < 300000000 && SaleDataManager.GetActiveSaleCount() > 0;
+        return System.DateTime.Now.Ticks - RSPCore.launchTick < 300000000 && SalesController.GetActiveSaleCount() > 0;
     }
 
     public void SetChildLock(bool value)
@@ -1503,7 +1503,7 @@ public class ScaleformMovie : Movie
         {
             StoreHelper.wasAdvertTriggered = fromAdvert;
             Debug.Log("Make store purchase called: " + itemID + ", checking if item is on sale.");
-            SaleDataManager.SaleEvent saleData = SaleDataManager.GetSaleData(itemID);
+            SalesController.SaleEvent saleData = SalesController.GetSaleData(itemID);
             if(saleData != null && saleData.IsSaleActive())
             {
                 Debug.Log("Active sale found for item, purchasing discount item.");
@@ -3497,7 +3497,7 @@ public class ScaleformMovie : Movie
 
     public void CheckForCurrencySaleRequirement()
     {
-        if(SaleDataManager.GetActiveSaleCount() > 0)
+        if(SalesController.GetActiveSaleCount() > 0)
         {
             movie.Invoke("SetCurrencySaleVisibility", true);
         }
@@ -3511,7 +3511,7 @@ public class ScaleformMovie : Movie
     {
         if(displayObj != null)
         {
-            SaleDataManager.SetupCurrencySaleTimer(displayObj);
+            SalesController.SetupCurrencySaleTimer(displayObj);
         }
     }
 
@@ -4750,7 +4750,7 @@ public class ScaleformMovie : Movie
     public void CheckForSaleItemForAdvert(GFxValue advertPanel, GFxValue saleMC, string itemID, bool isSpider)
     {
         Debug.Log("Advert panel has requested sale information: " + itemID);
-        SaleDataManager.SaleEvent data = SaleDataManager.GetSaleData(itemID);
+        SalesController.SaleEvent data = SalesController.GetSaleData(itemID);
         if(data != null && data.IsSaleActive())
         {
             if(isSpider)
@@ -4760,13 +4760,13 @@ public class ScaleformMovie : Movie
                 advertPanel.Invoke("StartSpiderSale", new object[]{SpiderInfoDatabase.GetDiscountPrice(itemID, float.Parse(data.additionalData) * 0.01f)});
                 saleMC.Invoke("SetVisible", true);
                 saleMC.GetMember("percent_txt").SetText(data.additionalData + "%");
-                SaleDataManager.CreateNewDisplayUpdater(saleMC, data);
+                SalesController.CreateNewDisplayUpdater(saleMC, data);
             }
             else
             {
                 advertPanel.GetMember("buy_txt").SetText(data.saleItem.priceString);
                 saleMC.Invoke("SetVisible", true);
-                SaleDataManager.CreateNewDisplayUpdater(saleMC, data);
+                SalesController.CreateNewDisplayUpdater(saleMC, data);
             }
         }
         else
@@ -4829,11 +4829,11 @@ public class ScaleformMovie : Movie
                         else
                         {
                             StoreHelper.StoreItem item = StoreHelper.GetItem(itemMem.GetString());
-                            SaleDataManager.SaleEvent data = SaleDataManager.GetSaleData((string)itemMem);
+                            SalesController.SaleEvent data = SalesController.GetSaleData((string)itemMem);
                             if(data != null && data.IsSaleActive())
                             {
                                 storeBar.Invoke("SwapToSale", new object[]{data.saleItem.priceString});
-                                SaleDataManager.CreateNewDisplayUpdater(storeBar.GetMember("inner_mc").GetMember("sale_mc"), data);
+                                SalesController.CreateNewDisplayUpdater(storeBar.GetMember("inner_mc").GetMember("sale_mc"), data);
                             }
 
                             if(item != null && !item.EligibleForSale())
@@ -4862,14 +4862,14 @@ public class ScaleformMovie : Movie
                     if(mem != null)
                     {
                         Debug.LogWarning("Premium spider found, check for sale: " + (string)mem);
-                        SaleDataManager.SaleEvent data = SaleDataManager.GetSaleData((string)mem);
+                        SalesController.SaleEvent data = SalesController.GetSaleData((string)mem);
                         if(data != null && data.IsSaleActive())
                         {
                             Debug.LogWarning("Spider sale match found for spider: " + (string)mem);
                             store.Invoke("StartSale", new object[]{
                                 SpiderInfoDatabase.GetDiscountPrice((string)mem, float.Parse(data.additionalData) * 0.01f), data.additionalData + "%"}
                             );
-                            SaleDataManager.CreateNewDisplayUpdater(store.GetMember("timer_mc"), data);
+                            SalesController.CreateNewDisplayUpdater(store.GetMember("timer_mc"), data);
                         }
                     }
                 }
@@ -4880,7 +4880,7 @@ public class ScaleformMovie : Movie
     public void UnregisterSaleTimerDisplay(string timerID)
     {
         Debug.LogWarning("UnregisterSaleTimerDisplay() called.");
-        SaleDataManager.DestroySaleTimerDisplayUpdate(timerID);
+        SalesController.DestroySaleTimerDisplayUpdate(timerID);
     }
     #endregion
 }

@@ -4,6 +4,16 @@ using UnityEngine;
 [Serializable]
 public class SpiderData
 {
+	/// <summary>
+	/// Values of m_CurrentLifeStage: 1 to 3, each molt moving up one stage.
+	/// </summary>
+	public enum SpiderLifeStages
+	{
+		Baby = 1,
+		Young = 2,
+		Adult = 3
+	}
+
 	// Store 
 	public int m_StoreIndex;
 

@@ -27,6 +27,7 @@ public class SpiderDataBundle : MonoBehaviour {
 	public GameObject m_Crate;
 	public string m_CommonName;
 	public string m_NewHabitat;
+	public string newHabitat { get { return m_NewHabitat; } }
 	public SpecialFeedType m_SpecialFeeding;
 	public string m_ParticleType;
 }

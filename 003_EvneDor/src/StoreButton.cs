@@ -1,4 +1,5 @@
 using System.Collections;
+using EvneDor.Store.Core;
 using UnityEngine;
 
 /// <summary>

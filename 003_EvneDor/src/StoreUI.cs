@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using BrivaRo.Store;
+using EvneDor.Store.Core;
 
 /// <summary>
 /// Store menu that builds one tile per "MainStore" item, greys out items already owned and runs
@@ -337,6 +338,8 @@ public class StoreUI : ParchmentMenu
 
         SpidersStoreManager.Instance.Purchase(lStoreItem, new StoreManagerBase.SuccessHandler( lStoreItem2 =>
         {
+            PurchaseFadePanelOut();
+
             // Save the Seconds played up to macro analytics.
             SingletonMonoBehaviour<User>.Instance.SetSettingCloud("TotalTimePlayed", SingletonMonoBehaviour<User>.Instance.GetFloat("TotalTimePlayed") + (Time.time - RSPCore.instance.m_LastPauseTime));
             RSPCore.instance.m_LastPauseTime = Time.time;
@@ -382,8 +385,6 @@ public class StoreUI : ParchmentMenu
             }
         }), new StoreManagerBase.FailureHandler( lStoreItem2 =>
         {
-            // Only failure closes the fade panel here; on success nothing in this method closes
-            // it.
             PurchaseFadePanelOut();
         }));
     }

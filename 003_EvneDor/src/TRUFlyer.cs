@@ -194,7 +194,7 @@ public class TRUFlyer : BaseObject
 
 	#region Static Methods
 
-	public static TRUFlyer CreateFly (Transform parent, int pathValue)
+	public static TRUFlyer CreateFly (Transform parent, int pathValue = -1)
 	{
 		Debug.Log ("Creating Fly Flyer");
 		var f = _InternalCreate (parent, "TRUFly", pathValue);
@@ -204,7 +204,7 @@ public class TRUFlyer : BaseObject
 		return f;
 	}
 
-	public static TRUFlyer CreateMoth (Transform parent, int pathValue)
+	public static TRUFlyer CreateMoth (Transform parent, int pathValue = -1)
 	{
 		Debug.Log ("Creating Moth Flyer");
 		var f = _InternalCreate (parent, "TRUMoth", pathValue);

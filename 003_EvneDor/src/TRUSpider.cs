@@ -86,16 +86,16 @@ public class TRUSpider : BaseSpider
 	public void StartWalking ()
 	{
 		Debug.Log ("StartWalking");
-		if (!_mecanim.GetBool(_walkingParamBool)) {
-			_mecanim.SetBool(_walkingParamBool, true);
+		if (!m_Mecanim.GetBool(_walkingParamBool)) {
+			m_Mecanim.SetBool(_walkingParamBool, true);
 		}
-		_mecanim.SetFloat (_directionParamFloat, 1.5f);
+		m_Mecanim.SetFloat (_directionParamFloat, 1.5f);
 	}
 	
 	public void StopWalking ()
 	{
 		Debug.Log ("StopWalking");
-		_mecanim.SetBool (_walkingParamBool, false);
+		m_Mecanim.SetBool (_walkingParamBool, false);
 	}
 
 	public void EatFlyer ()

@@ -33,6 +33,36 @@ public class TutorialSystem : BaseObject
 	public const int TUTORIAL_STATE_FOR_INTERACT1 = 3;
 	public const int TUTORIAL_STATE_FOR_INTERACT2 = 14;
 	public const int TUTORIAL_STATE_FOR_SPIDER2 = 13;
+
+	/// <summary>
+	/// Step names the movie code compares tutorialState with, mapped onto the numbered steps
+	/// below. Names for the same step share its number.
+	/// </summary>
+	public enum TS
+	{
+		brokenSpiderRequest0 = 1,	// first crate opened in the unlock scene
+		goToQuests = TUTORIAL_STATE_FOR_QUEST,
+		introInfo0 = TUTORIAL_STATE_FOR_QUEST,	// menu bar shown in the unlock scene
+		gotoInfo0 = TUTORIAL_STATE_FOR_INFO,
+		openInfo0 = TUTORIAL_STATE_FOR_INFO,
+		tutorialInfoTab0 = 6,
+		introClean = 8,				// back to the roster
+		greetMerchant = TUTORIAL_STATE_FOR_STORE,
+		greetMerchant2 = 11,
+		buySecondCrate0 = TUTORIAL_STATE_FOR_SPIDER2,
+		gotoOpenFood = TUTORIAL_STATE_FOR_FOOD,
+		openIntroStats0 = TUTORIAL_STATE_FOR_STATS,
+		gotoClean1 = TUTORIAL_STATE_FOR_STATS,
+		introHappinessFilling = TUTORIAL_STATE_FOR_SCREEN_CLEAN,
+		returnToUnlock0 = TUTORIAL_STATE_FOR_ENABLE_CLEANUP,
+		tutorialCompleteIntro = 26,	// molt in progress
+		bridgeToAR = TUTORIAL_STATE_FOR_POST_MOLT,
+		gotoAR1 = TUTORIAL_STATE_FOR_POST_MOLT,
+		firstAREnterance = TUTORIAL_STATE_FOR_POST_MOLT,
+		triggerARTutorial = TUTORIAL_STATE_FOR_AR,
+		resetVideoWatched = TUTORIAL_STATE_FOR_AR,
+		completeFirstDrop = TUTORIAL_STATE_FOR_AR	// also the state a finished tutorial is saved as
+	}
 	
 	
 	bool doneOnce;

@@ -10,6 +10,8 @@ public static class VelreLorFacebook
         public string id;
         public string name;
         public int level;
+        // The score posted to Facebook is the player level.
+        public int score { get { return level; } }
 
         public UserScore(string userID, string userName, int userLevel)
         {

@@ -76,6 +76,9 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>An editor-only call: a player build finds nothing at an asset path.</summary>
+        public static Object LoadAssetAtPath(string assetPath, Type type) { return null; }
+
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }

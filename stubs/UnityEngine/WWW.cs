@@ -32,6 +32,11 @@ namespace UnityEngine
         public string error { get { m_Task.Wait(); return m_Error; } }
         public byte[] bytes { get { m_Task.Wait(); return m_Bytes; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+
+        /// <summary>Asset bundles hold nothing here (see AssetBundle); the download itself is real.</summary>
+        public AssetBundle assetBundle { get { m_Task.Wait(); return new AssetBundle(); } }
+        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
         private async Task Fetch(byte[] postData, Dictionary<string, string> headers)
         {

@@ -41,6 +41,11 @@ namespace EvneDor
 		public class Options
 		{
 			public BasicFuzzNetter.ErrorMode errorMode = BasicFuzzNetter.ErrorMode.THROW_ERROR;
+			/// <summary>
+			/// When set, a failed HTTP request hands each request a FuzzNetNetworkAccessError through its
+			/// own callback instead of going to HandleHTTPError.
+			/// </summary>
+			public bool networkErrorAsFuzzNetError = false;
 		}
 		
 		/// <summary>
@@ -106,6 +111,10 @@ namespace EvneDor
 					if(String.IsNullOrEmpty(www.error))
 					{
 						HandleResponses(www, requests, options);
+					}
+					else if(options.networkErrorAsFuzzNetError)
+					{
+						HandleNetworkErrorAsFuzzNetError(www, requests);
 					}
 					else
 					{
@@ -176,6 +185,26 @@ namespace EvneDor
 					}
 				}
 				requestCount++;
+			}
+		}
+		
+		public virtual void HandleNetworkErrorAsFuzzNetError(WWW www, FuzzNetRequest[] requests)
+		{
+			foreach(FuzzNetRequest request in requests)
+			{
+				request.fuzznetError = new FuzzNetNetworkAccessError() { message = www.error };
+				request.fuzznetResponse = null;
+				Debug.LogError("FuzzNetError: " + request.fuzznetError.message);
+				
+				if(request.fuzznetRequestCompleteCallback != null)
+				{
+					request.fuzznetRequestCompleteCallback(request);
+				}
+				
+				if(defaultFuzzNetErrorCallback != null)
+				{
+					defaultFuzzNetErrorCallback(request);
+				}
 			}
 		}
 		

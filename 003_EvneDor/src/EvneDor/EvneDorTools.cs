@@ -23,7 +23,7 @@ namespace EvneDor
 					throw new UnityException("FuzzNet Server Error: " + (string) dictInput["$classname"] + " is NOT a valid return type.");
 				}
 				
-				((FuzzNetObject)replacementObject).Deserialise(dictInput);
+				((FuzzNetSerialisable)replacementObject).Deserialise(dictInput);
 				return replacementObject;
 			}
 			return null;
@@ -49,6 +49,48 @@ namespace EvneDor
 			}
 			
 			return result;
+		}
+		
+		/// <summary>
+		/// Use this to convert a JSON object received from the FuzzNet Webbie whose values are plain
+		/// data: objects tagged with "$classname" inside it (at any depth) become their c# types,
+		/// everything else is kept as parsed. Null gives null.
+		/// </summary>
+		public static Dictionary<string, object> ConvertDictionary(Dictionary<string, object> dictionary)
+		{
+			if(dictionary == null)
+			{
+				return null;
+			}
+			
+			Dictionary<string, object> result = new Dictionary<string, object>();
+			foreach(KeyValuePair<string, object> pair in dictionary)
+			{
+				result[pair.Key] = ConvertValue(pair.Value);
+			}
+			return result;
+		}
+		
+		private static object ConvertValue(object value)
+		{
+			Dictionary<string, object> dictValue = value as Dictionary<string, object>;
+			if(dictValue != null)
+			{
+				return dictValue.ContainsKey("$classname") ? ConvertObject(dictValue) : ConvertDictionary(dictValue);
+			}
+			
+			List<object> listValue = value as List<object>;
+			if(listValue != null)
+			{
+				List<object> result = new List<object>(listValue.Count);
+				foreach(object item in listValue)
+				{
+					result.Add(ConvertValue(item));
+				}
+				return result;
+			}
+			
+			return value;
 		}
 	}
 }

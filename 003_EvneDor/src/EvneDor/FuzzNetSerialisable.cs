@@ -12,8 +12,8 @@ namespace EvneDor
 	/// </summary>
 	public abstract class FuzzNetSerialisable
 	{
-		protected abstract void SerialiseMembers(Dictionary<string, object> json);
-		public abstract void Deserialise(Dictionary<string, object> json);
+		protected virtual void SerialiseMembers(Dictionary<string, object> json) {}
+		public virtual void Deserialise(Dictionary<string, object> json) {}
 
 		protected FuzzNetSerialisable()
 		{
@@ -27,7 +27,7 @@ namespace EvneDor
 			}
 			else if(value is string)
 			{
-				output.Append("\"" + value + "\"");
+				output.Append(Json.Serialize(value));
 			}
 			else if(value is float)
 			{
@@ -57,7 +57,7 @@ namespace EvneDor
 			}
 			else
 			{
-				output.Append(value);
+				output.Append(Json.Serialize(value));
 			}
 		}
 		

@@ -35,7 +35,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 
 		private StorageAdaptor m_Storage;
 
-		private AuthenticatedSelnoRelter m_SelnoRelter;
+		private AuthenticatedFuzzNetter m_FuzzNetter;
 		
 		private SynchroniseOperation m_CurrentOperation;
 
@@ -61,7 +61,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 
 		public CloudDocumentManager(string name,
 									int dataStructureVersion,
-		                            AuthenticatedSelnoRelter selnoRelter,
+		                            AuthenticatedFuzzNetter fuzzNetter,
 		                            StorageAdaptor engine = null)
 		{
 			m_Name = name;
@@ -70,7 +70,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 
 			m_LocalDocument = null;
 
-			m_SelnoRelter = selnoRelter;
+			m_FuzzNetter = fuzzNetter;
 
 			m_Storage = engine;
 			// A null adaptor falls back to the PlayerPrefs-backed default.
@@ -139,7 +139,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 			}
 
 			// Advancing lastSaveTime past lastSyncTime is what makes the next sync upload.
-			m_LocalDocument.lastSaveTime = SelnoRelTime.DateTimeToEpoch(SelnoRelTime.UtcNow, false);
+			m_LocalDocument.lastSaveTime = FuzzNetTime.ConvertToEpoch(FuzzNetTime.UtcNow, true);
 		}
 
 		public void Synchronise(bool shouldPauseAfterDownload = false,
@@ -220,11 +220,11 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 			}
 		}
 
-		private void FireSynchronisationError(SelnoRelError selnoRelError)
+		private void FireSynchronisationError(FuzzNetError fuzzNetError)
 		{
 			if (OnSynchronisationError != null)
 			{
-				OnSynchronisationError(selnoRelError);
+				OnSynchronisationError(fuzzNetError);
 			}
 			else
 			{

@@ -19,7 +19,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 		/// local.
 		/// </summary>
 		public delegate void SynchronisationConflictDelegate(CloudDocument.Core.CloudDocument local, CloudDocument.Core.CloudDocument remote, Action<CloudDocument.Core.CloudDocument> acceptState);
-		public delegate void SynchronisationErrorDelegate(SelnoRelError error);
+		public delegate void SynchronisationErrorDelegate(FuzzNetError error);
 		public delegate void SynchronisationCompleteDelegate(bool hasChanges);
 		
 		

@@ -25,7 +25,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 			public void SaveLocalDocumentState(LocalDocumentState document)
 			{
 				SetString(GetLocalDocumentStorageKey(document.name),
-				          SelnoRelFullSerialiserBridge.Serialise(document));
+				          FuzzNetFullSerialiserBridge.Serialise(document));
 				Save();
 			}
 			
@@ -37,7 +37,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 					return null;
 				}
 
-				return SelnoRelFullSerialiserBridge.Deserialise(typeof(LocalDocumentState), result) as LocalDocumentState;
+				return FuzzNetFullSerialiserBridge.Deserialise(typeof(LocalDocumentState), result) as LocalDocumentState;
 			}
 			
 			protected string GetLocalDocumentStorageKey(string name)

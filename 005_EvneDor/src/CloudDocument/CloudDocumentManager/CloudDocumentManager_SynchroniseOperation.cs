@@ -83,7 +83,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 						CDM.m_LocalDocument = new LocalDocumentState()
 						                      {
 						                      	name = CDM.m_Name,
-												lastSaveTime = SelnoRelTime.DateTimeToEpoch(SelnoRelTime.UtcNow, false),
+												lastSaveTime = FuzzNetTime.ConvertToEpoch(FuzzNetTime.UtcNow, true),
 						                      	lastSyncTime = -1,
 						                      	content = new Dictionary<string, object>(),
 						                      	changedKeys = new List<string>(),
@@ -118,7 +118,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 						                          		}
 						                          		hasRan = true;
 						                          		CDM.m_LocalDocument.content = newContent;
-						                          		CDM.m_LocalDocument.lastSaveTime = SelnoRelTime.DateTimeToEpoch(SelnoRelTime.UtcNow, false);
+						                          		CDM.m_LocalDocument.lastSaveTime = FuzzNetTime.ConvertToEpoch(FuzzNetTime.UtcNow, true);
 						                                // The upgraded content is not saved here; the final
 						                                // step persists it.
 						                                Synchronise_Step2();
@@ -152,11 +152,11 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 				              	DataStructureVersion = CDM.m_DataStructureVersion
 				              };
 				
-				if (CDM.m_SelnoRelter.Session != null)
+				if (CDM.m_FuzzNetter.Session != null)
 				{
 					// Recorded so later steps can tell if the login changed while requests were in
 					// flight.
-					associatedSessionId = CDM.m_SelnoRelter.Session.SessionId;
+					associatedSessionId = CDM.m_FuzzNetter.Session.SessionId;
 				}
 				else
 				{
@@ -164,36 +164,36 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 				}
 
 				CurrentDebugStatus = DebugStatus.Step2_WaitingForTimestamp;
-				CDM.m_SelnoRelter.Send(timestampRequest,
-				                      new BasicSelnoRelter.Options()
+				CDM.m_FuzzNetter.Send(timestampRequest,
+				                      new BasicFuzzNetter.Options()
 				                      {
-				                      	networkErrorAsSelnoRelError = true
+				                      	networkErrorAsFuzzNetError = true
 				                      });
 
 				// The callback is attached after Send, which relies on the request completing
 				// later.
-				timestampRequest.selnorelRequestCompleteCallback = delegate(SelnoRelRequest request)
+				timestampRequest.fuzznetRequestCompleteCallback = delegate(FuzzNetRequest request)
 				                                         {
 				                                         	CurrentDebugStatus = DebugStatus.Step2_ActingOnTimestamp;
 				                                         	bool hasSuccessfulResponse = true;
 				                                         	TimestampResponse timestampResponse = null;
-				                                         	if (request.selnorelError != null)
+				                                         	if (request.fuzznetError != null)
 				                                         	{
-				                                         		if (request.selnorelError is NoSuchDocumentError)
+				                                         		if (request.fuzznetError is NoSuchDocumentError)
 				                                         		{
 				                                         			// NB: This is fine, we'll just send set (or poll later)
 				                                         			hasSuccessfulResponse = false;
 				                                         		}
 				                                         		else
 				                                         		{
-				                                         			FireSynchronisationError(request.selnorelError);
+				                                         			FireSynchronisationError(request.fuzznetError);
 				                                         			return;
 				                                         		}
 				                                         	}
 				                                         	else
 				                                         	{
 				                                         		timestampResponse =
-				                                         			request.selnorelResponse as TimestampResponse;
+				                                         			request.fuzznetResponse as TimestampResponse;
 				                                                if (timestampResponse.Timestamp < CDM.m_LocalDocument.lastSyncTime)
 				                                         		{
 				                                         			// NB: This is definitely not meant to happen...
@@ -245,17 +245,17 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 				              	DataStructureVersion = CDM.m_DataStructureVersion
 				              };
 
-				CDM.m_SelnoRelter.Send(documentRequest, new BasicSelnoRelter.Options()
+				CDM.m_FuzzNetter.Send(documentRequest, new BasicFuzzNetter.Options()
 					                               {
-					                               	networkErrorAsSelnoRelError = true
+					                               	networkErrorAsFuzzNetError = true
 					                               });
 				CurrentDebugStatus = DebugStatus.Step3_WaitingForDocument;
-				documentRequest.selnorelRequestCompleteCallback = delegate(SelnoRelRequest request)
+				documentRequest.fuzznetRequestCompleteCallback = delegate(FuzzNetRequest request)
 				                                         {
 				                                         	CurrentDebugStatus = DebugStatus.Step3_ActingOnDocument;
-				                                         	if (request.selnorelError != null)
+				                                         	if (request.fuzznetError != null)
 				                                         	{
-				                                         		FireSynchronisationError(request.selnorelError);
+				                                         		FireSynchronisationError(request.fuzznetError);
 				                                         		return;
 				                                         	}
 
@@ -276,12 +276,12 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 						                                                            			return;
 						                                                            		}
 						                                                            		alreadyCalled = true;
-					                                         		                        Synchronise_Step4((request.selnorelResponse as GetDocumentResponse).Document);
+					                                         		                        Synchronise_Step4((request.fuzznetResponse as GetDocumentResponse).Document);
 					                                         	                            });
 				                                         	}
 				                                         	else
 				                                         	{
-				                                                Synchronise_Step4((request.selnorelResponse as GetDocumentResponse).Document);
+				                                                Synchronise_Step4((request.fuzznetResponse as GetDocumentResponse).Document);
 				                                         	}
 				                                         };
 			}
@@ -355,7 +355,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 				}
 
 				var localDoc = CDM.ConstructLocalCloudDocument();
-				SelnoRelFullSerialiserBridge.Serialise(typeof(CloudDocument.Core.CloudDocument), localDoc);
+				FuzzNetFullSerialiserBridge.Serialise(typeof(CloudDocument.Core.CloudDocument), localDoc);
 
 				Debug.Log("[CloudDocumentManager] Triggering SetDocument " +
 				          "because SaveTime (" +
@@ -363,28 +363,28 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 				          ") is newer than SyncTime (" +
 				          CDM.m_LocalDocument.lastSyncTime + ")");
 				Debug.Log("[CloudDocumentManager] SetDocument has changes to the following keys: " + String.Join(", ", CDM.m_LocalDocument.changedKeys.ToArray()));
-				SelnoRelRequest setRequest = new SetDocument()
+				FuzzNetRequest setRequest = new SetDocument()
 				          {
 				          	Name = CDM.m_Name,
 				          	Timestamp = safetyTimestamp,
 				          	DataStructureVersion = CDM.m_DataStructureVersion,
 				          	Content = localDoc
 				          };
-				CDM.m_SelnoRelter.Send(setRequest,
-				                      new BasicSelnoRelter.Options()
+				CDM.m_FuzzNetter.Send(setRequest,
+				                      new BasicFuzzNetter.Options()
 				                      {
-				                      	networkErrorAsSelnoRelError = true
+				                      	networkErrorAsFuzzNetError = true
 				                      });
 
 				CurrentDebugStatus = DebugStatus.Step6_WaitingForSet;
-				setRequest.selnorelRequestCompleteCallback = delegate(SelnoRelRequest request)
+				setRequest.fuzznetRequestCompleteCallback = delegate(FuzzNetRequest request)
 				                                         {
 				                                         	CurrentDebugStatus = DebugStatus.Step6_ActingOnSet;
-				                                         	if (request.selnorelError != null)
+				                                         	if (request.fuzznetError != null)
 				                                         	{
-				                                         		if (request.selnorelError is DocumentConflictError)
+				                                         		if (request.fuzznetError is DocumentConflictError)
 				                                         		{
-				                                         			var conflictError = request.selnorelError as DocumentConflictError;
+				                                         			var conflictError = request.fuzznetError as DocumentConflictError;
 				                                         			// The server rejected the upload because its copy
 				                                         			// moved on; the caller chooses again against that
 				                                         			// copy.
@@ -392,11 +392,11 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 				                                         			return;
 				                                         		}
 
-				                                         		FireSynchronisationError(request.selnorelError);
+				                                         		FireSynchronisationError(request.fuzznetError);
 				                                         		return;
 				                                         	}
 
-				                                         	var timestampRes = request.selnorelResponse as TimestampResponse;
+				                                         	var timestampRes = request.fuzznetResponse as TimestampResponse;
 
 				                                         	// A null document tells Step7 to keep local content
 				                                         	// and only take the server's new timestamp.
@@ -434,9 +434,9 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 			private bool SessionHasChanged()
 			{
 				string receivedSessionId = null;
-				if (CDM.m_SelnoRelter.Session != null)
+				if (CDM.m_FuzzNetter.Session != null)
 				{
-					receivedSessionId = CDM.m_SelnoRelter.Session.SessionId;
+					receivedSessionId = CDM.m_FuzzNetter.Session.SessionId;
 				}
 				
 				// A change from logged-out to logged-in, or to another session, counts as a
@@ -465,7 +465,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 				m_OperationCompleteCallback(true);
 			}
 
-			private void FireSynchronisationError(SelnoRelError error)
+			private void FireSynchronisationError(FuzzNetError error)
 			{
 				CurrentDebugStatus = DebugStatus.Error;
 				CDM.FireSynchronisationError(error);

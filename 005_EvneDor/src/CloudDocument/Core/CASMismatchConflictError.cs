@@ -25,7 +25,7 @@ public class CASMismatchConflictError : DocumentConflictError {
 	public override void Deserialise (System.Collections.Generic.Dictionary<string, object> json) {
 		// DocumentConflictError.Deserialise reads these same keys again afterwards, from the same
 		// json.
-		Document = (CloudDocument)SelnoRelFullSerialiserBridge.Deserialise(typeof(CloudDocument), SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Document"));
+		Document = (CloudDocument)FuzzNetFullSerialiserBridge.Deserialise(typeof(CloudDocument), SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Document"));
 		message = SafeDeserialisation.GetValueOrDefault<string>(json, "message");
 		
 		base.Deserialise(json);

@@ -7,7 +7,7 @@ namespace EvneDor.CloudDocument.Core {
 /// A cloud document with a name, a long timestamp and free-form content. Unlike the requests, it
 /// carries no DataStructureVersion.
 /// </summary>
-public class CloudDocument : EvneDorSerialisable {
+public class CloudDocument : FuzzNetSerialisable {
 	#region Serialisation
 
 	public string Name;
@@ -31,7 +31,7 @@ public class CloudDocument : EvneDorSerialisable {
 		Name = SafeDeserialisation.GetValueOrDefault<string>(json, "Name");
 		Timestamp = SafeDeserialisation.GetValueOrDefault<long>(json, "Timestamp");
 		// Content is a plain dictionary and goes through ConvertDictionary rather than the bridge,
-		// so it is not rebuilt as a EvneDorSerialisable.
+		// so it is not rebuilt as a FuzzNetSerialisable.
 		Content = EvneDorTools.ConvertDictionary(SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Content"));
 
 		base.Deserialise(json);

@@ -5,7 +5,7 @@ namespace EvneDor.CloudDocument.Core {
 /// <summary>
 /// Represents a conflict between a set request and the document stored on the server.
 /// </summary>
-public class DocumentConflictError : SelnoRelError {
+public class DocumentConflictError : FuzzNetError {
 	/// <summary>
 	/// Copy of the server's document that conflicted with the set request.
 	/// </summary>
@@ -26,7 +26,7 @@ public class DocumentConflictError : SelnoRelError {
 	
 	public override void Deserialise (System.Collections.Generic.Dictionary<string, object> json) {
 		// Read before base.Deserialise, following the same order as the other messages here.
-		Document = (CloudDocument)SelnoRelFullSerialiserBridge.Deserialise(typeof(CloudDocument), SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Document"));
+		Document = (CloudDocument)FuzzNetFullSerialiserBridge.Deserialise(typeof(CloudDocument), SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Document"));
 		message = SafeDeserialisation.GetValueOrDefault<string>(json, "message");
 		
 		base.Deserialise(json);

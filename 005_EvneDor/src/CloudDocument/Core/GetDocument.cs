@@ -6,7 +6,7 @@ namespace EvneDor.CloudDocument.Core {
 /// <summary>
 /// Gets a cloud document.
 /// </summary>
-public class GetDocument : SelnoRelRequest {
+public class GetDocument : FuzzNetRequest {
 	#region Serialisation
 
 	public string Name;

@@ -6,7 +6,7 @@ namespace EvneDor.CloudDocument.Core {
 /// <summary>
 /// Gets the timestamp and time compatibility of a cloud document.
 /// </summary>
-public class GetTimestamp : SelnoRelRequest {
+public class GetTimestamp : FuzzNetRequest {
 	#region Serialisation
 
 	public string Name;

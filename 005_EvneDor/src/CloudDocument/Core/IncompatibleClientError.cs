@@ -5,7 +5,7 @@ namespace EvneDor.CloudDocument.Core {
 /// <summary>
 /// An error that carries only the inherited message, written and read under the "message" key.
 /// </summary>
-public class IncompatibleClientError : SelnoRelError {
+public class IncompatibleClientError : FuzzNetError {
 
 	protected override void SerialiseMembers (System.Collections.Generic.Dictionary<string, object> json) {
 		base.SerialiseMembers(json);

@@ -5,7 +5,7 @@ namespace EvneDor.CloudDocument.Core {
 /// <summary>
 /// An error that carries only the inherited message, stored under the "message" key.
 /// </summary>
-public class NoSuchDocumentError : SelnoRelError {
+public class NoSuchDocumentError : FuzzNetError {
 
 	protected override void SerialiseMembers (System.Collections.Generic.Dictionary<string, object> json) {
 		base.SerialiseMembers(json);

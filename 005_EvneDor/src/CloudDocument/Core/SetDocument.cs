@@ -6,12 +6,12 @@ namespace EvneDor.CloudDocument.Core {
 /// <summary>
 /// Sets the content of a cloud document.
 /// </summary>
-public class SetDocument : SelnoRelRequest {
+public class SetDocument : FuzzNetRequest {
 	#region Serialisation
 
 	public string Name;
 	public long Timestamp;
-	public EvneDorSerialisable Content;
+	public FuzzNetSerialisable Content;
 	public int DataStructureVersion;
 
 	protected override void SerialiseMembers (System.Collections.Generic.Dictionary<string, object> json) {
@@ -35,7 +35,7 @@ public class SetDocument : SelnoRelRequest {
 		Timestamp = SafeDeserialisation.GetValueOrDefault<long>(json, "Timestamp");
 		// Content is rebuilt by the bridge as the base type. The cast throws if the bridge returns
 		// another type.
-		Content = (EvneDorSerialisable)SelnoRelFullSerialiserBridge.Deserialise(typeof(EvneDorSerialisable), SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Content"));
+		Content = (FuzzNetSerialisable)FuzzNetFullSerialiserBridge.Deserialise(typeof(FuzzNetSerialisable), SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Content"));
 		// Cast from long, keeping only the low 32 bits.
 		DataStructureVersion = (int)SafeDeserialisation.GetValueOrDefault<long>(json, "DataStructureVersion");
 

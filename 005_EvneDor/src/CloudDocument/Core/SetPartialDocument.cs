@@ -6,7 +6,7 @@ namespace EvneDor.CloudDocument.Core {
 /// <summary>
 /// Sets part of the content of a cloud document.
 /// </summary>
-public class SetPartialDocument : SelnoRelRequest {
+public class SetPartialDocument : FuzzNetRequest {
 	#region Serialisation
 
 	public string Name;

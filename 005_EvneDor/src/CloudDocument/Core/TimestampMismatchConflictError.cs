@@ -25,7 +25,7 @@ public class TimestampMismatchConflictError : DocumentConflictError {
 	public override void Deserialise (System.Collections.Generic.Dictionary<string, object> json) {
 		// base.Deserialise reads Document and message again from the same keys, so both reads see
 		// the same input.
-		Document = (CloudDocument)SelnoRelFullSerialiserBridge.Deserialise(typeof(CloudDocument), SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Document"));
+		Document = (CloudDocument)FuzzNetFullSerialiserBridge.Deserialise(typeof(CloudDocument), SafeDeserialisation.GetValueOrDefault<System.Collections.Generic.Dictionary<string, object>>(json, "Document"));
 		message = SafeDeserialisation.GetValueOrDefault<string>(json, "message");
 		
 		base.Deserialise(json);

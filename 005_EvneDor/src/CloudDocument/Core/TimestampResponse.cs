@@ -5,7 +5,7 @@ namespace EvneDor.CloudDocument.Core {
 /// <summary>
 /// Represents a successful transaction that returned a document timestamp
 /// </summary>
-public class TimestampResponse : SelnoRelResponse {
+public class TimestampResponse : FuzzNetResponse {
 	public long Timestamp;
 
 	protected override void SerialiseMembers (System.Collections.Generic.Dictionary<string, object> json) {

@@ -9,7 +9,7 @@ namespace EvneDor.GamingNetworks.GamingNetworkManager
 {
     public class GamingNetworkManager
     {
-        public static void Connect(IUserProfile lUserProfile, Action<SelnoRelError> lCallback, string lNetworkImageUrl = null, BasicSelnoRelter lSelnoRelter = null)
+        public static void Connect(IUserProfile lUserProfile, Action<FuzzNetError> lCallback, string lNetworkImageUrl = null, BasicFuzzNetter lFuzzNetter = null)
         {
             string lSocialID = lUserProfile.id;
             string lSocialName = lUserProfile.userName;
@@ -29,9 +29,9 @@ namespace EvneDor.GamingNetworks.GamingNetworkManager
                 throw new UnityException("[GamingNetworkManager] Do not attempt a GamingNetworkManager.Connect on unsupported platform " + Application.platform);
             }
 
-            if (lSelnoRelter == null)
+            if (lFuzzNetter == null)
             {
-                lSelnoRelter = SelnoRelterManager.Instance.GetSelnoRelter();
+                lFuzzNetter = FuzzNetterManager.Instance.GetFuzzNetter();
             }
             
             ConnectGameNetworkAccount lReq = new ConnectGameNetworkAccount();
@@ -40,12 +40,12 @@ namespace EvneDor.GamingNetworks.GamingNetworkManager
             lReq.NetworkImageUrl = lNetworkImageUrl;
             lReq.DisplayName = lSocialName;
 
-            lSelnoRelter.Send(lReq, new BasicSelnoRelter.Options() { networkErrorAsSelnoRelError = true });
+            lFuzzNetter.Send(lReq, new BasicFuzzNetter.Options() { networkErrorAsFuzzNetError = true });
 
-            lReq.selnorelRequestCompleteCallback = (lReq2) =>
+            lReq.fuzznetRequestCompleteCallback = (lReq2) =>
             {
-                SelnoRelError lError = lReq2.selnorelError;
-                ConnectGameNetworkAccountResponse lRes = lReq2.selnorelResponse as ConnectGameNetworkAccountResponse;
+                FuzzNetError lError = lReq2.fuzznetError;
+                ConnectGameNetworkAccountResponse lRes = lReq2.fuzznetResponse as ConnectGameNetworkAccountResponse;
 
                 if (lError != null)
                 {
@@ -72,7 +72,7 @@ namespace EvneDor.GamingNetworks.GamingNetworkManager
                     
                     Debug.LogError(lMessage);
                         
-                    lCallback(new SelnoRelError { message = lMessage });
+                    lCallback(new FuzzNetError { message = lMessage });
                 }
             };
         }

@@ -15,18 +15,18 @@ namespace EvneDor.StaticDataAPI.SelnoRelStaticDataCache
     /// </summary>
     public class SelnoRelStaticDataCache
     {
-        public delegate void IncomingStaticDataDelegate(SelnoRelError error, GetStaticDataResponse staticData);
+        public delegate void IncomingStaticDataDelegate(FuzzNetError error, GetStaticDataResponse staticData);
         
-        private delegate void IncomingTimeStampDelegate(SelnoRelError error, long timeStamp);
+        private delegate void IncomingTimeStampDelegate(FuzzNetError error, long timeStamp);
 
-        private BasicSelnoRelter m_SelnoRelter;
+        private BasicFuzzNetter m_FuzzNetter;
         private string m_StaticDataDocumentName;        // effectively a SelnoRel 'sector'
         private string m_PlayerPrefsCacheKey;
         private string m_KnownVariationName;
 
-        public SelnoRelStaticDataCache(BasicSelnoRelter selnoRelter, string staticDataDocumentName, string knownVariationName = "Default")
+        public SelnoRelStaticDataCache(BasicFuzzNetter fuzzNetter, string staticDataDocumentName, string knownVariationName = "Default")
         {
-            m_SelnoRelter = selnoRelter;
+            m_FuzzNetter = fuzzNetter;
             m_StaticDataDocumentName = staticDataDocumentName;
             m_PlayerPrefsCacheKey = "StaticDataCache_"+m_StaticDataDocumentName;
             m_KnownVariationName = knownVariationName;
@@ -41,17 +41,17 @@ namespace EvneDor.StaticDataAPI.SelnoRelStaticDataCache
         {
             GetStaticDataTimeStampRequest req = new GetStaticDataTimeStampRequest { DocumentName = m_StaticDataDocumentName };
 
-            m_SelnoRelter.Send(req, new BasicSelnoRelter.Options() {networkErrorAsSelnoRelError = true});
+            m_FuzzNetter.Send(req, new BasicFuzzNetter.Options() {networkErrorAsFuzzNetError = true});
 
-            req.selnorelRequestCompleteCallback = (SelnoRelRequest req2) =>
+            req.fuzznetRequestCompleteCallback = (FuzzNetRequest req2) =>
             {
-                if (req2.selnorelError != null)
+                if (req2.fuzznetError != null)
                 {
-                    callback(req2.selnorelError, 0);
+                    callback(req2.fuzznetError, 0);
                     return;
                 }
 
-                GetStaticDataTimeStampResponse response = req2.selnorelResponse as GetStaticDataTimeStampResponse;
+                GetStaticDataTimeStampResponse response = req2.fuzznetResponse as GetStaticDataTimeStampResponse;
 
                 if (response.VariationName != m_KnownVariationName)
                 {
@@ -66,17 +66,17 @@ namespace EvneDor.StaticDataAPI.SelnoRelStaticDataCache
         {
             GetStaticDataRequest req = new GetStaticDataRequest { DocumentName = m_StaticDataDocumentName };
 
-            m_SelnoRelter.Send(req, new BasicSelnoRelter.Options() { networkErrorAsSelnoRelError = true });
+            m_FuzzNetter.Send(req, new BasicFuzzNetter.Options() { networkErrorAsFuzzNetError = true });
 
-            req.selnorelRequestCompleteCallback = (SelnoRelRequest req2) =>
+            req.fuzznetRequestCompleteCallback = (FuzzNetRequest req2) =>
             {
-                if (req2.selnorelError != null)
+                if (req2.fuzznetError != null)
                 {
-                    callback(req2.selnorelError, null);
+                    callback(req2.fuzznetError, null);
                     return;
                 }
 
-                GetStaticDataResponse response = req2.selnorelResponse as GetStaticDataResponse;
+                GetStaticDataResponse response = req2.fuzznetResponse as GetStaticDataResponse;
 
                 if (response.VariationName != m_KnownVariationName)
                 {
@@ -96,7 +96,7 @@ namespace EvneDor.StaticDataAPI.SelnoRelStaticDataCache
             {
                 if (lTimeStampError != null)
                 {
-                    if (lTimeStampError is SelnorelNetworkAccessError)
+                    if (lTimeStampError is FuzzNetNetworkAccessError)
                     {
                         Debug.Log("[StaticDataCache] Could not contact Selnorel, using locally cached " + m_StaticDataDocumentName);
 
@@ -118,7 +118,7 @@ namespace EvneDor.StaticDataAPI.SelnoRelStaticDataCache
                         {                                
                             if (lStaticDataError != null)
                             {
-                                if (lStaticDataError is SelnorelNetworkAccessError)
+                                if (lStaticDataError is FuzzNetNetworkAccessError)
                                 {
                                     Debug.Log("[StaticDataCache] Could not contact Selnorel, using locally cached " + m_StaticDataDocumentName);
 

@@ -15,7 +15,7 @@ namespace EvneDor.StaticDataAPI.StaticDataCache
     public abstract class StaticDataCache
     {
         public delegate void DocumentHasChangesDelegate(Dictionary<string, object> lContent);
-        public delegate void GetDocumentDelegate(SelnoRelError lError, Dictionary<string, object> lContent, bool lChangesOccurred);
+        public delegate void GetDocumentDelegate(FuzzNetError lError, Dictionary<string, object> lContent, bool lChangesOccurred);
 
         private DocumentHasChangesDelegate m_DocumentHasChangesDelegates;
 
@@ -48,7 +48,7 @@ namespace EvneDor.StaticDataAPI.StaticDataCache
             }
          
             // Request Latest
-            BasicSelnoRelter lNetter = SelnoRelterManager.Instance.GetSelnoRelter();
+            BasicFuzzNetter lNetter = FuzzNetterManager.Instance.GetFuzzNetter();
 
             var lRequest = new Core.GetStaticDataRequestIfNewer();
 
@@ -59,9 +59,9 @@ namespace EvneDor.StaticDataAPI.StaticDataCache
 
             lNetter.Send(lRequest);
 
-            lRequest.selnorelRequestCompleteCallback = (req) =>
+            lRequest.fuzznetRequestCompleteCallback = (req) =>
             {
-                var lStaticDataResponse = req.selnorelResponse as Core.GetStaticDataResponse;
+                var lStaticDataResponse = req.fuzznetResponse as Core.GetStaticDataResponse;
 
                 // Determine if we have more up to date data..
                 CacheState lMoreUpToDateCache = lCache;
@@ -96,7 +96,7 @@ namespace EvneDor.StaticDataAPI.StaticDataCache
                     lMoreUpToDateCache = lPreCache;
                 }
         
-                callback(req.selnorelError, lMoreUpToDateCache.StaticDataResponse.StaticData, lChangesOccurred);
+                callback(req.fuzznetError, lMoreUpToDateCache.StaticDataResponse.StaticData, lChangesOccurred);
 
                 // If Changes occurred, inform - will happen BEFORE the static data has been parsed - if you want access to the data afterwards, use the callback supplied with this asynchronous call.
                 if (lChangesOccurred && m_DocumentHasChangesDelegates != null)

@@ -73,7 +73,7 @@ namespace EvneDor.StaticDataAPI.StaticDataManager
         private string m_DocumentName;
 
         [SerializeField]
-        private string m_SelnoRelterName;
+        private string m_FuzzNetterName;
 
         [SerializeField]
         private string m_VariantName = "Default";   // e.g. editor, debug, release - which styled variation of data the client wants
@@ -92,7 +92,7 @@ namespace EvneDor.StaticDataAPI.StaticDataManager
             else
                 Debug.LogError("Duplicate name detected for StaticDataManager > '" + m_ManagerName + "'. Ensure your managers have unique names or you may get the wrong manager back at runtime when requesting it.");
 
-            m_Data = new SelnoRelStaticDataCache.SelnoRelStaticDataCache(SelnoRelterManager.Instance[m_SelnoRelterName], m_DocumentName, m_VariantName);
+            m_Data = new SelnoRelStaticDataCache.SelnoRelStaticDataCache(FuzzNetterManager.Instance[m_FuzzNetterName], m_DocumentName, m_VariantName);
                 
             if (m_UpdateRequestOnStart)
             {

@@ -5,7 +5,7 @@ namespace EvneDor.Store.Core {
 /// <summary>
 /// Determines the cost deduction of a store transaction.
 /// </summary>
-public class StoreCostPackage : EvneDorSerialisable {
+public class StoreCostPackage : FuzzNetSerialisable {
 
 	#region Serialisation
 

@@ -5,7 +5,7 @@ namespace EvneDor.Store.Core {
 /// <summary>
 /// Determines the reward granted by a store transaction.
 /// </summary>
-public class StoreRewardPackage : EvneDorSerialisable {
+public class StoreRewardPackage : FuzzNetSerialisable {
 
 	#region Serialisation
 

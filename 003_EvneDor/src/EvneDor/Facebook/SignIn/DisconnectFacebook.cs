@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 namespace EvneDor.Facebook.SignIn {
-	public class DisconnectFacebook : SelnoRelRequest {
+	public class DisconnectFacebook : FuzzNetRequest {
 		#region Generated Data
 		public string UserId;
 		public DisconnectFacebook () {}

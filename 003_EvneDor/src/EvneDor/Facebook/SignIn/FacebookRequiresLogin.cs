@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 namespace EvneDor.Facebook.SignIn {
-	public class FacebookRequiresLogin : SelnoRelError {
+	public class FacebookRequiresLogin : FuzzNetError {
 		#region Generated Data
 		public FacebookRequiresLogin () {}
 		protected override void SerialiseMembers (Dictionary<string, object> json) {

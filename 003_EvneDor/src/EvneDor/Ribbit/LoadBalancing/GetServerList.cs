@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 namespace EvneDor.Ribbit.LoadBalancing {
-	public class GetServerList : SelnoRelRequest {
+	public class GetServerList : FuzzNetRequest {
 		#region Generated Data
 		public GetServerList () {}
 		protected override void SerialiseMembers (Dictionary<string, object> json) {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 namespace EvneDor.Session.Simple {
-	public class SimpleSignOut : SelnoRelRequest {
+	public class SimpleSignOut : FuzzNetRequest {
 		#region Generated Data
 		public SimpleSignOut () {}
 		protected override void SerialiseMembers (Dictionary<string, object> json) {

@@ -1,0 +1,4 @@
+// GameController imports this namespace; no type of it is used.
+namespace TrackingMonitor
+{
+}
