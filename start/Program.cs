@@ -42,6 +42,7 @@ namespace Start
             }
             Engine.DataPath = Path.GetFullPath(data);
             Server = server;
+            EvneDor.FuzzNetterManager.ServerAddress = server;
             Scenes.Register();
             if (!Engine.HasScene(scene))
             {

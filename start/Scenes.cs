@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -29,15 +30,72 @@ namespace Start
             new GameObject("GoalsController");
             new GameObject("FacebookController");
 
-            // The user store wakes first: the rest read it in their Awake and Start.
+            // The user store wakes first: the rest read it in their Awake and Start. RSPCore is the scene's
+            // GameCore, which ApplicationInfo finds for the app version.
             Add(new GameObject("User"), "User");
+            Add(new GameObject("RSPCore"), "RSPCore");
             GameObject uiRoot = new GameObject("UI Root");
             Add(uiRoot, "UIRoot");
             foreach (string ui in new[] { "UI", "MenuUI", "GameUI", "ARUI", "TutorialUI", "CloudSynchronisingScreen" })
                 Add(Child(uiRoot, ui), ui);
             foreach (string manager in new[] { "GameController", "ChangeScene", "PlayerDataController", "SpiderDataController",
-                "FFAchievementManager", "LocalisationManager", "SpidersStoreManager", "FFAudioPoolManager", "GameLoader" })
-                Add(new GameObject(manager), manager);
+                "SpiderResources", "FoodData", "DirtyGlass", "GenericDataController", "SalesController", "FFAchievementManager",
+                "LocalisationManager", "SpidersStoreManager", "BrivaRo.Store.SpidersIAPManager", "SpidersMetrics", "FFAdverts",
+                "TextAssetManager", "FFAudioPoolManager", "GameLoader" })
+                Add(new GameObject(manager.Substring(manager.LastIndexOf('.') + 1)), manager);
+            SceneSettings(uiRoot);
+        }
+
+        /// <summary>
+        /// What the scene's inspector holds beside references: the tween-finished links (each panel's tween calls
+        /// back the script that plays it, through NGUI's onFinished list, as the scripts' FadeComplete and
+        /// OnTweenComplete handlers expect), the roster grid's row length, and the HUD (menu bar, currency, store
+        /// and quest buttons), which the scene shows from the start and the screens hide and show again.
+        /// </summary>
+        private static void SceneSettings(GameObject root)
+        {
+            foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                switch (script.GetType().Name)
+                {
+                    case "FadePanel":
+                        Link(Field<UITweener>(script, "m_AlphaTween"), script, "FadeComplete");
+                        break;
+                    case "MenuBar":
+                    case "SpiderSwapBar":
+                    case "AttributeGridBar":
+                        Transform bar = Field<Transform>(script, "m_BarTransform");
+                        if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
+                        break;
+                    case "LoadingScreen":
+                        Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
+                        GameObject icon = Field<GameObject>(script, "m_LoadImage");
+                        if (icon != null) Link(icon.GetComponentInChildren<TweenPosition>(true), script, "TweenLoadComplete");
+                        break;
+                    case "UI":
+                        foreach (string hud in new[] { "m_MenuBar", "m_CurrencyButton", "m_StoreButton", "m_QuestButton" })
+                        {
+                            Component part = Field<Component>(script, hud);
+                            if (part != null) part.gameObject.SetActive(true);
+                        }
+                        break;
+                    case "Roster":
+                        UIGrid grid = Field<UIGrid>(script, "m_Grid");
+                        if (grid != null) grid.maxPerLine = 3;
+                        break;
+                }
+            }
+        }
+
+        private static T Field<T>(object owner, string name) where T : class
+        {
+            FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return field == null ? null : field.GetValue(owner) as T;
+        }
+
+        private static void Link(UITweener tween, MonoBehaviour target, string method)
+        {
+            if (tween != null) tween.onFinished.Add(new EventDelegate(target, method));
         }
 
         private static GameObject Child(GameObject parent, string name)

@@ -149,6 +149,9 @@ namespace SyteNix
             m_NextCloudSyncTime = Time.realtimeSinceStartup + CloudSyncPeriod;
             m_Initialised = true;
 
+            // The anonymous identifier (the network session id) is kept with the local settings.
+            EvneDor.GamingNetworks.Core.AnonymousIdentifierManager.Store = lPlayerPrefs;
+
             GetCloudDocumentManager();
         }
 

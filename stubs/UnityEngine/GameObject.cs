@@ -14,6 +14,8 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_DontDestroyOnLoad;
         internal bool m_IsAsset;
+        /// <summary>Made in place of scene or prefab data (StandIn/Placeholders.cs): it holds what the code looks for.</summary>
+        internal bool m_IsPlaceholder;
         private Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
@@ -71,8 +73,8 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && type.IsInstanceOfType(c)); }
-        public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type); }
+        public Component GetComponent(Type type) { return FindComponent(type) ?? Placeholders.Missing(this, type); }
+        internal Component FindComponent(Type type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && type.IsInstanceOfType(c)); }
 
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray(); }
@@ -82,7 +84,8 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            return Hierarchy(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
+            return Hierarchy(true).Where(g => includeInactive || g.activeInHierarchy).Select(g => g.FindComponent(type)).FirstOrDefault(c => c != null)
+                ?? Placeholders.Missing(this, type);
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }

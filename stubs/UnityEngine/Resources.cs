@@ -64,6 +64,7 @@ namespace UnityEngine
                 try
                 {
                     GameObject prefab = new GameObject(name);
+                    prefab.m_IsPlaceholder = true;
                     if (type == typeof(GameObject)) return prefab;
                     if (type == typeof(Transform)) return prefab.transform;
                     return prefab.AddComponent(Placeholders.Concrete(type));

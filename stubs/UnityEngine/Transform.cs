@@ -56,8 +56,10 @@ namespace UnityEngine
             Transform t = this;
             foreach (string part in name.Split('/'))
             {
-                t = t.Children.FirstOrDefault(c => c.name == part);
-                if (t == null) return null;
+                Transform child = t.Children.FirstOrDefault(c => c.name == part);
+                if (child == null) child = StandIn.Placeholders.MissingChild(t, part);
+                if (child == null) return null;
+                t = child;
             }
             return t;
         }

@@ -34,19 +34,31 @@ namespace EvneDor
 				//This needs to be handled as a double. Floats are not properly serialized on all devices.
 				output.Append((double)(float)value);
 			}
-			else if(value.GetType().IsArray)
+			else if(value is System.Collections.IDictionary)
+			{
+				// Entries are written element by element, so serialisable objects inside keep
+				// their own format.
+				output.Append("{");
+				int i = 0;
+				foreach(System.Collections.DictionaryEntry entry in (System.Collections.IDictionary)value)
+				{
+					output.Append((i++ > 0 ? "," : string.Empty) + Json.Serialize(entry.Key.ToString()) + ":");
+					ParseJSONValueElement(output, entry.Value);
+				}
+				output.Append("}");
+			}
+			else if(value is System.Collections.IList)
 			{
 				output.Append("[");
 				
-				// string[] and other reference-type arrays pass this cast through array
-				// covariance.
-				for(int i = 0; i < ((object[])value).Length; i++)
+				// Arrays of any element type and lists are written element by element.
+				for(int i = 0; i < ((System.Collections.IList)value).Count; i++)
 				{
 					if(i > 0)
 					{
 						output.Append(",");
 					}
-					ParseJSONValueElement(output, ((object[])value)[i]);
+					ParseJSONValueElement(output, ((System.Collections.IList)value)[i]);
 				}
 				
 				output.Append("]");

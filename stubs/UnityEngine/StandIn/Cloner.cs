@@ -41,6 +41,7 @@ namespace UnityEngine.StandIn
             copy.tag = source.tag;
             copy.layer = source.layer;
             copy.m_ActiveSelf = source.m_ActiveSelf;
+            copy.m_IsPlaceholder = source.m_IsPlaceholder;
             copy.transform.localPosition = source.transform.localPosition;
             copy.transform.localRotation = source.transform.localRotation;
             copy.transform.localScale = source.transform.localScale;

@@ -105,7 +105,7 @@ namespace UnityEngine.StandIn
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
-                    if (t != null && go.GetComponent(t) == null) AddComponent(go, Placeholders.Concrete(t));
+                    if (t != null && go.FindComponent(t) == null) AddComponent(go, Placeholders.Concrete(t));
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = go;
             go.m_Components.Add(c);

@@ -1,7 +1,11 @@
 // Stand-in for the Unity engine's scene data (not a UnityEngine type). Scenes and prefabs are not written, so when a
 // component is created each null field that Unity would serialise gets what a scene would give it: a blank
-// placeholder for a UnityEngine.Object reference (a component on its own inactive child named after the field, or a
-// blank asset), "" for a string, an empty array or list, and a new instance of a [Serializable] class.
+// placeholder for a UnityEngine.Object reference (a component on its own child named after the field, or a blank
+// asset), "" for a string, an empty array or list, and a new instance of a [Serializable] class. A placeholder for
+// one of the game's own components starts inactive, as a scene's popups and panels usually do until the game shows
+// them; the parts the game builds its screens from (engine components, NGUI widgets and tweens, plain GameObjects
+// and Transforms such as tile templates) start active under their owner. A placeholder object also holds what the code looks for in it: a component asked for with
+// GetComponent, or a child asked for by name, is added blank.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,6 +85,38 @@ namespace UnityEngine.StandIn
             return n.Length == 0 ? fieldName : char.ToUpperInvariant(n[0]) + n.Substring(1);
         }
 
+        /// <summary>NGUI's widgets, panels, layouts and tweens: the parts a screen is made of.</summary>
+        private static readonly HashSet<string> s_ToolkitParts = new HashSet<string>
+        {
+            "UIWidget", "UIPanel", "UIRoot", "UIGrid", "UITable", "UIScrollView", "UIDragScrollView", "UIProgressBar",
+            "UIButton", "UIEventTrigger", "UISpriteAnimation", "UITweener", "SpringPanel"
+        };
+
+        private static bool IsPart(Type t)
+        {
+            for (Type b = t; b != null && b != typeof(MonoBehaviour) && b != typeof(Behaviour) && b != typeof(Component); b = b.BaseType)
+                if (IsEngineType(b) || s_ToolkitParts.Contains(b.Name)) return true;
+            return false;
+        }
+
+        /// <summary>A component the code asks a placeholder object for: added blank, as the scene would have held it.</summary>
+        public static Component Missing(GameObject go, Type type)
+        {
+            if (!go.m_IsPlaceholder || go.m_Destroyed || !typeof(Component).IsAssignableFrom(type)) return null;
+            Type concrete = Concrete(type);
+            return concrete.IsAbstract ? null : go.AddComponent(concrete);
+        }
+
+        /// <summary>A child the code asks a placeholder object for by name: added blank.</summary>
+        public static Transform MissingChild(Transform parent, string name)
+        {
+            if (!parent.gameObject.m_IsPlaceholder) return null;
+            GameObject child = new GameObject(name, parent.gameObject.m_IsAsset);
+            child.m_IsPlaceholder = true;
+            child.transform.AttachTo(parent);
+            return child.transform;
+        }
+
         private static Object Blank(Type t, string fieldName, Component owner)
         {
             string name = ObjectName(fieldName);
@@ -89,7 +125,8 @@ namespace UnityEngine.StandIn
                 Type concrete = Concrete(t);
                 if (concrete.IsAbstract || s_Chain.Contains(concrete)) return null;
                 GameObject go = new GameObject(name, owner.gameObject.m_IsAsset);
-                go.m_ActiveSelf = false;
+                go.m_IsPlaceholder = true;
+                go.m_ActiveSelf = t == typeof(GameObject) || IsPart(concrete);
                 go.transform.AttachTo(owner.transform);
                 if (t == typeof(GameObject)) return go;
                 if (t == typeof(Transform)) return go.transform;
