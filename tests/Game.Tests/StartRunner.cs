@@ -16,6 +16,16 @@ namespace Game.Tests
             return dir;
         }
 
+        /// <summary>A device's PlayerPrefs value of that key, as text (null when it has none).</summary>
+        public static string Pref(string dataDir, string key)
+        {
+            using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(dataDir, "PlayerPrefs.json"))))
+            {
+                System.Text.Json.JsonElement value;
+                return doc.RootElement.TryGetProperty(key, out value) ? value.GetString().Substring(2) : null;
+            }
+        }
+
         /// <summary>Runs the start on that data folder with the typed lines; returns what it printed.</summary>
         public static string Run(string dataDir, string input, params string[] options)
         {
