@@ -5,12 +5,14 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void FirstSceneRunsFramesAndQuits()
+        public void FirstSceneLoadsAndItsFramesRunTheGameLoader()
         {
-            string output = StartRunner.Run(StartRunner.NewDevice(), "frames 10\nquit\n");
+            string output = StartRunner.Run(StartRunner.NewDevice(), "frames 10\nwait 5\nquit\n", "--server", "127.0.0.1:1");
+
             Assert.Contains("> frames 10", output);
-            Assert.Contains("> quit", output);
-            Assert.DoesNotContain("Exception", output);
+            // The launch the game's code runs: the starting currency from Player/Data, then the first-load welcome.
+            Assert.Contains("label UI Root/UI/CurrencyButton/CoinText: 350", output);
+            Assert.Contains("label UI Root/MenuUI/WelcomeMessage/Title: Welcome!", output);
         }
     }
 }
