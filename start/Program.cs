@@ -15,7 +15,8 @@ namespace Start
     /// reads typed lines from stdin, each an input event the engine, NGUI or the Flash movie would deliver:
     ///   call &lt;Type&gt; &lt;Method&gt; [args...]   a button's handler on the active component of that type
     ///   flash &lt;Method&gt; [args...]          the Flash movie calling that ScaleformMovie callback
-    ///   tap &lt;object name&gt;                a touch on that object (runs the two frames of the touch)
+    ///   tap &lt;object name&gt;                a touch on that object (runs the two frames of the touch; a widget
+    ///                                    then gets NGUI's click)
     ///   frames &lt;n&gt;, wait &lt;seconds&gt;, pause, resume, quit (also at the end of input)
     /// Options: --data DIR (the device's data folder), --server HOST:PORT (the game server), --scene NAME.
     /// </summary>
@@ -166,6 +167,13 @@ namespace Start
             if (target == null) { Console.WriteLine("tap: no active object named " + objectName); return; }
             Engine.Tap(target);
             Engine.RunFrames(2);
+            // NGUI's camera delivers the click to the touched widget: its OnClick message and its button's handlers.
+            if (target == null || !target.activeInHierarchy) return;
+            target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            UIButton button = target.GetComponent<UIButton>();
+            if (button != null && button.isEnabled) EventDelegate.Execute(button.onClick);
+            UIEventTrigger trigger = target.GetComponent<UIEventTrigger>();
+            if (trigger != null) EventDelegate.Execute(trigger.onClick);
         }
     }
 }

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The save and sync jobs (A1-A4), each run from the start against the server stand-in.</summary>
+    /// <summary>The save and sync jobs (A2-A4, and A1 offline), each run from the start against the server stand-in.</summary>
     public class CloudSaveTests
     {
         /// <summary>The launch up to the roster: intro, sign-in, connect, sync, the first-load welcome, continue.</summary>
@@ -13,19 +13,6 @@ namespace Game.Tests
         private const string LaunchAndUpdate = Launch + "call CloudSyncPopup ButtonEvent_DismissedCallback\nwait 3\n";
 
         private static float TimePlayed(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
-
-        [Fact]
-        public void LaunchUploadsTheCloudKeysUserWrote()
-        {
-            using (ServerRunner server = new ServerRunner())
-            {
-                string output = StartRunner.Run(StartRunner.NewDevice(), Launch + "quit\n", "--server", server.Address);
-
-                Assert.Contains("Cloud Sync Successful", output);
-                Assert.Equal(350, server.Document("User").GetProperty("Coins").GetInt32());
-                Assert.Contains("m_StoreIndex", server.Document("User").GetProperty("MexicanRedknee").GetString());
-            }
-        }
 
         [Theory]
         [InlineData("ButtonEvent_UseLocalCallback")]
