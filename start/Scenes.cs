@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
+using Object = UnityEngine.Object;
 
 namespace Start
 {
@@ -14,9 +15,32 @@ namespace Start
         /// <summary>The NGUI game: one scene holding GameLoader, the singletons and the named objects it finds.</summary>
         public const string First = "Main";
 
+        /// <summary>The Scaleform scenes Application.LoadLevel names (RSPCore.TriggerSceneTransition and the others).</summary>
+        private static readonly string[] FlashScenes = { "mainMenu", "SpiderUnlock", "ARScene", "ARTutorial", "TRUScan" };
+
         public static void Register()
         {
             Engine.RegisterScene(First, BuildMain);
+            foreach (string scene in FlashScenes) Engine.RegisterScene(scene, BuildFlashScene);
+        }
+
+        /// <summary>
+        /// A Scaleform scene: the camera whose ScaleformCam creates the Flash movie, RSPCore (the scene's GameCore),
+        /// which both stay across scene loads (the copies a later scene brings destroy themselves), and the managers
+        /// the movie's callbacks reach through their static instances.
+        /// </summary>
+        private static void BuildFlashScene()
+        {
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            Add(camera, "ScaleformCam");
+            Add(new GameObject("FacebookController"), "RSPCore");
+            foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts" })
+                Add(new GameObject(manager), manager);
+            // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
+            GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
+            goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
         }
 
         private static void BuildMain()

@@ -14,5 +14,16 @@ namespace Game.Tests
             Assert.Contains("label UI Root/UI/CurrencyButton/CoinText: 350", output);
             Assert.Contains("label UI Root/MenuUI/WelcomeMessage/Title: Welcome!", output);
         }
+
+        [Fact]
+        public void AFlashLineReachesTheScaleformSceneMovie()
+        {
+            string output = StartRunner.Run(StartRunner.NewDevice(), "frames 30\nflash RequestQuestData quests\nframes 2\nquit\n",
+                "--scene", "mainMenu", "--server", "127.0.0.1:1");
+
+            // ScaleformCam made its movie; the movie's quest request answers with the goals the game has active.
+            Assert.Contains("flash> LoadNewMenuInstantly(MainMenu)", output);
+            Assert.Contains("flash> ProcessGoalData(Reveal your first creepy arachnid", output);
+        }
     }
 }
