@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.SocialPlatforms.Local, the default social platform: Authenticate signs in one local player
-// (fixed id and name); achievement progress is kept for the run; every call prints what it was asked.
+// (fixed id and name); achievement progress is kept for the run; every call prints what it was asked. The Google Play
+// Games stand-in is this platform under its own name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,11 +13,16 @@ namespace UnityEngine.SocialPlatforms
         private const string LocalPlayerId = "local-player";
         private const string LocalPlayerName = "Local Player";
 
-        private readonly LocalUser m_LocalUser;
+        protected readonly LocalUser m_LocalUser;
         private readonly Dictionary<string, Achievement> m_Achievements = new Dictionary<string, Achievement>();
+        private readonly string m_Tag;
 
-        public Local()
+        public Local() : this("Social") { }
+
+        /// <summary>A platform whose lines are printed under that name.</summary>
+        protected Local(string tag)
         {
+            m_Tag = "[" + tag + "] ";
             m_LocalUser = new LocalUser(this, LocalPlayerId, LocalPlayerName);
         }
 
@@ -27,7 +33,7 @@ namespace UnityEngine.SocialPlatforms
 
         public void Authenticate(ILocalUser user, Action<bool> callback)
         {
-            Debug.Log("[Social] Authenticate: signed in local player '" + m_LocalUser.userName + "' (id " + m_LocalUser.id + ")");
+            Debug.Log(m_Tag + "Authenticate: signed in local player '" + m_LocalUser.userName + "' (id " + m_LocalUser.id + ")");
             m_LocalUser.SetAuthenticated(true);
             if (callback != null)
             {
@@ -39,7 +45,7 @@ namespace UnityEngine.SocialPlatforms
         {
             if (!m_LocalUser.authenticated)
             {
-                Debug.Log("[Social] ReportProgress(" + achievementID + ", " + progress + "): no player signed in, not reported");
+                Debug.Log(m_Tag + "ReportProgress(" + achievementID + ", " + progress + "): not signed in, not reported");
                 if (callback != null)
                 {
                     callback(false);
@@ -52,9 +58,10 @@ namespace UnityEngine.SocialPlatforms
                 achievement = new Achievement(achievementID, 0);
                 m_Achievements[achievementID] = achievement;
             }
-            // Progress never goes back, as on the services.
+            // Progress never goes back, as on the services; 100 or more unlocks.
             achievement.percentCompleted = Math.Max(achievement.percentCompleted, progress);
-            Debug.Log("[Social] ReportProgress(" + achievementID + ", " + progress + "): now " + achievement.percentCompleted + "%");
+            Debug.Log(m_Tag + "ReportProgress(" + achievementID + ", " + progress + "): now " + achievement.percentCompleted + "%"
+                + (achievement.percentCompleted >= 100 ? " (unlocked)" : ""));
             if (callback != null)
             {
                 callback(true);
@@ -64,7 +71,7 @@ namespace UnityEngine.SocialPlatforms
         public void LoadAchievements(Action<IAchievement[]> callback)
         {
             IAchievement[] loaded = m_Achievements.Values.Select(a => (IAchievement)new Achievement(a.id, a.percentCompleted)).ToArray();
-            Debug.Log("[Social] LoadAchievements: " + loaded.Length + " achievement(s) reported so far");
+            Debug.Log(m_Tag + "LoadAchievements: " + loaded.Length + " achievement(s) reported so far");
             if (callback != null)
             {
                 callback(loaded);
@@ -73,12 +80,12 @@ namespace UnityEngine.SocialPlatforms
 
         public void ShowAchievementsUI()
         {
-            Debug.Log("[Social] ShowAchievementsUI: " + Describe(m_Achievements.Values));
+            Debug.Log(m_Tag + "ShowAchievementsUI: " + Describe(m_Achievements.Values));
         }
 
         public void ShowLeaderboardUI()
         {
-            Debug.Log("[Social] ShowLeaderboardUI");
+            Debug.Log(m_Tag + "ShowLeaderboardUI");
         }
 
         internal static string Describe(IEnumerable<Achievement> achievements)
