@@ -67,15 +67,10 @@ namespace UnityEngine.StandIn
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly) continue;
-                    if (!engine && !IsSerialisedField(f)) continue;
+                    if (!engine && !Placeholders.IsSerialised(f)) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
-        }
-
-        private static bool IsSerialisedField(FieldInfo f)
-        {
-            return !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType);
         }
 
         private static object Remap(object value, Dictionary<object, object> map)

@@ -37,7 +37,7 @@ namespace UnityEngine.StandIn
                     if (IsSerialised(f)) yield return f;
         }
 
-        private static bool IsSerialised(FieldInfo f)
+        public static bool IsSerialised(FieldInfo f)
         {
             if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
             if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) return false;
