@@ -17,6 +17,10 @@ namespace Start
     ///   flash &lt;Method&gt; [args...]          the Flash movie calling that ScaleformMovie callback
     ///   tap &lt;object name&gt;                a touch on that object (runs the two frames of the touch; a widget
     ///                                    then gets NGUI's click)
+    ///   swipe &lt;x1&gt; &lt;y1&gt; &lt;x2&gt; &lt;y2&gt; [frames]  a one-finger touch moving between two screen points (0-1 across)
+    ///   drag &lt;object name&gt; &lt;x1&gt; &lt;y1&gt; &lt;x2&gt; &lt;y2&gt; [frames]  the same, on that object (raycasts hit it)
+    ///   key &lt;KeyCode&gt;                   a key pressed and released (the device's back key is Escape)
+    ///   answer &lt;button&gt; [text...]        the user's answer to the oldest open dialog (native or SDK)
     ///   frames &lt;n&gt;, wait &lt;seconds&gt;, pause, resume, quit (also at the end of input)
     /// Options: --data DIR (the device's data folder), --server HOST:PORT (the game server), --scene NAME.
     /// </summary>
@@ -45,6 +49,7 @@ namespace Start
             Server = server;
             EvneDor.FuzzNetterManager.ServerAddress = server;
             Scenes.Register();
+            Prefabs.Register();
             if (!Engine.HasScene(scene))
             {
                 Console.Error.WriteLine("no scene named " + scene);
@@ -76,6 +81,10 @@ namespace Start
                 case "call": if (rest.Length >= 2) Call(rest[0], rest[1], rest.Skip(2).ToArray()); else Console.WriteLine("call: needs <Type> <Method>"); return true;
                 case "flash": if (rest.Length >= 1) Flash(rest[0], rest.Skip(1).ToArray()); else Console.WriteLine("flash: needs <Method>"); return true;
                 case "tap": Tap(string.Join(" ", rest)); return true;
+                case "swipe": Swipe(null, rest); return true;
+                case "drag": if (rest.Length >= 5) Swipe(rest[0], rest.Skip(1).ToArray()); else Console.WriteLine("drag: needs <object> <x1> <y1> <x2> <y2>"); return true;
+                case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest[0], true)); Engine.RunFrames(2); return true;
+                case "answer": if (!Dialogs.Answer(rest)) Console.WriteLine("answer: no dialog is open"); return true;
                 default: Console.WriteLine("unknown input: " + words[0]); return true;
             }
         }
@@ -161,12 +170,29 @@ namespace Start
             input.GetMethod("Call").Invoke(null, new object[] { method, args });
         }
 
+        /// <summary>A touch from one point to another (0-1 across the screen) over some frames (5 unless given).</summary>
+        private static void Swipe(string objectName, string[] args)
+        {
+            GameObject target = objectName == null ? null : GameObject.Find(objectName);
+            if (args.Length < 4 || (objectName != null && target == null))
+            {
+                Console.WriteLine(args.Length < 4 ? "swipe: needs <x1> <y1> <x2> <y2> [frames]" : "drag: no active object named " + objectName);
+                return;
+            }
+            float[] p = args.Take(4).Select(a => float.Parse(a, CultureInfo.InvariantCulture)).ToArray();
+            int frames = Math.Max(2, args.Length > 4 ? int.Parse(args[4], CultureInfo.InvariantCulture) : 5);
+            Vector2[] points = Enumerable.Range(0, frames).Select(i => (float)i / (frames - 1))
+                .Select(t => new Vector2((p[0] + (p[2] - p[0]) * t) * Screen.width, (p[1] + (p[3] - p[1]) * t) * Screen.height)).ToArray();
+            Engine.Touch(points, target);
+            Engine.RunFrames(frames + Engine.AfterTouchFrames);
+        }
+
         private static void Tap(string objectName)
         {
             GameObject target = GameObject.Find(objectName);
             if (target == null) { Console.WriteLine("tap: no active object named " + objectName); return; }
             Engine.Tap(target);
-            Engine.RunFrames(2);
+            Engine.RunFrames(2 + Engine.AfterTouchFrames);
             // NGUI's camera delivers the click to the touched widget: its OnClick message and its button's handlers.
             if (target == null || !target.activeInHierarchy) return;
             target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

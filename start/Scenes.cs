@@ -45,9 +45,11 @@ namespace Start
 
         private static void BuildMain()
         {
-            GameObject camera = new GameObject("Main Camera");
+            // The game camera sits in a rig: the habitat camera sways the rig and shakes the camera's parent.
+            GameObject camera = Child(Child(new GameObject("CameraRig"), "CameraShake"), "Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            camera.AddComponent<Animation>();
 
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
@@ -73,8 +75,9 @@ namespace Start
         /// <summary>
         /// What the scene's inspector holds beside references: the tween-finished links (each panel's tween calls
         /// back the script that plays it, through NGUI's onFinished list, as the scripts' FadeComplete and
-        /// OnTweenComplete handlers expect), the roster grid's row length, and the HUD (menu bar, currency, store
-        /// and quest buttons), which the scene shows from the start and the screens hide and show again.
+        /// OnTweenComplete handlers expect), the roster grid's row length, the HUD (menu bar, currency, store
+        /// and quest buttons), which the scene shows from the start and the screens hide and show again, and the
+        /// parts of a popup that show whenever it does (the goal card in the goal popup).
         /// </summary>
         private static void SceneSettings(GameObject root)
         {
@@ -101,6 +104,27 @@ namespace Start
                         {
                             Component part = Field<Component>(script, hud);
                             if (part != null) part.gameObject.SetActive(true);
+                        }
+                        break;
+                    case "GoalCompletePopup":
+                        Component goal = Field<Component>(script, "m_GoalComplete");
+                        if (goal != null) goal.gameObject.SetActive(true);
+                        break;
+                    case "GoalComplete":
+                        // The sparkle over each reward plays the atlas's burst frames (burst_0 to burst_11).
+                        foreach (string sparkle in new[] { "m_StarSparkle", "m_GoldSparkle", "m_GemSparkle" })
+                        {
+                            GameObject burst = Field<GameObject>(script, sparkle);
+                            if (burst == null) continue;
+                            UISpriteAnimation frames = burst.GetComponent<UISpriteAnimation>() ?? burst.AddComponent<UISpriteAnimation>();
+                            frames.namePrefix = "burst_";
+                            frames.frameCount = 12;
+                        }
+                        // Each reward's icon sits in its own group, which the card shows and hides.
+                        foreach (string reward in new[] { "m_StarIcon", "m_GoldIcon", "m_GemIcon" })
+                        {
+                            Component part = Field<Component>(script, reward);
+                            if (part != null) part.transform.parent = Child(script.gameObject, part.name + "Group").transform;
                         }
                         break;
                     case "Roster":

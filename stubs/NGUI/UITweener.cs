@@ -1,5 +1,6 @@
-// Stand-in for NGUI: UITweener, the base of the tweens. Tweens finish at once: playing one sets its property to the
-// end value for the direction played (to when forward, from when reversed) and then runs onFinished. Looping tweens
+// Stand-in for NGUI: UITweener, the base of the tweens. Tweens take no time: a tween played finishes in the next
+// frame's Update, after the code that played it has gone on (showing the panel it fades, say): its property goes to
+// the end value for the direction played (to when forward, from when reversed) and onFinished runs. Looping tweens
 // (Loop, PingPong) never finish: playing one only starts it. Toggle turns the direction round without playing.
 using System;
 using System.Collections.Generic;
@@ -21,7 +22,6 @@ public abstract class UITweener : MonoBehaviour
     [SerializeField] private Direction mDirection = Direction.Forward;
     [SerializeField] private float mFactor;
 
-    private bool mFinishing;
     private bool mFinishPending;
 
     /// <summary>Forward or Reverse: the way the tween was last played (or toggled).</summary>
@@ -59,10 +59,8 @@ public abstract class UITweener : MonoBehaviour
             enabled = true;
             return;
         }
-        mFactor = forward ? 1f : 0f;
-        Sample(mFactor);
-        enabled = false;
-        Finish();
+        if (!mFinishPending) UnityEngine.StandIn.Engine.NextUpdate(FinishPending);
+        mFinishPending = true;
     }
 
     /// <summary>Puts the tween back at its start for its direction: from when forward, to when reversed.</summary>
@@ -83,17 +81,9 @@ public abstract class UITweener : MonoBehaviour
         EventDelegate.Add(onFinished, del);
     }
 
-    /// <summary>Runs onFinished. A tween played again from one of its own onFinished handlers finishes on its
-    /// next Update instead, as it would a moment later in the game, rather than in a loop at once.</summary>
+    /// <summary>Runs onFinished.</summary>
     private void Finish()
     {
-        if (mFinishing)
-        {
-            mFinishPending = true;
-            enabled = true;
-            return;
-        }
-        mFinishing = true;
         try
         {
             EventDelegate.Execute(onFinished);
@@ -104,15 +94,11 @@ public abstract class UITweener : MonoBehaviour
             // started the tween.
             Debug.LogException(e);
         }
-        finally
-        {
-            mFinishing = false;
-        }
     }
 
-    private void Update()
+    private void FinishPending()
     {
-        if (!mFinishPending) return;
+        if (!mFinishPending || this == null) return;
         mFinishPending = false;
         mFactor = mDirection == Direction.Reverse ? 0f : 1f;
         Sample(mFactor);

@@ -1,8 +1,9 @@
 // Stand-in for the NativeDialogs plug-in: NativeDialogs, the device's native message boxes. Each dialog is printed
-// and answered at once through the game's callback: a message box with its first button, a text prompt with the
-// default text it was given and its first button.
+// and waits for the user's answer (the start's answer line, StandIn.Dialogs), which goes to the game's callback: a
+// message box gets the button pressed, a text prompt the button and the text typed (capped at its length).
 using System;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 public class NativeDialogs
 {
@@ -20,11 +21,6 @@ public class NativeDialogs
         }
     }
 
-    private static string FirstButton(string[] buttons)
-    {
-        return buttons != null && buttons.Length > 0 ? buttons[0] : "";
-    }
-
     private static string ButtonList(string[] buttons)
     {
         return buttons == null ? "" : string.Join("] [", buttons);
@@ -32,26 +28,19 @@ public class NativeDialogs
 
     public void ShowMessageBox(string title, string message, string[] buttons, bool showCancel, Action<string> callback)
     {
-        string answer = FirstButton(buttons);
-        Debug.Log("NativeDialogs: \"" + title + "\": " + message + " [" + ButtonList(buttons) + "] -> " + answer);
-        if (callback != null)
+        Dialogs.Open("NativeDialogs: \"" + title + "\": " + message + " [" + ButtonList(buttons) + "]", words =>
         {
-            callback(answer);
-        }
+            if (callback != null) callback(words.Length > 0 ? words[0] : "");
+        });
     }
 
     public void ShowPromptMessageBox(string title, string defaultText, int maxLength, string[] buttons, bool showCancel, Action<string, string> callback)
     {
-        string text = defaultText ?? "";
-        if (maxLength > 0 && text.Length > maxLength)
+        Dialogs.Open("NativeDialogs: prompt \"" + title + "\" (max " + maxLength + ") [" + ButtonList(buttons) + "]", words =>
         {
-            text = text.Substring(0, maxLength);
-        }
-        string answer = FirstButton(buttons);
-        Debug.Log("NativeDialogs: prompt \"" + title + "\" (max " + maxLength + ") [" + ButtonList(buttons) + "] -> \"" + text + "\", " + answer);
-        if (callback != null)
-        {
-            callback(text, answer);
-        }
+            string text = words.Length > 1 ? string.Join(" ", words, 1, words.Length - 1) : defaultText ?? "";
+            if (maxLength > 0 && text.Length > maxLength) text = text.Substring(0, maxLength);
+            if (callback != null) callback(text, words.Length > 0 ? words[0] : "");
+        });
     }
 }

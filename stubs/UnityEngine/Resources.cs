@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): Resources and TextAsset. A text file under the game's Resources folder
 // (003_EvneDor/Resources, copied to the output) loads as a TextAsset; any other asset that is asked for by type is a
 // blank placeholder of that type (a prefab is an inactive-in-nothing asset GameObject holding that component), made
-// once per path, since the art and prefabs are not part of the source.
+// once per path, since the art and prefabs are not part of the source. A prefab that the start's prefab table knows
+// (Engine.PrefabContents) is built by it: the game's components and named children it holds.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,24 +51,34 @@ namespace UnityEngine
             else if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(TextAsset))
                 return null;
             else
-                found = Placeholder(systemTypeInstance, Path.GetFileName(path));
+                found = Placeholder(systemTypeInstance, path);
             if (found != null) s_Loaded[key] = found;
             return found;
         }
 
         /// <summary>A blank asset of that type: a prefab GameObject (with that component), or an empty asset.</summary>
-        private static Object Placeholder(Type type, string name)
+        private static Object Placeholder(Type type, string path)
         {
+            string name = Path.GetFileName(path);
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 Engine.CreatingAsset = true;
                 try
                 {
-                    GameObject prefab = new GameObject(name);
-                    prefab.m_IsPlaceholder = true;
+                    GameObject prefab;
+                    Object found;
+                    if (!s_Loaded.TryGetValue("prefab:" + path, out found) || !(prefab = found as GameObject))
+                    {
+                        prefab = new GameObject(name);
+                        Action<GameObject> contents = Engine.PrefabContents == null ? null : Engine.PrefabContents(path);
+                        // A prefab the table describes holds just what it gives; a blank one holds what is asked of it.
+                        prefab.m_IsPlaceholder = contents == null;
+                        if (contents != null) contents(prefab);
+                        s_Loaded["prefab:" + path] = prefab;
+                    }
                     if (type == typeof(GameObject)) return prefab;
                     if (type == typeof(Transform)) return prefab.transform;
-                    return prefab.AddComponent(Placeholders.Concrete(type));
+                    return prefab.GetComponent(type);
                 }
                 finally { Engine.CreatingAsset = false; }
             }

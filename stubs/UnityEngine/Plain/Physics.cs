@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Physics, colliders, Rigidbody and RaycastHit. Nothing is simulated.
-// A raycast follows the start's tap (StandIn.Engine.TapTarget): while a tap is on, it hits the tapped object's
+// A raycast follows the start's touch (StandIn.Engine.TapTarget): while a touch on an object is on (and two frames after), it hits the tapped object's
 // enabled colliders (on it or its children; with none, a hit whose transform is the tapped object), with the hit
 // point worked out from the ray and the collider's shape; otherwise it hits nothing.
 using System;
@@ -43,7 +43,7 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
         {
             GameObject target = Engine.TapTarget;
-            if (Engine.TapPhase == 0 || target == null || !target.activeInHierarchy) return new RaycastHit[0];
+            if (target == null || !target.activeInHierarchy) return new RaycastHit[0];
             Collider[] colliders = target.GetComponentsInChildren<Collider>();
             List<RaycastHit> hits = new List<RaycastHit>();
             if (colliders.Length == 0)

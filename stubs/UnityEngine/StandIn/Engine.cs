@@ -18,6 +18,7 @@ namespace UnityEngine.StandIn
         private static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         private static readonly List<Component> s_DeferredAwake = new List<Component>();
+        private static readonly List<Action> s_NextUpdate = new List<Action>();
         private static int s_Loading;
         private static string s_PendingScene;
 
@@ -31,11 +32,36 @@ namespace UnityEngine.StandIn
         /// <summary>The folder that Resources.Load reads (the game's 003_EvneDor/Resources, copied to the output).</summary>
         public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string LoadedScene { get; private set; }
+        /// <summary>The start's prefab table: what a prefab at that Resources path holds (null: a blank placeholder).</summary>
+        public static Func<string, Action<GameObject>> PrefabContents;
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>The object that a tap is on, and the tap's phase: 1 = touch began, 2 = touch ended, 0 = none.</summary>
+        /// <summary>The object that the touch is on (raycasts hit it while the touch lasts), or null.</summary>
         public static GameObject TapTarget { get; private set; }
-        public static int TapPhase { get; private set; }
+        /// <summary>Frames after a touch ends that raycasts still hit its object.</summary>
+        public const int AfterTouchFrames = 2;
+        /// <summary>The touch's points in screen pixels, one a frame: Began at the first, Ended at the last.</summary>
+        private static Vector2[] s_Touch;
+        private static int s_TouchFrame = -1;
+        private static KeyCode? s_Key;
+        private static int s_KeyFrame = -1;
+
+        /// <summary>1 while the touch begins, 2 while it moves, 3 when it ends; 0 without a touch.</summary>
+        public static int TapPhase
+        {
+            get
+            {
+                if (s_Touch == null || s_TouchFrame < 0 || s_TouchFrame >= s_Touch.Length) return 0;
+                return s_TouchFrame == 0 ? 1 : s_TouchFrame == s_Touch.Length - 1 ? 3 : 2;
+            }
+        }
+
+        /// <summary>Where the touch is this frame, and how far it moved since the last one.</summary>
+        public static Vector2 TouchPosition { get { return TapPhase == 0 ? new Vector2(Screen.width * 0.5f, Screen.height * 0.5f) : s_Touch[s_TouchFrame]; } }
+        public static Vector2 TouchDelta { get { return TapPhase >= 2 ? s_Touch[s_TouchFrame] - s_Touch[s_TouchFrame - 1] : Vector2.zero; } }
+
+        /// <summary>The key pressed this frame (1) or released (2), as the start's key line gives it.</summary>
+        public static int KeyPhase(KeyCode key) { return s_Key == key && s_KeyFrame >= 0 && s_KeyFrame < 2 ? s_KeyFrame + 1 : 0; }
 
         // Scenes -------------------------------------------------------------------------------------------------
 
@@ -318,6 +344,9 @@ namespace UnityEngine.StandIn
                 CallStarts();
                 CallAll("FixedUpdate", true);
                 CallAll("Update", true);
+                List<Action> next = new List<Action>(s_NextUpdate);
+                s_NextUpdate.Clear();
+                foreach (Action action in next) action();
                 Invokes.Run();
                 Coroutines.RunUpdatePhase();
                 CallAll("LateUpdate", true);
@@ -338,8 +367,9 @@ namespace UnityEngine.StandIn
             {
                 InFrame = false;
                 InEndOfFrame = false;
-                if (TapPhase == 2) TapTarget = null;
-                TapPhase = TapTarget == null ? 0 : TapPhase + 1;
+                // Code that acts on a tap the frame after it ends still raycasts onto the touched object.
+                if (s_Touch != null && ++s_TouchFrame >= s_Touch.Length + AfterTouchFrames) { s_Touch = null; TapTarget = null; }
+                if (s_Key != null && ++s_KeyFrame >= 2) s_Key = null;
                 PlayerPrefs.Flush();
             }
         }
@@ -355,11 +385,31 @@ namespace UnityEngine.StandIn
             while (Time.time < end - 1e-4f && !QuitRequested) RunFrame();
         }
 
-        /// <summary>A touch on this object: it begins next frame and ends the frame after, and raycasts hit it.</summary>
+        /// <summary>Runs an action in the next frame's Update phase (a stand-in's work that takes a moment).</summary>
+        internal static void NextUpdate(Action action) { s_NextUpdate.Add(action); }
+
+        /// <summary>A touch on this object at the screen centre: it begins next frame and ends the frame after, and
+        /// raycasts hit the object.</summary>
         public static void Tap(GameObject target)
         {
+            Vector2 centre = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+            Touch(new[] { centre, centre }, target);
+        }
+
+        /// <summary>A one-finger touch through these points (screen pixels), one a frame from the next frame on;
+        /// while it lasts, raycasts hit the target, if one is given.</summary>
+        public static void Touch(Vector2[] points, GameObject target)
+        {
+            s_Touch = points;
+            s_TouchFrame = 0;
             TapTarget = target;
-            TapPhase = 1;
+        }
+
+        /// <summary>A key pressed in the next frame and released in the frame after.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            s_Key = key;
+            s_KeyFrame = 0;
         }
 
         /// <summary>The application is sent to the background (true) or brought back (false).</summary>

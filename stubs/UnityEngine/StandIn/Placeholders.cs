@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's scene data (not a UnityEngine type). Scenes and prefabs are not written, so when a
 // component is created each null field that Unity would serialise gets what a scene would give it: a blank
-// placeholder for a UnityEngine.Object reference (a component on its own child named after the field, or a blank
-// asset), "" for a string, an empty array or list, and a new instance of a [Serializable] class. A placeholder for
+// placeholder for a UnityEngine.Object reference (a component of that type already on the owner's object, else a
+// component on its own child named after the field, or a blank asset), "" for a string, an empty array or list, and a new instance of a [Serializable] class. A placeholder for
 // one of the game's own components starts inactive, as a scene's popups and panels usually do until the game shows
 // them; the parts the game builds its screens from (engine components, NGUI widgets and tweens, plain GameObjects
 // and Transforms such as tile templates) start active under their owner. A placeholder object also holds what the code looks for in it: a component asked for with
@@ -122,6 +122,9 @@ namespace UnityEngine.StandIn
             string name = ObjectName(fieldName);
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
+                // A component of that type beside the owner (a prefab's collider, say) is the one the reference names.
+                Component beside = typeof(Component).IsAssignableFrom(t) && t != typeof(Transform) ? owner.gameObject.FindComponent(t) : null;
+                if (beside != null && beside != owner) return beside;
                 Type concrete = Concrete(t);
                 if (concrete.IsAbstract || s_Chain.Contains(concrete)) return null;
                 GameObject go = new GameObject(name, owner.gameObject.m_IsAsset);

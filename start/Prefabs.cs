@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Start
+{
+    /// <summary>
+    /// The prefab table, beside the scene table: Resources path -> the game's components and named children a prefab
+    /// holds, found from the code's own lookups (the X.instance each sets in Awake, GetComponent, transform.Find,
+    /// FindObjectOfType, the tags it searches for). Composition only: art stays blank, and the serialised references
+    /// the table does not set come from the engine stand-in's placeholder rule. A path not in the table loads blank.
+    /// </summary>
+    internal static class Prefabs
+    {
+        public static void Register() { Engine.PrefabContents = Contents; }
+
+        private static Action<GameObject> Contents(string path)
+        {
+            string[] parts = path.Split('/');
+            if (parts.Length == 3 && parts[0] == "Spiders" && parts[2] == "SpiderDataBundle") return go => Bundle(go, parts[1]);
+            if (parts.Length == 2 && parts[0] == "Habitats") return Habitat;
+            switch (path)
+            {
+                case "Spiders/SpiderUnlockCommon": return SpiderUnlockCommon;
+                case "Crates/Regular": return Crate;
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// A species' bundle: its habitat (the habitat its data names), its common name, the regular crate, and the
+        /// special feeding of the three themed species the code gives one (the pirate's sword, the robot's laser, the
+        /// zombie's spit). A species without data has no bundle (the code then falls back to Spiders/Debug).
+        /// </summary>
+        private static void Bundle(GameObject go, string species)
+        {
+            TextAsset info = Resources.Load<TextAsset>("Spiders/" + species + "/Info");
+            if (info == null && species != "Debug") return;
+            SpiderDataBundle bundle = go.AddComponent<SpiderDataBundle>();
+            bundle.m_NewHabitat = info == null ? "Scrubland" : Json(info.text, "habitatImage");
+            bundle.m_CommonName = info == null ? species : Json(info.text, "shortName");
+            bundle.m_Crate = Resources.Load<GameObject>("Crates/Regular");
+            bundle.m_SpecialFeeding = species == "Pirate" ? SpiderDataBundle.SpecialFeedType.Sword
+                : species == "Robot" ? SpiderDataBundle.SpecialFeedType.Shoot
+                : species == "Zombie" ? SpiderDataBundle.SpecialFeedType.Spit : SpiderDataBundle.SpecialFeedType.None;
+        }
+
+        private static string Json(string text, string key)
+        {
+            using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(text))
+                return doc.RootElement.GetProperty(key).GetString();
+        }
+
+        /// <summary>
+        /// What every habitat shares: the controller that takes the taps (with the food drag beside it), the spider
+        /// with its swipe detector, the habitat camera, and the helpers the controller and the spider find.
+        /// </summary>
+        private static void SpiderUnlockCommon(GameObject go)
+        {
+            CrateDeliveryController controller = (CrateDeliveryController)Add(go, "CrateDeliveryController", "DeliveryFoodController");
+            GameObject spider = Child(go, "Spider", "BoxCollider", "DeliverySpider", "SwipeDetector");
+            spider.tag = "Player";
+            spider.SetActive(false);
+            controller.sceneSpider = spider.GetComponent<DeliverySpider>();
+            Child(go, "DeliveryCamera", "CrateDeliveryCamera", "DeliveryCameraSettings");
+            Child(go, "PickupEmitter", "PickupEmitter");
+            Child(go, "RangeMarker", "RangeMarker");
+            Child(go, "HumiditySprayer", "HumiditySprayer");
+            Child(go, "ScreenCleaner", "ScreenCleaner");
+            Child(go, "GooSplatter", "GooSplatter");
+        }
+
+        /// <summary>A habitat: its floor, which the spider walks on and the food lands on.</summary>
+        private static void Habitat(GameObject go)
+        {
+            Child(go, "Floor", "BoxCollider", "DeliveryFloor").tag = "Floor";
+        }
+
+        /// <summary>The delivery crate: the crate the player taps, its second stage and its ribbon.</summary>
+        private static void Crate(GameObject go)
+        {
+            GameObject crate = Child(go, "Crate", "BoxCollider", "Animation", "AudioSource", "DeliveryCrate1");
+            Child(crate, "Ribbon", "CrateRibbon");
+        }
+
+        private static GameObject Child(GameObject parent, string name, params string[] types)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            Add(go, types);
+            return go;
+        }
+
+        /// <summary>Adds the game's (or the engine's) components of those names; returns the first.</summary>
+        private static Component Add(GameObject go, params string[] types)
+        {
+            Component first = null;
+            foreach (string name in types)
+            {
+                Type type = Program.GameType(name) ?? Program.GameType("UnityEngine." + name);
+                Component c = go.AddComponent(type);
+                if (first == null) first = c;
+            }
+            return first;
+        }
+    }
+}
