@@ -24,6 +24,7 @@ namespace Start
             {
                 case "Spiders/SpiderUnlockCommon": return SpiderUnlockCommon;
                 case "Crates/Regular": return Crate;
+                case "DailyPrizeGame": return DailyPrizeGame;
                 default: return null;
             }
         }
@@ -82,6 +83,22 @@ namespace Start
         {
             GameObject crate = Child(go, "Crate", "BoxCollider", "Animation", "AudioSource", "DeliveryCrate1");
             Child(crate, "Ribbon", "CrateRibbon");
+        }
+
+        /// <summary>
+        /// The daily prize game: three crates the player picks from, each in its slot (DailyPrizeCrate1 to 3, the
+        /// names the game matches to the popup's prize cards), with its ribbon.
+        /// </summary>
+        private static void DailyPrizeGame(GameObject go)
+        {
+            DailyPrizeCrateGame game = (DailyPrizeCrateGame)Add(go, "DailyPrizeCrateGame");
+            game.crates = new DailyPrizeCrate[3];
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject crate = Child(Child(go, "DailyPrizeCrate" + (i + 1)), "PrizeCrate", "BoxCollider", "Animation", "AudioSource", "DailyPrizeCrate");
+                Child(crate, "Ribbon", "DailyPrizeRibbon");
+                game.crates[i] = crate.GetComponent<DailyPrizeCrate>();
+            }
         }
 
         private static GameObject Child(GameObject parent, string name, params string[] types)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -70,6 +71,16 @@ namespace Start
                 "TextAssetManager", "FFAudioPoolManager", "GameLoader" })
                 Add(new GameObject(manager.Substring(manager.LastIndexOf('.') + 1)), manager);
             SceneSettings(uiRoot);
+            AdSpaces();
+        }
+
+        /// <summary>The advert spaces the ad manager's inspector lists: the ones the code shows adverts in.</summary>
+        private static void AdSpaces()
+        {
+            FFAdverts adverts = Object.FindObjectOfType<FFAdverts>();
+            if (adverts != null && adverts.adSpaces.Length == 0)
+                adverts.adSpaces = new[] { "MainMenuVideo", "MainMenuInterstitial" }
+                    .Select(n => new FFAdverts.AdSpaceData { name = n, iosID = n, androidID = n, amazonID = n }).ToArray();
         }
 
         /// <summary>
@@ -105,6 +116,14 @@ namespace Start
                             Component part = Field<Component>(script, hud);
                             if (part != null) part.gameObject.SetActive(true);
                         }
+                        // The coin rain sits in a holder that orders it in front of or behind the popup it rains on.
+                        Component rain = Field<Component>(script, "m_CurrencyRain");
+                        if (rain != null && rain.transform.parent.GetComponent<RenderQueueModifier>() == null)
+                        {
+                            GameObject holder = Child(script.gameObject, "CurrencyRainHolder");
+                            holder.AddComponent<RenderQueueModifier>();
+                            rain.transform.parent = holder.transform;
+                        }
                         break;
                     case "GoalCompletePopup":
                         Component goal = Field<Component>(script, "m_GoalComplete");
@@ -127,6 +146,27 @@ namespace Start
                             if (part != null) part.transform.parent = Child(script.gameObject, part.name + "Group").transform;
                         }
                         break;
+                    case "DailyReward":
+                        // The prize card over each crate slot (its text on a card, a mark for the chosen one) and the
+                        // seven streak discs.
+                        GameObject[] prizes = new GameObject[3];
+                        for (int i = 0; i < prizes.Length; i++)
+                        {
+                            prizes[i] = Child(script.gameObject, "Prize" + (i + 1));
+                            prizes[i].AddComponent<TweenScale>();
+                            Child(prizes[i], "Chosen");
+                            Child(Child(prizes[i], "Card"), "PrizeText").AddComponent<UILabel>();
+                        }
+                        SetField(script, "m_Prizes", prizes);
+                        UISprite[] discs = new UISprite[7];
+                        for (int i = 0; i < discs.Length; i++)
+                        {
+                            GameObject disc = Child(script.gameObject, "Disc" + (i + 1));
+                            discs[i] = disc.AddComponent<UISprite>();
+                            disc.AddComponent<TweenScale>();
+                        }
+                        SetField(script, "m_MultiplierDiscs", discs);
+                        break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");
                         if (grid != null) grid.maxPerLine = 3;
@@ -139,6 +179,11 @@ namespace Start
         {
             FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             return field == null ? null : field.GetValue(owner) as T;
+        }
+
+        private static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
         }
 
         private static void Link(UITweener tween, MonoBehaviour target, string method)
