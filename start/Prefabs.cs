@@ -86,17 +86,21 @@ namespace Start
         }
 
         /// <summary>
-        /// The daily prize game: three crates the player picks from, each in its slot (DailyPrizeCrate1 to 3, the
-        /// names the game matches to the popup's prize cards), with its ribbon.
+        /// The daily prize game: its camera, in front of three crates the player picks from, each in its slot in a
+        /// row (DailyPrizeCrate1 to 3, the names the game matches to the popup's prize cards), with its ribbon.
         /// </summary>
         private static void DailyPrizeGame(GameObject go)
         {
             DailyPrizeCrateGame game = (DailyPrizeCrateGame)Add(go, "DailyPrizeCrateGame");
+            game.cam = Child(go, "PrizeCamera", "Camera").GetComponent<Camera>();
+            game.cam.transform.position = new Vector3(0f, 1f, -5f);
             game.crates = new DailyPrizeCrate[3];
             for (int i = 0; i < 3; i++)
             {
-                GameObject crate = Child(Child(go, "DailyPrizeCrate" + (i + 1)), "PrizeCrate", "BoxCollider", "Animation", "AudioSource", "DailyPrizeCrate");
+                GameObject slot = Child(go, "DailyPrizeCrate" + (i + 1));
+                GameObject crate = Child(slot, "PrizeCrate", "BoxCollider", "Animation", "AudioSource", "DailyPrizeCrate");
                 Child(crate, "Ribbon", "DailyPrizeRibbon");
+                slot.transform.position = new Vector3(i - 1f, 0f, 0f);
                 game.crates[i] = crate.GetComponent<DailyPrizeCrate>();
             }
         }

@@ -42,6 +42,7 @@ namespace Start
             // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
+            AdSpaces();
         }
 
         private static void BuildMain()

@@ -62,8 +62,9 @@ public class Tapsad : BaseObject
 	/// </summary>
 	public void Init()
 	{
-		m_SoftCurrency = Player.instance.data.GetInt(SOFT_CURRENCY_KEY);
-		m_HardCurrency = Player.instance.data.GetInt(HARD_CURRENCY_KEY);
+		// A balance never saved reads as -1: the wallet starts empty.
+		m_SoftCurrency = Mathf.Max(0, Player.instance.data.GetInt(SOFT_CURRENCY_KEY));
+		m_HardCurrency = Mathf.Max(0, Player.instance.data.GetInt(HARD_CURRENCY_KEY));
 	}
 
 	/// <summary>
