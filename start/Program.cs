@@ -191,7 +191,9 @@ namespace Start
         {
             GameObject target = GameObject.Find(objectName);
             if (target == null) { Console.WriteLine("tap: no active object named " + objectName); return; }
-            Engine.Tap(target);
+            // A widget's touch is taken by NGUI's camera: the scene's raycasts find nothing under it.
+            bool widget = target.GetComponent<UIWidget>() != null || target.GetComponent<UIButton>() != null || target.GetComponent<UIEventTrigger>() != null;
+            Engine.Tap(widget ? null : target);
             Engine.RunFrames(2 + Engine.AfterTouchFrames);
             // NGUI's camera delivers the click to the touched widget: its OnClick message and its button's handlers.
             if (target == null || !target.activeInHierarchy) return;

@@ -89,7 +89,7 @@ namespace Start
         /// back the script that plays it, through NGUI's onFinished list, as the scripts' FadeComplete and
         /// OnTweenComplete handlers expect), the roster grid's row length, the HUD (menu bar, currency, store
         /// and quest buttons), which the scene shows from the start and the screens hide and show again, and the
-        /// parts of a popup that show whenever it does (the goal card in the goal popup).
+        /// parts of a popup that show whenever it does (the goal card in the goal popup, the level-up page).
         /// </summary>
         private static void SceneSettings(GameObject root)
         {
@@ -117,6 +117,9 @@ namespace Start
                             Component part = Field<Component>(script, hud);
                             if (part != null) part.gameObject.SetActive(true);
                         }
+                        // The quest button is one the tutorial points at.
+                        Component quests = Field<Component>(script, "m_QuestButton");
+                        if (quests != null) quests.gameObject.tag = "TutButton";
                         // The coin rain sits in a holder that orders it in front of or behind the popup it rains on.
                         Component rain = Field<Component>(script, "m_CurrencyRain");
                         if (rain != null && rain.transform.parent.GetComponent<RenderQueueModifier>() == null)
@@ -168,6 +171,26 @@ namespace Start
                         }
                         SetField(script, "m_MultiplierDiscs", discs);
                         break;
+                    case "LevelUpPage":
+                        // Each reward appears when the one before has tweened in: rosette, rank, gold, gem, spider.
+                        LinkShown(script, "m_Rosette", typeof(TweenScale), "RosetteBurst", "SetupNewRank");
+                        LinkShown(script, "m_NewRank", typeof(TweenAlpha), "SetupGold");
+                        LinkShown(script, "m_Gold", typeof(TweenScale), "GoldBurst", "SetupGoldExtras", "SetupGem");
+                        LinkShown(script, "m_Gem", typeof(TweenScale), "GemBurst", "SetupGemExtras", "SetupNewSpiderUnlock");
+                        LinkShown(script, "m_NewSpiderUnlock", typeof(TweenScale), "NewSpiderBurst", "SetupNewSpiderUnlockExtras");
+                        Bursts(script, "m_RosetteBurst", "m_GoldBurst", "m_GemBurst", "m_NewSpiderUnlockBurst");
+                        break;
+                    case "TutorialPopup":
+                        // The card's backing is the button of the steps that point at the card itself.
+                        GameObject backing = Child(script.gameObject, "CardBacking");
+                        backing.tag = "TutButton";
+                        backing.AddComponent<UISprite>();
+                        SetField(script, "m_CardButton", backing.AddComponent<UIButton>());
+                        break;
+                    case "LevelUpPopup":
+                        Component page = Field<Component>(script, "m_LevelUp");
+                        if (page != null) page.gameObject.SetActive(true);
+                        break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");
                         if (grid != null) grid.maxPerLine = 3;
@@ -180,6 +203,28 @@ namespace Start
         {
             FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             return field == null ? null : field.GetValue(owner) as T;
+        }
+
+        /// <summary>When the tween of that part finishes, those methods of the script run in turn.</summary>
+        private static void LinkShown(MonoBehaviour script, string part, Type tween, params string[] methods)
+        {
+            GameObject go = Field<GameObject>(script, part);
+            if (go == null) return;
+            UITweener t = (UITweener)(go.GetComponent(tween) ?? go.AddComponent(tween));
+            foreach (string method in methods) Link(t, script, method);
+        }
+
+        /// <summary>A burst plays the atlas's burst frames (burst_0 to burst_11).</summary>
+        private static void Bursts(MonoBehaviour script, params string[] fields)
+        {
+            foreach (string field in fields)
+            {
+                GameObject burst = Field<GameObject>(script, field);
+                if (burst == null) continue;
+                UISpriteAnimation frames = burst.GetComponent<UISpriteAnimation>() ?? burst.AddComponent<UISpriteAnimation>();
+                frames.namePrefix = "burst_";
+                frames.frameCount = 12;
+            }
         }
 
         private static void SetField(object owner, string name, object value)
