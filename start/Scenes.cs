@@ -43,6 +43,11 @@ namespace Start
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
             AdSpaces();
+            // The welcome messages the scene's text asset manager was given, which it loads as it wakes.
+            GameObject texts = new GameObject("TextAssetManager");
+            texts.SetActive(false);
+            SetField(Add(texts, "TextAssetManager"), "welcomeSheet", Resources.Load<TextAsset>("WelcomeMessages"));
+            texts.SetActive(true);
         }
 
         private static void BuildMain()
