@@ -94,7 +94,8 @@ namespace Start
         /// back the script that plays it, through NGUI's onFinished list, as the scripts' FadeComplete and
         /// OnTweenComplete handlers expect), the roster grid's row length, the HUD (menu bar, currency, store
         /// and quest buttons), which the scene shows from the start and the screens hide and show again, and the
-        /// parts of a popup that show whenever it does (the goal card in the goal popup, the level-up page).
+        /// parts of a popup that show whenever it does (the goal card in the goal popup, the level-up page), the
+        /// daily popup's prize cards and streak discs, and the buttons the tutorial's steps name (tagged TutButton).
         /// </summary>
         private static void SceneSettings(GameObject root)
         {
