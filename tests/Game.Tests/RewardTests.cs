@@ -187,6 +187,8 @@ namespace Game.Tests
                 string goals = StartRunner.Pref(device, "GoalDataXML");
                 Assert.Matches(@"<completedGoals>\s*<string>TUT-RevealFirstSpider</string>\s*<string>TUT-NameSpider</string>", goals);
                 Assert.Contains("<string>TUT-Interact</string>", goals);
+                // Early unlock of a locked spider costs 3 gems a level short of it: Rio Grande Gold (level 3) now 3.
+                Assert.Contains("\"m_UnlockPrice\":3,", StartRunner.Pref(device, "RioGrandeGold"));
                 JsonElement cloud = server.Document("User");
                 Assert.Equal(2, cloud.GetProperty("Level").GetInt32());
                 Assert.Equal(2, cloud.GetProperty("GoalsCompleted").GetInt32());
