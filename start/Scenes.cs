@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -41,6 +43,7 @@ namespace Start
             // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
+            ServiceSettings();
         }
 
         private static void BuildMain()
@@ -69,7 +72,9 @@ namespace Start
                 "LocalisationManager", "SpidersStoreManager", "BrivaRo.Store.SpidersIAPManager", "SpidersMetrics", "FFAdverts",
                 "TextAssetManager", "FFAudioPoolManager", "GameLoader" })
                 Add(new GameObject(manager.Substring(manager.LastIndexOf('.') + 1)), manager);
+            Add(new GameObject("PlatformSocialButton"), "PlatformSocialButton");
             SceneSettings(uiRoot);
+            ServiceSettings();
         }
 
         /// <summary>
@@ -93,6 +98,15 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
+                        // The menu bar's buttons: the template's click runs its MenuBarButton's OnPress, and the grid holds
+                        // only the buttons the code adds (a placeholder grid would make up any button asked for by name).
+                        GameObject template = Field<GameObject>(script, "m_ButtonTemplate");
+                        UIGrid buttons = Field<UIGrid>(script, "m_ButtonGrid");
+                        if (template == null || buttons == null) break;
+                        template.GetComponent<UIButton>().onClick.Add(new EventDelegate(template.GetComponent<MenuBarButton>(), "OnPress"));
+                        script.GetType().GetField("m_ButtonGrid", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .SetValue(script, Child(buttons.transform.parent.gameObject, buttons.name).AddComponent<UIGrid>());
+                        Object.Destroy(buttons.gameObject);
                         break;
                     case "LoadingScreen":
                         Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
@@ -132,6 +146,37 @@ namespace Start
                         if (grid != null) grid.maxPerLine = 3;
                         break;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The inspector lists of the service managers: the achievement manager maps each of the game's achievements
+        /// to its platform ids and count (those SpidersAchievements keeps for the same names), and the advert manager
+        /// holds the full-screen spaces VelreLorAdverts shows from (AdColony's zone named after the space). A manager
+        /// kept from an earlier scene keeps its lists.
+        /// </summary>
+        private static void ServiceSettings()
+        {
+            foreach (FFAchievementManager manager in Object.FindObjectsOfType<FFAchievementManager>())
+            {
+                if (manager.m_Achievements != null && manager.m_Achievements.Length > 0) continue;
+                IEnumerable known = (IEnumerable)typeof(SpidersAchievements).GetField("_achievementList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                var list = new System.Collections.Generic.List<FFAchievementManager.FAchievement>();
+                foreach (object entry in known)
+                {
+                    FFAchievement type;
+                    if (!Enum.TryParse(Field<string>(entry, "name"), out type)) continue;
+                    int steps = (int)entry.GetType().GetField("steps").GetValue(entry);
+                    list.Add(new FFAchievementManager.FAchievement { m_Type = type, m_iOSID = Field<string>(entry, "iosID"),
+                        m_AndroidID = Field<string>(entry, "droidID"), m_Count = Math.Max(1, steps) });
+                }
+                manager.m_Achievements = list.ToArray();
+            }
+            foreach (FFAdverts adverts in Object.FindObjectsOfType<FFAdverts>())
+            {
+                if (adverts.adSpaces != null && adverts.adSpaces.Length > 0) continue;
+                adverts.adSpaces = new[] { "MainMenuVideo", "MainMenuInterstitial" }
+                    .Select(name => new FFAdverts.AdSpaceData { name = name, androidID = name, size = AdvertSize.Fullscreen }).ToArray();
             }
         }
 

@@ -1,5 +1,6 @@
-// Stand-in for the Google Play Games plugin's PlayGamesPlatform: the local social platform (one local player, progress
-// kept for the run, every call printed) under the plugin's name, with its configuration and activation.
+// Stand-in for the Google Play Games plugin's PlayGamesPlatform: the local social platform (one local player, every
+// call printed) under the plugin's name, with its configuration and activation; the signed-in player's achievement
+// progress is kept in PlayGamesPlatform.json in the data folder, as the service keeps it for the account.
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -13,7 +14,7 @@ namespace GooglePlayGames
 
         private readonly PlayGamesClientConfiguration m_Configuration;
 
-        private PlayGamesPlatform(PlayGamesClientConfiguration configuration) : base("PlayGamesPlatform")
+        private PlayGamesPlatform(PlayGamesClientConfiguration configuration) : base("PlayGamesPlatform", "PlayGamesPlatform.json")
         {
             m_Configuration = configuration;
         }

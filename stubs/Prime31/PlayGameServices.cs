@@ -1,15 +1,34 @@
 // Stand-in for Prime31's Play Game Services plugin (PlayGameServices): sign-in signs in one local player (fixed id and
-// name); achievements the game unlocks or increments are kept for the run; cloud (app state) data saved with
-// setStateData is kept in memory for the run and given back by stateDataForKey/loadCloudDataForKey. Prints each call.
-// Results are announced through GPGManager's events, at once.
+// name); the achievements are those the game's Play Games console defines (below), and what the game unlocks or
+// increments is kept for the signed-in player in PlayGameServices.json in the data folder, as the service keeps it for
+// the account; cloud (app state) data saved with setStateData is kept in memory for the run and given back by
+// stateDataForKey/loadCloudDataForKey. Prints each call. Results are announced through GPGManager's events, at once.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 
 public static class PlayGameServices
 {
     private const string LocalPlayerId = "local-player";
     private const string LocalPlayerName = "Local Player";
+
+    private const string ProgressFile = "PlayGameServices.json";
+
+    /// <summary>
+    /// The console's achievements: the ids the game reports under and the steps of each (0: unlocked at once).
+    /// </summary>
+    private static readonly Dictionary<string, int> s_Console = new Dictionary<string, int>
+    {
+        { "ACHIEVEMENT_ID_RAISE_SPIDER", 0 }, { "ACHIEVEMENT_ID_SPIDERS_5", 5 }, { "ACHIEVEMENT_ID_SPIDERS_10", 10 },
+        { "ACHIEVEMENT_ID_SPIDERS_15", 15 }, { "ACHIEVEMENT_ID_INFO_10", 10 }, { "ACHIEVEMENT_ID_INFO_25", 25 },
+        { "ACHIEVEMENT_ID_INFO_50", 50 }, { "ACHIEVEMENT_ID_BUY_PREMIUM", 0 }, { "ACHIEVEMENT_ID_BACKFLIP_100", 100 },
+        { "ACHIEVEMENT_ID_FORWARDROLL_100", 100 }, { "ACHIEVEMENT_ID_LEVEL_5", 0 }, { "ACHIEVEMENT_ID_LEVEL_10", 0 },
+        { "ACHIEVEMENT_ID_LEVEL_15", 0 }, { "ACHIEVEMENT_ID_LEVEL_20", 0 }, { "ACHIEVEMENT_ID_LEVEL_25", 0 },
+        { "ACHIEVEMENT_ID_DAYS_7", 7 }, { "ACHIEVEMENT_ID_DAYS_14", 14 }, { "ACHIEVEMENT_ID_DAYS_30", 30 },
+        { "ACHIEVEMENT_ID_STUN_FLYING", 0 }, { "ACHIEVEMENT_ID_HAND_FEED", 0 },
+    };
 
     private static bool s_SignedIn;
     private static readonly Dictionary<string, GPGAchievementMetadata> s_Achievements = new Dictionary<string, GPGAchievementMetadata>();
@@ -49,13 +68,14 @@ public static class PlayGameServices
 
     public static void showAchievements()
     {
-        List<string> parts = s_Achievements.Values.Select(a => a.achievementId + (a.IsComplete() ? " unlocked" : " " + a.completedSteps + " steps")).ToList();
+        List<string> parts = s_Achievements.Values.Where(a => a.IsComplete() || a.completedSteps > 0)
+            .Select(a => a.achievementId + (a.IsComplete() ? " unlocked" : " " + a.completedSteps + "/" + a.numberOfSteps + " steps")).ToList();
         Debug.Log("[PlayGameServices] showAchievements: " + (parts.Count == 0 ? "no achievements recorded" : string.Join(", ", parts)));
     }
 
     /// <summary>
-    /// The metadata of the achievements this run has unlocked or incremented (the stand-in holds no definitions from a
-    /// developer console), as new objects so that changes by the caller stay with the caller.
+    /// The metadata of the console's achievements with the player's progress, as new objects so that changes by the
+    /// caller stay with the caller.
     /// </summary>
     public static List<GPGAchievementMetadata> getAllAchievementMetadata()
     {
@@ -75,6 +95,7 @@ public static class PlayGameServices
         achievement.state = GPGAchievementMetadata.StateUnlocked;
         achievement.progress = 1;
         Debug.Log("[PlayGameServices] unlockAchievement(" + achievementId + ", notification " + showsCompletionNotification + ")");
+        SaveProgress();
     }
 
     public static void incrementAchievement(string achievementId, int numSteps)
@@ -95,6 +116,7 @@ public static class PlayGameServices
             }
         }
         Debug.Log("[PlayGameServices] incrementAchievement(" + achievementId + ", " + numSteps + "): " + achievement.completedSteps + " steps");
+        SaveProgress();
     }
 
     public static void setStateData(string data, int key)
@@ -144,8 +166,40 @@ public static class PlayGameServices
     private static void SignInLocalPlayer()
     {
         s_SignedIn = true;
+        s_Achievements.Clear();
+        foreach (KeyValuePair<string, int> defined in s_Console)
+        {
+            Achievement(defined.Key).numberOfSteps = defined.Value;
+        }
+        Dictionary<string, int[]> saved;
+        if (ReadProgress().TryGetValue(LocalPlayerId, out saved))
+        {
+            foreach (KeyValuePair<string, int[]> pair in saved)
+            {
+                GPGAchievementMetadata achievement = Achievement(pair.Key);
+                achievement.state = pair.Value[0];
+                achievement.completedSteps = pair.Value[1];
+                achievement.progress = achievement.IsComplete() ? 1 : achievement.numberOfSteps > 0 ? Mathf.Min(1f, (float)achievement.completedSteps / achievement.numberOfSteps) : 0;
+            }
+        }
         Debug.Log("[PlayGameServices] signed in local player '" + LocalPlayerName + "' (id " + LocalPlayerId + ")");
         GPGManager.OnAuthenticationSucceeded(LocalPlayerId);
+    }
+
+    /// <summary>The players' progress kept in the data folder: {player id: {achievement id: [state, steps]}}.</summary>
+    private static Dictionary<string, Dictionary<string, int[]>> ReadProgress()
+    {
+        string file = Path.Combine(Application.persistentDataPath, ProgressFile);
+        return File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, int[]>>>(File.ReadAllText(file))
+            : new Dictionary<string, Dictionary<string, int[]>>();
+    }
+
+    private static void SaveProgress()
+    {
+        Dictionary<string, Dictionary<string, int[]>> players = ReadProgress();
+        players[LocalPlayerId] = s_Achievements.Values.Where(a => a.IsComplete() || a.completedSteps > 0)
+            .ToDictionary(a => a.achievementId, a => new[] { a.state, a.completedSteps });
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, ProgressFile), JsonSerializer.Serialize(players));
     }
 
     private static GPGAchievementMetadata Achievement(string achievementId)

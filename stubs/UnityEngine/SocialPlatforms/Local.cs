@@ -1,9 +1,12 @@
 // Stand-in for UnityEngine.SocialPlatforms.Local, the default social platform: Authenticate signs in one local player
 // (fixed id and name); achievement progress is kept for the run; every call prints what it was asked. The Google Play
-// Games stand-in is this platform under its own name.
+// Games stand-in is this platform under its own name, keeping the signed-in player's progress in a file of the data
+// folder (as the service keeps it for the player's account).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine.SocialPlatforms.Impl;
 
 namespace UnityEngine.SocialPlatforms
@@ -16,13 +19,18 @@ namespace UnityEngine.SocialPlatforms
         protected readonly LocalUser m_LocalUser;
         private readonly Dictionary<string, Achievement> m_Achievements = new Dictionary<string, Achievement>();
         private readonly string m_Tag;
+        private readonly string m_ProgressFile;
 
-        public Local() : this("Social") { }
+        public Local() : this("Social", null) { }
 
-        /// <summary>A platform whose lines are printed under that name.</summary>
-        protected Local(string tag)
+        /// <summary>
+        /// A platform whose lines are printed under that name; with a file name, the progress of each player is kept
+        /// in that file of the data folder ({player id: {achievement id: percent}}) and read back at sign-in.
+        /// </summary>
+        protected Local(string tag, string progressFile)
         {
             m_Tag = "[" + tag + "] ";
+            m_ProgressFile = progressFile;
             m_LocalUser = new LocalUser(this, LocalPlayerId, LocalPlayerName);
         }
 
@@ -35,6 +43,14 @@ namespace UnityEngine.SocialPlatforms
         {
             Debug.Log(m_Tag + "Authenticate: signed in local player '" + m_LocalUser.userName + "' (id " + m_LocalUser.id + ")");
             m_LocalUser.SetAuthenticated(true);
+            Dictionary<string, double> saved;
+            if (m_ProgressFile != null && ReadProgress().TryGetValue(m_LocalUser.id, out saved))
+            {
+                foreach (KeyValuePair<string, double> pair in saved)
+                {
+                    m_Achievements[pair.Key] = new Achievement(pair.Key, pair.Value);
+                }
+            }
             if (callback != null)
             {
                 callback(true);
@@ -62,6 +78,12 @@ namespace UnityEngine.SocialPlatforms
             achievement.percentCompleted = Math.Max(achievement.percentCompleted, progress);
             Debug.Log(m_Tag + "ReportProgress(" + achievementID + ", " + progress + "): now " + achievement.percentCompleted + "%"
                 + (achievement.percentCompleted >= 100 ? " (unlocked)" : ""));
+            if (m_ProgressFile != null)
+            {
+                Dictionary<string, Dictionary<string, double>> players = ReadProgress();
+                players[m_LocalUser.id] = m_Achievements.ToDictionary(a => a.Key, a => a.Value.percentCompleted);
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, m_ProgressFile), JsonSerializer.Serialize(players));
+            }
             if (callback != null)
             {
                 callback(true);
@@ -86,6 +108,13 @@ namespace UnityEngine.SocialPlatforms
         public void ShowLeaderboardUI()
         {
             Debug.Log(m_Tag + "ShowLeaderboardUI");
+        }
+
+        private Dictionary<string, Dictionary<string, double>> ReadProgress()
+        {
+            string file = Path.Combine(Application.persistentDataPath, m_ProgressFile);
+            return File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, double>>>(File.ReadAllText(file))
+                : new Dictionary<string, Dictionary<string, double>>();
         }
 
         internal static string Describe(IEnumerable<Achievement> achievements)
