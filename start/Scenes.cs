@@ -141,6 +141,11 @@ namespace Start
                             if (part != null) part.transform.parent = Child(script.gameObject, part.name + "Group").transform;
                         }
                         break;
+                    case "BoughtPopup":
+                        // The particles' textures: gold, then gems (blank art).
+                        script.GetType().GetField("m_Currencies", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .SetValue(script, new[] { new Texture2D(1, 1) { name = "Gold" }, new Texture2D(1, 1) { name = "Gems" } });
+                        break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");
                         if (grid != null) grid.maxPerLine = 3;

@@ -19,7 +19,7 @@ public class FFAdverts : MonoBehaviour
 	private static bool _connected;
 	private SpidersFuzzNetter _fuzznet;
 
-	private List<IAdvertPlugin> _adPlugins;
+	private List<IAdvertPlugin> _adPlugins = new List<IAdvertPlugin>();
 	private IAdvertPlugin _fallbackPlugin;
 
 	public AdSpaceData[] adSpaces;

@@ -504,6 +504,8 @@ public class RSPCore : GameCore
 			fuzznet = new SpidersFuzzNetter(new List<string> { EvneDor.FuzzNetterManager.ServerAddress });
 		}
 
+		VelreLorAdverts.SetupPlugins();
+
 		FFFacebook fbController = GameObject.Find("FacebookController").AddComponent<FFFacebook>();
 		if(fbController != null)
 			FFFacebook.Init();

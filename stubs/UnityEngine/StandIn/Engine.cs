@@ -95,6 +95,9 @@ namespace UnityEngine.StandIn
             s_DeferredAwake.Clear();
             foreach (Component c in deferred)
                 if (!c.m_Destroyed && c.gameObject.activeInHierarchy) Awaken(c);
+            // What the scene's objects destroyed in their Awake (a second copy of a kept singleton) is gone before
+            // anything starts.
+            ProcessDestroyQueue();
             Broadcast("OnLevelWasLoaded", SceneIndex(name));
         }
 
