@@ -40,6 +40,13 @@ namespace Start
             Add(new GameObject("FacebookController"), "RSPCore");
             foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts" })
                 Add(new GameObject(manager), manager);
+            // What the shared Facebook code (VelreLorFacebook) reaches: the user store, the player's currency, the popups
+            // and their text.
+            foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager" })
+                Add(new GameObject(shared), shared);
+            GameObject ui = new GameObject("UI");
+            Add(ui, "UI");
+            SceneSettings(ui);
             // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
@@ -82,7 +89,7 @@ namespace Start
         /// back the script that plays it, through NGUI's onFinished list, as the scripts' FadeComplete and
         /// OnTweenComplete handlers expect), the roster grid's row length, the HUD (menu bar, currency, store
         /// and quest buttons), which the scene shows from the start and the screens hide and show again, and the
-        /// parts of a popup that show whenever it does (the goal card in the goal popup).
+        /// parts of a popup that show whenever it does (the goal card in the goal popup, the settings and level-up pages).
         /// </summary>
         private static void SceneSettings(GameObject root)
         {
@@ -124,6 +131,11 @@ namespace Start
                         Component goal = Field<Component>(script, "m_GoalComplete");
                         if (goal != null) goal.gameObject.SetActive(true);
                         break;
+                    case "SettingsPopup":
+                    case "LevelUpPopup":
+                        Component page = Field<Component>(script, script is SettingsPopup ? "m_Settings" : "m_LevelUp");
+                        if (page != null) page.gameObject.SetActive(true);
+                        break;
                     case "GoalComplete":
                         // The sparkle over each reward plays the atlas's burst frames (burst_0 to burst_11).
                         foreach (string sparkle in new[] { "m_StarSparkle", "m_GoldSparkle", "m_GemSparkle" })
@@ -140,6 +152,20 @@ namespace Start
                             Component part = Field<Component>(script, reward);
                             if (part != null) part.transform.parent = Child(script.gameObject, part.name + "Group").transform;
                         }
+                        break;
+                    case "MenuUI":
+                        // The Facebook invite button: its click sends the invite; it shows once the player is logged in.
+                        GameObject invite = Field<GameObject>(script, "m_FbInviteButton");
+                        if (invite == null) break;
+                        invite.GetComponent<UIButton>().onClick.Add(new EventDelegate(invite.AddComponent<SpidersFacebookInvite>(), "FriendInviteButton"));
+                        invite.SetActive(false);
+                        break;
+                    case "QuestPopup":
+                        // The friends' levels page: its screens (connect, waiting, the friends' table) show one at a time.
+                        GameObject friends = Field<GameObject>(script, "m_FriendsLvl");
+                        if (friends == null) break;
+                        friends.AddComponent<FriendsLvl>();
+                        foreach (string screen in new[] { "Connect", "Waiting", "Facebook" }) friends.transform.FindChild(screen).tag = "DoNotShow";
                         break;
                     case "BoughtPopup":
                         // The particles' textures: gold, then gems (blank art).

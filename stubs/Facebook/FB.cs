@@ -1,11 +1,14 @@
-// Stand-in for the Facebook SDK's Facebook.Unity.FB: logging in signs in one local user (fixed id and name) who grants
-// the permissions asked for; Graph calls are answered from what is known of that user (no friends, the score the game
-// posted, the permissions granted); app requests find no friend to send to; every call prints what it was asked.
-// Callbacks are called at once.
+// Stand-in for the Facebook SDK's Facebook.Unity.FB: one local user (fixed id and name). Facebook's own dialogs are the
+// user's to answer, as the device's dialogs are (StandIn.Dialogs, the start's answer line): the log-in dialog
+// (`answer Continue` logs in granting the permissions asked for, `answer Cancel` leaves it), the app request dialog
+// (`answer Send <friend id>...` sends it to the friends picked, `answer Cancel`) and the share dialog (`answer Post`,
+// `answer Cancel`). Graph calls are answered at once from what the stand-in was told: the user, the permissions
+// granted, the score the game posted (friends post none); every call prints what it was asked.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Facebook.MiniJSON;
 
 namespace Facebook.Unity
@@ -86,63 +89,81 @@ namespace Facebook.Unity
         {
             Debug.Log("[FB] AppRequest title '" + title + "', message '" + message + "'"
                 + (to == null ? "" : ", to " + to.ToCommaSeparateList()) + (string.IsNullOrEmpty(data) ? "" : ", data '" + data + "'"));
-            Result result;
             if (!IsLoggedIn)
             {
-                result = Failure("no user is logged in");
+                Answer(callback, Failure("no user is logged in"));
+                return;
             }
-            else
+            Dialogs.Open("[FB] app request dialog '" + title + "': pick the friends to send it to [Send <friend id>...] [Cancel]", words =>
             {
-                // The local user has no friends, so the request dialog has nobody to send to and is closed unsent.
-                Debug.Log("[FB] AppRequest: the local user has no friends to send it to, request not sent");
-                result = new Result(null, Json.Serialize(new Dictionary<string, object> { { "cancelled", true } }));
-            }
-            if (callback != null)
-            {
-                callback(result);
-            }
+                // The friends the user picked: the words after Send (ids may also be given separated by commas).
+                List<string> picked = words.Skip(1).SelectMany(w => w.Split(',')).Where(id => id.Length > 0).ToList();
+                bool sent = words.Length > 0 && words[0].Equals("Send", StringComparison.OrdinalIgnoreCase) && picked.Count > 0;
+                Debug.Log("[FB] AppRequest " + (sent ? "sent to " + picked.ToCommaSeparateList() : "cancelled"));
+                Answer(callback, sent ? Success(new Dictionary<string, object> { { "request", NewPostId() }, { "to", picked.ToCommaSeparateList() } })
+                    : Cancelled());
+            });
         }
 
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
         {
-            Debug.Log("[FB] ShareLink " + contentURL + " title '" + contentTitle + "', description '" + contentDescription + "'"
-                + (photoURL == null ? "" : ", photo " + photoURL));
-            Result result;
+            string post = contentURL + " title '" + contentTitle + "', description '" + contentDescription + "'" + (photoURL == null ? "" : ", photo " + photoURL);
+            Debug.Log("[FB] ShareLink " + post);
             if (!IsLoggedIn)
             {
-                result = Failure("no user is logged in");
+                Answer(callback, Failure("no user is logged in"));
+                return;
             }
-            else
+            Dialogs.Open("[FB] share dialog: " + post + " [Post] [Cancel]", words =>
             {
-                result = new Result(null, Json.Serialize(new Dictionary<string, object> { { "postId", NewPostId() } }));
-            }
-            if (callback != null)
-            {
-                callback(result);
-            }
+                bool posted = words.Length > 0 && words[0].Equals("Post", StringComparison.OrdinalIgnoreCase);
+                string id = posted ? NewPostId() : null;
+                Debug.Log("[FB] ShareLink " + (posted ? "posted as " + id + ": " + post : "cancelled"));
+                Answer(callback, posted ? Success(new Dictionary<string, object> { { "postId", id } }) : Cancelled());
+            });
         }
 
         private static void LogIn(string call, IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             List<string> asked = permissions == null ? new List<string>() : permissions.ToList();
-            foreach (string permission in asked)
+            Debug.Log("[FB] " + call + "(" + asked.ToCommaSeparateList() + ")");
+            Dialogs.Open("[FB] log-in dialog: continue as '" + LocalUserName + "', allowing " + asked.ToCommaSeparateList() + " [Continue] [Cancel]", words =>
             {
-                if (!s_GrantedPermissions.Contains(permission))
+                if (words.Length == 0 || !words[0].Equals("Continue", StringComparison.OrdinalIgnoreCase))
                 {
-                    s_GrantedPermissions.Add(permission);
+                    Debug.Log("[FB] " + call + ": cancelled" + (IsLoggedIn ? ", still logged in" : ""));
+                    Answer(callback, Cancelled());
+                    return;
                 }
-            }
-            AccessToken.CurrentAccessToken = new AccessToken(LocalUserId, s_GrantedPermissions);
-            Debug.Log("[FB] " + call + "(" + asked.ToCommaSeparateList() + "): logged in local user '" + LocalUserName + "' (id " + LocalUserId
-                + "), permissions " + s_GrantedPermissions.ToCommaSeparateList());
-            if (callback != null)
-            {
-                callback(new Result(null, Json.Serialize(new Dictionary<string, object>
+                foreach (string permission in asked)
+                {
+                    if (!s_GrantedPermissions.Contains(permission))
+                    {
+                        s_GrantedPermissions.Add(permission);
+                    }
+                }
+                AccessToken.CurrentAccessToken = new AccessToken(LocalUserId, s_GrantedPermissions);
+                Debug.Log("[FB] " + call + ": logged in local user '" + LocalUserName + "' (id " + LocalUserId + "), permissions " + s_GrantedPermissions.ToCommaSeparateList());
+                Answer(callback, Success(new Dictionary<string, object>
                 {
                     { "user_id", LocalUserId },
                     { "permissions", s_GrantedPermissions.ToCommaSeparateList() }
-                })));
+                }));
+            });
+        }
+
+        private static void Answer<T>(FacebookDelegate<T> callback, Result result) where T : IResult
+        {
+            if (callback != null)
+            {
+                callback((T)(IResult)result);
             }
+        }
+
+        /// <summary>A dialog the user closed: no error, nothing done.</summary>
+        private static Result Cancelled()
+        {
+            return new Result(null, Json.Serialize(new Dictionary<string, object> { { "cancelled", true } }));
         }
 
         /// <summary>Answers a Graph API path from what is known of the local user.</summary>

@@ -23,7 +23,9 @@ namespace UnityEngine.StandIn
         public static bool Answer(string[] words)
         {
             if (s_Open.Count == 0) return false;
-            s_Open.Dequeue().Value(words);
+            // The answer reaches the game as a plug-in's callback does: what it throws is logged, the app goes on.
+            try { s_Open.Dequeue().Value(words); }
+            catch (Exception e) { Debug.LogException(e); }
             return true;
         }
     }
