@@ -167,6 +167,11 @@ namespace Start
                         friends.AddComponent<FriendsLvl>();
                         foreach (string screen in new[] { "Connect", "Waiting", "Facebook" }) friends.transform.FindChild(screen).tag = "DoNotShow";
                         break;
+                    case "StoreUI":
+                        // A store tile: its click starts the purchase.
+                        GameObject tile = Field<GameObject>(script, "m_TileTemplate");
+                        if (tile != null) tile.GetComponent<UIButton>().onClick.Add(new EventDelegate(tile.GetComponent<StoreBar>(), "ButtonEvent_BeginPurchase"));
+                        break;
                     case "BoughtPopup":
                         // The particles' textures: gold, then gems (blank art).
                         script.GetType().GetField("m_Currencies", BindingFlags.Instance | BindingFlags.NonPublic)
