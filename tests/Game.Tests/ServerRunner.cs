@@ -14,8 +14,9 @@ namespace Game.Tests
         public string Address { get; private set; }
         public string StateDir { get; private set; }
 
-        /// <summary>A server on a new state folder, or on the given one (a restart keeps the accounts).</summary>
-        public ServerRunner(string stateDir = null)
+        /// <summary>A server on a new state folder, or on the given one (a restart keeps the accounts); with a data folder,
+        /// its static data, ad priority and sales come from there.</summary>
+        public ServerRunner(string stateDir = null, string dataDir = null)
         {
             StateDir = stateDir ?? StartRunner.NewDevice();
             ProcessStartInfo info = new ProcessStartInfo("dotnet")
@@ -26,6 +27,7 @@ namespace Game.Tests
             };
             info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
             foreach (string arg in new[] { "--port", "0", "--state", StateDir }) info.ArgumentList.Add(arg);
+            if (dataDir != null) { info.ArgumentList.Add("--data"); info.ArgumentList.Add(dataDir); }
             m_Process = Process.Start(info);
             string line = m_Process.StandardOutput.ReadLine() ?? "";
             if (!line.StartsWith("listening on ")) throw new Exception("the server did not start: " + line + m_Process.StandardError.ReadToEnd());
