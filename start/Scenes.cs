@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -39,10 +40,17 @@ namespace Start
             Add(new GameObject("FacebookController"), "RSPCore");
             foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts" })
                 Add(new GameObject(manager), manager);
+            // What the shared Facebook code (VelreLorFacebook) reaches: the user store, the player's currency, the popups
+            // and their text.
+            foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager" })
+                Add(new GameObject(shared), shared);
+            GameObject ui = new GameObject("UI");
+            Add(ui, "UI");
+            SceneSettings(ui);
             // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
-            AdSpaces();
+            ServiceSettings();
             // The welcome messages the scene's text asset manager was given, which it loads as it wakes.
             GameObject texts = new GameObject("TextAssetManager");
             texts.SetActive(false);
@@ -76,17 +84,9 @@ namespace Start
                 "LocalisationManager", "SpidersStoreManager", "BrivaRo.Store.SpidersIAPManager", "SpidersMetrics", "FFAdverts",
                 "TextAssetManager", "FFAudioPoolManager", "GameLoader" })
                 Add(new GameObject(manager.Substring(manager.LastIndexOf('.') + 1)), manager);
+            Add(new GameObject("PlatformSocialButton"), "PlatformSocialButton");
             SceneSettings(uiRoot);
-            AdSpaces();
-        }
-
-        /// <summary>The advert spaces the ad manager's inspector lists: the ones the code shows adverts in.</summary>
-        private static void AdSpaces()
-        {
-            FFAdverts adverts = Object.FindObjectOfType<FFAdverts>();
-            if (adverts != null && adverts.adSpaces.Length == 0)
-                adverts.adSpaces = new[] { "MainMenuVideo", "MainMenuInterstitial" }
-                    .Select(n => new FFAdverts.AdSpaceData { name = n, iosID = n, androidID = n, amazonID = n }).ToArray();
+            ServiceSettings();
         }
 
         /// <summary>
@@ -94,8 +94,8 @@ namespace Start
         /// back the script that plays it, through NGUI's onFinished list, as the scripts' FadeComplete and
         /// OnTweenComplete handlers expect), the roster grid's row length, the HUD (menu bar, currency, store
         /// and quest buttons), which the scene shows from the start and the screens hide and show again, and the
-        /// parts of a popup that show whenever it does (the goal card in the goal popup, the level-up page), the
-        /// daily popup's prize cards and streak discs, and the buttons the tutorial's steps name (tagged TutButton).
+        /// parts of a popup that show whenever it does (the goal card in the goal popup, the settings and level-up
+        /// pages), the daily popup's prize cards and streak discs, and the buttons the tutorial's steps name (tagged TutButton).
         /// </summary>
         private static void SceneSettings(GameObject root)
         {
@@ -111,6 +111,15 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
+                        // The menu bar's buttons: the template's click runs its MenuBarButton's OnPress, and the grid holds
+                        // only the buttons the code adds (a placeholder grid would make up any button asked for by name).
+                        GameObject template = Field<GameObject>(script, "m_ButtonTemplate");
+                        UIGrid buttons = Field<UIGrid>(script, "m_ButtonGrid");
+                        if (template == null || buttons == null) break;
+                        template.GetComponent<UIButton>().onClick.Add(new EventDelegate(template.GetComponent<MenuBarButton>(), "OnPress"));
+                        script.GetType().GetField("m_ButtonGrid", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .SetValue(script, Child(buttons.transform.parent.gameObject, buttons.name).AddComponent<UIGrid>());
+                        Object.Destroy(buttons.gameObject);
                         break;
                     case "LoadingScreen":
                         Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
@@ -138,6 +147,11 @@ namespace Start
                     case "GoalCompletePopup":
                         Component goal = Field<Component>(script, "m_GoalComplete");
                         if (goal != null) goal.gameObject.SetActive(true);
+                        break;
+                    case "SettingsPopup":
+                    case "LevelUpPopup":
+                        Component page = Field<Component>(script, script is SettingsPopup ? "m_Settings" : "m_LevelUp");
+                        if (page != null) page.gameObject.SetActive(true);
                         break;
                     case "GoalComplete":
                         // The sparkle over each reward plays the atlas's burst frames (burst_0 to burst_11).
@@ -193,15 +207,66 @@ namespace Start
                         backing.AddComponent<UISprite>();
                         SetField(script, "m_CardButton", backing.AddComponent<UIButton>());
                         break;
-                    case "LevelUpPopup":
-                        Component page = Field<Component>(script, "m_LevelUp");
-                        if (page != null) page.gameObject.SetActive(true);
+                    case "MenuUI":
+                        // The Facebook invite button: its click sends the invite; it shows once the player is logged in.
+                        GameObject invite = Field<GameObject>(script, "m_FbInviteButton");
+                        if (invite == null) break;
+                        invite.GetComponent<UIButton>().onClick.Add(new EventDelegate(invite.AddComponent<SpidersFacebookInvite>(), "FriendInviteButton"));
+                        invite.SetActive(false);
+                        break;
+                    case "QuestPopup":
+                        // The friends' levels page: its screens (connect, waiting, the friends' table) show one at a time.
+                        GameObject friends = Field<GameObject>(script, "m_FriendsLvl");
+                        if (friends == null) break;
+                        friends.AddComponent<FriendsLvl>();
+                        foreach (string screen in new[] { "Connect", "Waiting", "Facebook" }) friends.transform.FindChild(screen).tag = "DoNotShow";
+                        break;
+                    case "StoreUI":
+                        // A store tile: its click starts the purchase.
+                        GameObject tile = Field<GameObject>(script, "m_TileTemplate");
+                        if (tile != null) tile.GetComponent<UIButton>().onClick.Add(new EventDelegate(tile.GetComponent<StoreBar>(), "ButtonEvent_BeginPurchase"));
+                        break;
+                    case "BoughtPopup":
+                        // The particles' textures: gold, then gems (blank art).
+                        script.GetType().GetField("m_Currencies", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .SetValue(script, new[] { new Texture2D(1, 1) { name = "Gold" }, new Texture2D(1, 1) { name = "Gems" } });
                         break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");
                         if (grid != null) grid.maxPerLine = 3;
                         break;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The inspector lists of the service managers: the achievement manager maps each of the game's achievements
+        /// to its platform ids and count (those SpidersAchievements keeps for the same names), and the advert manager
+        /// holds the full-screen spaces VelreLorAdverts shows from (AdColony's zone named after the space). A manager
+        /// kept from an earlier scene keeps its lists.
+        /// </summary>
+        private static void ServiceSettings()
+        {
+            foreach (FFAchievementManager manager in Object.FindObjectsOfType<FFAchievementManager>())
+            {
+                if (manager.m_Achievements != null && manager.m_Achievements.Length > 0) continue;
+                IEnumerable known = (IEnumerable)typeof(SpidersAchievements).GetField("_achievementList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                var list = new System.Collections.Generic.List<FFAchievementManager.FAchievement>();
+                foreach (object entry in known)
+                {
+                    FFAchievement type;
+                    if (!Enum.TryParse(Field<string>(entry, "name"), out type)) continue;
+                    int steps = (int)entry.GetType().GetField("steps").GetValue(entry);
+                    list.Add(new FFAchievementManager.FAchievement { m_Type = type, m_iOSID = Field<string>(entry, "iosID"),
+                        m_AndroidID = Field<string>(entry, "droidID"), m_Count = Math.Max(1, steps) });
+                }
+                manager.m_Achievements = list.ToArray();
+            }
+            foreach (FFAdverts adverts in Object.FindObjectsOfType<FFAdverts>())
+            {
+                if (adverts.adSpaces != null && adverts.adSpaces.Length > 0) continue;
+                adverts.adSpaces = new[] { "MainMenuVideo", "MainMenuInterstitial" }
+                    .Select(name => new FFAdverts.AdSpaceData { name = name, androidID = name, size = AdvertSize.Fullscreen }).ToArray();
             }
         }
 

@@ -811,13 +811,13 @@ public class GoalSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Pays the rewards into the User store (PlayerDataController) or, in the Scaleform flow, into
-	/// the Player and Tapsad. Returns the gold actually credited (doubled by the gold doubler).
+	/// Pays the rewards into the User store (PlayerDataController) or, in the Scaleform flow (a Flash
+	/// movie is up), into the Player and Tapsad. Returns the gold actually credited (doubled by the gold doubler).
 	/// </summary>
 	private int _GiveRewards(int lXP, int lCoins, int lGems, bool lPopupWillShow)
 	{
 		PlayerDataController lPlayerData = SingletonMonoBehaviour<PlayerDataController>.Instance;
-		if (lPlayerData != null)
+		if (lPlayerData != null && ScaleformMovie.instance == null)
 		{
 			// With a popup the level-up card follows it (GoalCompletePopup.CheckLevel).
 			lPlayerData.AddPlayerXP(lXP, !lPopupWillShow);
@@ -851,25 +851,13 @@ public class GoalSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the next queued goal popup: on the NGUI goal card when it is free, or through the
-	/// Flash popup queue when no quest panel blocks it.
+	/// Shows the next queued goal popup: through the Flash popup queue in the Flash scenes when no
+	/// quest panel blocks it, or on the NGUI goal card when it is free.
 	/// </summary>
 	private void _ShowPendingPopup()
 	{
 		if (m_PendingPopups.Count == 0)
 		{
-			return;
-		}
-
-		UI lUI = SingletonMonoBehaviour<UI>.Instance;
-		if (lUI != null && lUI.GoalPopup != null)
-		{
-			if (lUI.GoalPopup.gameObject.activeSelf)
-			{
-				return;
-			}
-			PendingPopup lPopup = m_PendingPopups.Dequeue();
-			lUI.GoalPopup.StartPopup(lPopup.xp, lPopup.coins, lPopup.gems, lPopup.description);
 			return;
 		}
 
@@ -884,6 +872,18 @@ public class GoalSystem : MonoBehaviour
 				PendingPopup lPopup = m_PendingPopups.Dequeue();
 				PopupManager.instance.TriggerGoalPop(lPopup.description, lPopup.coins, lPopup.gems, lPopup.xp);
 			}
+			return;
+		}
+
+		UI lUI = SingletonMonoBehaviour<UI>.Instance;
+		if (lUI != null && lUI.GoalPopup != null)
+		{
+			if (lUI.GoalPopup.gameObject.activeSelf)
+			{
+				return;
+			}
+			PendingPopup lPopup = m_PendingPopups.Dequeue();
+			lUI.GoalPopup.StartPopup(lPopup.xp, lPopup.coins, lPopup.gems, lPopup.description);
 			return;
 		}
 
