@@ -64,6 +64,7 @@ namespace Start
             spider.SetActive(false);
             controller.sceneSpider = spider.GetComponent<DeliverySpider>();
             Child(go, "DeliveryCamera", "CrateDeliveryCamera", "DeliveryCameraSettings");
+            Child(go, "FloorCollider", "BoxCollider", "DeliveryFloor");
             Child(go, "PickupEmitter", "PickupEmitter");
             Child(go, "RangeMarker", "RangeMarker");
             Child(go, "HumiditySprayer", "HumiditySprayer");
@@ -71,10 +72,11 @@ namespace Start
             Child(go, "GooSplatter", "GooSplatter");
         }
 
-        /// <summary>A habitat: its floor, which the spider walks on and the food lands on.</summary>
+        /// <summary>A habitat: its floor, which the spider walks on and the food lands on (the controller's floor
+        /// collider, which it finds on waking, is in the common part).</summary>
         private static void Habitat(GameObject go)
         {
-            Child(go, "Floor", "BoxCollider", "DeliveryFloor").tag = "Floor";
+            Child(go, "Floor", "BoxCollider").tag = "Floor";
         }
 
         /// <summary>The delivery crate: the crate the player taps, its second stage and its ribbon.</summary>

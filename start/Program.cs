@@ -191,7 +191,10 @@ namespace Start
         {
             GameObject target = GameObject.Find(objectName);
             if (target == null) { Console.WriteLine("tap: no active object named " + objectName); return; }
-            Engine.Tap(target);
+            // A widget is touched through NGUI's own camera: the game camera's raycasts pass it by.
+            bool widget = false;
+            for (Transform t = target.transform; t != null && !widget; t = t.parent) widget = t.GetComponents<UIRoot>().Length > 0;
+            Engine.Tap(widget ? null : target);
             Engine.RunFrames(2 + Engine.AfterTouchFrames);
             // NGUI's camera delivers the click to the touched widget: its OnClick message and its button's handlers.
             if (target == null || !target.activeInHierarchy) return;

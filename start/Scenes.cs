@@ -127,6 +127,23 @@ namespace Start
                             if (part != null) part.transform.parent = Child(script.gameObject, part.name + "Group").transform;
                         }
                         break;
+                    case "SpiderAttributeGrid":
+                        // The health and mood icons each hold their sliding gem bar, which the scene shows closed.
+                        foreach (string attribute in new[] { "m_WellBeingButton", "m_MoodButton" })
+                        {
+                            GameObject button = Field<GameObject>(script, attribute);
+                            if (button == null) continue;
+                            AttributeGridBar slider = Child(button, "SlidingBar").AddComponent<AttributeGridBar>();
+                            Transform sliding = Field<Transform>(slider, "m_BarTransform");
+                            sliding.localPosition = new Vector3(-120f, 0f, 0f);
+                            Link(sliding.GetComponent<TweenPosition>(), slider, "OnTweenComplete");
+                        }
+                        break;
+                    case "TutorialPopup":
+                        // The card's own button is the "CardBacking" that tutorial steps point at (TutorialUI.GetButton).
+                        UIButton card = Field<UIButton>(script, "m_CardButton");
+                        if (card != null) { card.name = "CardBacking"; card.gameObject.tag = "TutButton"; }
+                        break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");
                         if (grid != null) grid.maxPerLine = 3;
