@@ -24,6 +24,7 @@ namespace Start
             {
                 case "Spiders/SpiderUnlockCommon": return SpiderUnlockCommon;
                 case "Crates/Regular": return Crate;
+                case "Pickups/GenericPickup": return GenericPickup;
                 default: return null;
             }
         }
@@ -66,6 +67,8 @@ namespace Start
             Child(go, "DeliveryCamera", "CrateDeliveryCamera", "DeliveryCameraSettings");
             Child(go, "FloorCollider", "BoxCollider", "DeliveryFloor");
             Child(go, "PickupEmitter", "PickupEmitter");
+            Child(go, "PickupTargetXP");
+            Child(go, "PickupTargetCurrency");
             Child(go, "RangeMarker", "RangeMarker");
             Child(go, "HumiditySprayer", "HumiditySprayer");
             Child(go, "ScreenCleaner", "ScreenCleaner");
@@ -84,6 +87,21 @@ namespace Start
         {
             GameObject crate = Child(go, "Crate", "BoxCollider", "Animation", "AudioSource", "DeliveryCrate1");
             Child(crate, "Ribbon", "CrateRibbon");
+        }
+
+        /// <summary>A coin or XP pickup: the body it falls with, the collider a tap hits, its sound and fade, and the
+        /// billboard and the sprites it shows, its shadow, and the collider taps hit once it rests (on a child: a hit on it is a hit on the pickup's body).</summary>
+        private static void GenericPickup(GameObject go)
+        {
+            Pickup pickup = (Pickup)Add(go, "Pickup", "Rigidbody", "BoxCollider", "Animation", "AudioSource");
+            Child(go, "Billboard", "Billboard");
+            pickup.secondaryCollider = Child(go, "RestingCollider", "BoxCollider").GetComponent<BoxCollider>();
+            pickup.secondaryCollider.enabled = false;
+            pickup.shadowTransform = Child(go, "Shadow").transform;
+            pickup.innerSprites = Child(go, "Sprites", "MeshRenderer", "AnimatedPickupSprites").GetComponent<AnimatedPickupSprites>();
+            // Its sprite sheet: 4 by 4 frames (Pickup.Init starts each pickup on one of 16).
+            pickup.innerSprites.uvTileX = 4;
+            pickup.innerSprites.uvTileY = 4;
         }
 
         private static GameObject Child(GameObject parent, string name, params string[] types)

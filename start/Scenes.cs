@@ -50,6 +50,9 @@ namespace Start
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<Animation>();
+            // Where the habitat camera looks from: above and in front of the tank, at its centre.
+            camera.transform.position = new Vector3(0f, 4.6f, -14.35f);
+            camera.transform.rotation = Quaternion.LookRotation(-camera.transform.position);
 
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";

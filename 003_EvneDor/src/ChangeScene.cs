@@ -66,8 +66,9 @@ public class ChangeScene : SingletonMonoBehaviour<ChangeScene>
 
 		SingletonMonoBehaviour<UI>.Instance.LoadingScreen.StartLoadScreenCheck(load, returnAction);
 
-		//Disable Game UI
+		//Disable Game UI and AR UI
 		SingletonMonoBehaviour<GameUI>.Instance.gameObject.SetActive(false);
+		SingletonMonoBehaviour<ARUI>.Instance.gameObject.SetActive(false);
 
 		//Music
 		if(SingletonMonoBehaviour<GameController>.Instance.m_AmbientMusic != null)

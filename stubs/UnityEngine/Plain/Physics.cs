@@ -21,7 +21,17 @@ namespace UnityEngine
         public Vector3 point { get { return m_Point; } }
         public float distance { get { return m_Distance; } }
         public Collider collider { get { return m_Collider; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : m_Transform; } }
+        /// <summary>As in Unity: the transform of the collider's rigidbody when it has one, else the collider's.</summary>
+        public Transform transform
+        {
+            get
+            {
+                if (m_Collider == null) return m_Transform;
+                for (Transform t = m_Collider.transform; t != null; t = t.parent)
+                    if (t.gameObject.GetComponents<Rigidbody>().Length > 0) return t;
+                return m_Collider.transform;
+            }
+        }
     }
 
     public static class Physics
