@@ -20,6 +20,8 @@ namespace Start
             string[] parts = path.Split('/');
             if (parts.Length == 3 && parts[0] == "Spiders" && parts[2] == "SpiderDataBundle") return go => Bundle(go, parts[1]);
             if (parts.Length == 2 && parts[0] == "Habitats") return Habitat;
+            if (parts.Length == 2 && parts[0] == "Food2" && parts[1].EndsWith("Dead") && FoodKind(parts[1].Substring(0, parts[1].Length - 4)) != null) return DeadFood;
+            if (parts.Length == 2 && parts[0] == "Food2" && FoodKind(parts[1]) != null) return go => Food(go, FoodKind(parts[1]));
             switch (path)
             {
                 case "Spiders/SpiderUnlockCommon": return SpiderUnlockCommon;
@@ -102,6 +104,38 @@ namespace Start
             // Its sprite sheet: 4 by 4 frames (Pickup.Init starts each pickup on one of 16).
             pickup.innerSprites.uvTileX = 4;
             pickup.innerSprites.uvTileY = 4;
+        }
+
+        /// <summary>
+        /// How each food of the species' food lists moves once dropped (FoodData names them): flies and moths fly,
+        /// crickets and locusts hop, worms and caterpillars crawl as worms, roaches and beetles crawl.
+        /// </summary>
+        private static string FoodKind(string food)
+        {
+            switch (food)
+            {
+                case "Fly": case "Moth": return "FlyingFood";
+                case "Cricket": case "Locust": return "HoppingFood";
+                case "Silkworm": case "Mealworm": case "Caterpillar": return "WormFood";
+                case "Cockroach": case "StagBeetle": return "CrawlingFood";
+                default: return null;
+            }
+        }
+
+        /// <summary>A live food: the body it falls with, the collider the spider and the taps meet, its model's
+        /// animator, and for a flyer the part a tap on it hits.</summary>
+        private static void Food(GameObject go, string kind)
+        {
+            Add(go, "Rigidbody", "BoxCollider", "AudioSource");
+            Child(go, "Model", "Animator");
+            if (kind == "FlyingFood") Child(go, "Touchable", "FlyingFoodTouchable");
+            Add(go, kind);
+        }
+
+        /// <summary>What is left of a food once eaten: a tap clears it.</summary>
+        private static void DeadFood(GameObject go)
+        {
+            Add(go, "BoxCollider", "DeadFoodPickup");
         }
 
         private static GameObject Child(GameObject parent, string name, params string[] types)

@@ -96,6 +96,7 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
+                        if (script is MenuBar) MenuButtons(script);
                         break;
                     case "LoadingScreen":
                         Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
@@ -142,6 +143,16 @@ namespace Start
                             Link(sliding.GetComponent<TweenPosition>(), slider, "OnTweenComplete");
                         }
                         break;
+                    case "FoodPopup":
+                        // The popup's three food buttons show with it; a click on one feeds (or unlocks) its food.
+                        foreach (string food in new[] { "m_Food1", "m_Food2", "m_Food3" })
+                        {
+                            FoodButton button = Field<FoodButton>(script, food);
+                            if (button == null) continue;
+                            button.gameObject.SetActive(true);
+                            button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "ButtonEvent_FeedSpider"));
+                        }
+                        break;
                     case "TutorialPopup":
                         // The card's own button is the "CardBacking" that tutorial steps point at (TutorialUI.GetButton).
                         UIButton card = Field<UIButton>(script, "m_CardButton");
@@ -153,6 +164,20 @@ namespace Start
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// The menu bar's buttons: the grid it adds them to (empty at start, so the names the game gives are the
+        /// only ones in it) and the button template, whose click runs the button's callback (MenuBarButton.OnPress).
+        /// </summary>
+        private static void MenuButtons(MonoBehaviour bar)
+        {
+            FieldInfo grid = bar.GetType().GetField("m_ButtonGrid", BindingFlags.Instance | BindingFlags.NonPublic);
+            grid.SetValue(bar, Child(bar.gameObject, "ButtonGrid").AddComponent<UIGrid>());
+            GameObject template = Child(bar.gameObject, "ButtonTemplate");
+            MenuBarButton button = template.AddComponent<MenuBarButton>();
+            template.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "OnPress"));
+            bar.GetType().GetField("m_ButtonTemplate", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bar, template);
         }
 
         private static T Field<T>(object owner, string name) where T : class
