@@ -143,6 +143,11 @@ namespace Start
                             Link(sliding.GetComponent<TweenPosition>(), slider, "OnTweenComplete");
                         }
                         break;
+                    case "GrowthLevelPopup":
+                        // The growth page is the popup's content and shows with it.
+                        Component growth = Field<Component>(script, "m_GrowthLevel");
+                        if (growth != null) growth.gameObject.SetActive(true);
+                        break;
                     case "FoodPopup":
                         // The popup's three food buttons show with it; a click on one feeds (or unlocks) its food.
                         foreach (string food in new[] { "m_Food1", "m_Food2", "m_Food3" })
