@@ -109,6 +109,9 @@ namespace Start
                             Component part = Field<Component>(script, hud);
                             if (part != null) part.gameObject.SetActive(true);
                         }
+                        // The coin rain sits under the part that draws it behind or in front of a popup.
+                        Component rain = Field<Component>(script, "m_CurrencyRain");
+                        if (rain != null) rain.transform.parent = Child(script.gameObject, "CurrencyRainQueue").AddComponent<RenderQueueModifier>().transform;
                         break;
                     case "GoalCompletePopup":
                         Component goal = Field<Component>(script, "m_GoalComplete");

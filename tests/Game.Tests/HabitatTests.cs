@@ -1,0 +1,192 @@
+using System;
+using System.IO;
+using System.Text.Json;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Spider care in the habitat (jobs B1-B11) from the start, and the rules they rest on.</summary>
+    public class HabitatTests
+    {
+        private const string Offline = "127.0.0.1:1";
+
+        /// <summary>A new player's launch, the first spider's crate opened, the spider named (the tutorial's card).</summary>
+        private const string FirstSpider =
+            "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\ntap MexicanRedkneePolaroid\nwait 5\ntap Crate\nwait 8\n" +
+            "call GoalComplete ActivateRewards\ncall GoalComplete ActivateRewards\ncall GoalCompletePopup StopPopup\nwait 1\n" +
+            "call TutorialPopup CardBackingButton\nwait 1\ncall TutorialPopup CardBackingButton\nwait 1\ntap CardBacking\n";
+
+        /// <summary>A relaunch of a saved player into the first spider's habitat.</summary>
+        private const string ToHabitat = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\ntap MexicanRedkneePolaroid\nwait 3\n";
+
+        private static readonly Lazy<string> s_Keeper = new Lazy<string>(() =>
+        {
+            string device = StartRunner.NewDevice();
+            StartRunner.Run(device, FirstSpider + "answer Ok Fluffy\nwait 1\nquit\n", "--server", Offline);
+            return device;
+        });
+
+        /// <summary>
+        /// A device whose player named the first spider and has since finished the tutorial (the care jobs that
+        /// pay out in mood and XP only do so after it), with the gems given.
+        /// </summary>
+        private static string Keeper(int gems)
+        {
+            string device = StartRunner.NewDevice();
+            File.Copy(Path.Combine(s_Keeper.Value, "PlayerPrefs.json"), Path.Combine(device, "PlayerPrefs.json"));
+            EditPrefs(device, prefs =>
+            {
+                foreach (string key in new[] { "TutorialComplete", "GotToSecondSpider", "ARTutorialComplete", "ConditionTutorialComplete" })
+                    prefs[key] = "s:True";
+                prefs["Gems"] = "i:" + gems;
+            });
+            return device;
+        }
+
+        private static void EditPrefs(string device, Action<System.Collections.Generic.Dictionary<string, string>> edit)
+        {
+            string file = Path.Combine(device, "PlayerPrefs.json");
+            var prefs = JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string>>(File.ReadAllText(file));
+            edit(prefs);
+            File.WriteAllText(file, JsonSerializer.Serialize(prefs));
+        }
+
+        private static JsonElement Spider(string device, string species = "MexicanRedknee")
+        {
+            using (JsonDocument doc = JsonDocument.Parse(StartRunner.Pref(device, species)))
+                return doc.RootElement.Clone();
+        }
+
+        private static int Int(string device, string key) { return int.Parse(StartRunner.Pref(device, key)); }
+
+        private static int At(string output, string line, int from = 0)
+        {
+            int index = output.IndexOf(line, from, StringComparison.Ordinal);
+            Assert.True(index >= 0, "missing: " + line);
+            return index;
+        }
+
+        [Fact]
+        public void TheDeliveredCrateOpensAndThePromptNamesTheSpider()
+        {
+            string device = StartRunner.NewDevice();
+            string output = StartRunner.Run(device, FirstSpider + "answer Ok \"fluffy-the #great destroyer\"\nwait 1\nquit\n", "--server", Offline);
+
+            int reveal = At(output, "[GoalSystem] Goal complete: TUT-RevealFirstSpider");
+            int prompt = At(output, "NativeDialogs: prompt \"Name your Mexican Redknee Tarantula\" (max 18) [Ok] (waiting for an answer)", reveal);
+            At(output, "[GoalSystem] Goal complete: TUT-NameSpider", prompt);
+            // The prompt keeps 18 characters; symbols are dropped and each word capitalised.
+            JsonElement spider = Spider(device);
+            Assert.Equal("Fluffythe Great", spider.GetProperty("m_SpiderNickname").GetString());
+            Assert.True(spider.GetProperty("m_IsOpened").GetBoolean());
+            Assert.False(spider.GetProperty("m_FirstTimeDelivery").GetBoolean());
+            Assert.Equal(1, Int(device, "SpidersCollected"));
+        }
+
+        [Fact]
+        public void AnEmptyNameGivesTheSpeciesName()
+        {
+            string device = StartRunner.NewDevice();
+            StartRunner.Run(device, FirstSpider + "answer Ok\nwait 1\nquit\n", "--server", Offline);
+
+            Assert.Equal("Mexican Redknee Tarantula", Spider(device).GetProperty("m_SpiderNickname").GetString());
+        }
+
+        [Fact]
+        public void TappingTheSpiderAndTheFloorCheersItUp()
+        {
+            string device = Keeper(0);
+            string output = StartRunner.Run(device, ToHabitat + "tap Spider\nwait 1\ntap FloorCollider\nwait 1\npause\nquit\n", "--server", Offline);
+
+            At(output, "[Flurry] logEvent TappedSpiderDelivery {Spider=MexicanRedknee}");
+            // Mood +2 and XP +1 for the spider, +0.5 and +1 for the floor: the saved mood is 2.5 over the health,
+            // which decays with it from the same 75.
+            JsonElement spider = Spider(device);
+            Assert.Equal(2, spider.GetProperty("m_SpiderExp").GetInt32());
+            Assert.Equal(2.5, spider.GetProperty("m_Mood").GetDouble() - spider.GetProperty("m_Health").GetDouble(), 3);
+        }
+
+        [Fact]
+        public void FeedingFromTheFoodPopupTakesCoinsAndFeeds()
+        {
+            string device = Keeper(0);
+            string output = StartRunner.Run(device, ToHabitat + "tap FOOD\nwait 1\ntap Food1\nwait 2\npause\nquit\n", "--server", Offline);
+
+            At(output, "label UI Root/GameUI/FoodPopup/Food1/Text: Fly");
+            At(output, "[Flurry] logEvent Spider Fed {Type=Fly, Spider=MexicanRedknee}");
+            Assert.Equal(1245, Int(device, "Coins"));
+            JsonElement spider = Spider(device);
+            Assert.True(spider.GetProperty("m_IsFeeding").GetBoolean());
+            Assert.Equal(20, spider.GetProperty("m_TimerDuration").GetInt32());
+            // A fly heals 25 and cheers 5.
+            Assert.Equal(20, spider.GetProperty("m_Health").GetDouble() - spider.GetProperty("m_Mood").GetDouble(), 3);
+        }
+
+        [Fact]
+        public void ALockedFoodUnlocksEarlyForGems()
+        {
+            string device = Keeper(8);
+            string output = StartRunner.Run(device, ToHabitat + "tap FOOD\nwait 1\ntap Food3\nwait 1\npause\nquit\n", "--server", Offline);
+
+            int locked = At(output, "label UI Root/GameUI/FoodPopup/Food3/Text: Unlocks at level 6");
+            At(output, "[Flurry] logEvent Food Early Unlock {Type=Locust, LevelGap=1}", locked);
+            Assert.Equal(6, Int(device, "Gems"));
+            Assert.True(Spider(device).GetProperty("m_FoodUnlocked")[2].GetBoolean());
+        }
+
+        [Fact]
+        public void CleaningTheGlassAndSettingTheConditionsAreSaved()
+        {
+            string device = Keeper(0);
+            string output = StartRunner.Run(device, ToHabitat +
+                "call SpiderAttributeGrid ButtonEvent_ScreenCondition\nwait 1\ncall ScreenConditionPopup CleanButton\nwait 1\n" +
+                "call SpiderAttributeGrid ButtonEvent_Conditions\nwait 1\ncall ConditionScreen IncreaseHumidity\n" +
+                "call ConditionScreen SetTemperature 30\ncall ConditionScreen FinishButton\nwait 1\npause\nquit\n", "--server", Offline);
+
+            At(output, "Screen clean complete");
+            At(output, "label UI Root/GameUI/ConditionScreen/TemperatureLevel: 30°C");
+            Assert.Equal(1220, Int(device, "Coins"));
+            JsonElement spider = Spider(device);
+            Assert.Equal(0, spider.GetProperty("m_ScreenCondition").GetDouble());
+            Assert.Equal(30, spider.GetProperty("m_Temp").GetDouble());
+            Assert.True(spider.GetProperty("m_Humidity").GetDouble() > 74);
+        }
+
+        [Fact]
+        public void SpeedingGrowthThenMoltingRaisesTheLifeStageAndSchedulesItsEnd()
+        {
+            string device = Keeper(12);
+            string output = StartRunner.Run(device, ToHabitat +
+                "call SpiderAttributeGrid ButtonEvent_GrowthLevel\nwait 1\ncall GrowthLevel SpeedGrowSpider\nwait 1\n" +
+                "call GrowthLevel MoltNowButton\nwait 1\npause\nquit\n", "--server", Offline);
+
+            int molt = At(output, "[UI]Spider Molting!");
+            At(output, "[Notification] scheduled #101 \"Molting_1\"", molt);
+            // Leaving the app schedules the care reminder (job B11).
+            At(output, "[Notification] scheduled #1 \"SpiderCare_1\"", molt);
+            // 12 gems and the 3 of the tutorial's level-up, less 10.
+            Assert.Equal(5, Int(device, "Gems"));
+            JsonElement spider = Spider(device);
+            Assert.Equal(2, spider.GetProperty("m_CurrentLifeStage").GetInt32());
+            Assert.True(spider.GetProperty("m_IsMolting").GetBoolean());
+        }
+
+        [Fact]
+        public void GemSpeedUpsAndCoinFeedingAreRefusedWithoutFunds()
+        {
+            string device = Keeper(5);
+            // A player already at level 5 with no coins (the tutorial's level-up pays no more).
+            EditPrefs(device, prefs => { prefs["Coins"] = "i:0"; prefs["Level"] = "i:5"; prefs["Exp"] = "i:2500"; });
+            string output = StartRunner.Run(device, ToHabitat +
+                "tap FOOD\nwait 1\ntap Food1\nwait 1\ncall SpiderAttributeGrid ButtonEvent_GrowthLevel\nwait 1\n" +
+                "call GrowthLevel SpeedGrowSpider\nwait 1\npause\nquit\n", "--server", Offline);
+
+            At(output, "[PlayerData] Not enough gems: 5 of 10.");
+            Assert.DoesNotContain("Spider Fed", output);
+            Assert.Equal(5, Int(device, "Gems"));
+            JsonElement spider = Spider(device);
+            Assert.False(spider.GetProperty("m_IsFeeding").GetBoolean());
+            Assert.Equal(0, spider.GetProperty("m_SpiderExp").GetInt32());
+        }
+    }
+}
