@@ -198,11 +198,16 @@ namespace Start
             Engine.RunFrames(2 + Engine.AfterTouchFrames);
             // NGUI's camera delivers the click to the touched widget: its OnClick message and its button's handlers.
             if (target == null || !target.activeInHierarchy) return;
-            target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-            UIButton button = target.GetComponent<UIButton>();
-            if (button != null && button.isEnabled) EventDelegate.Execute(button.onClick);
-            UIEventTrigger trigger = target.GetComponent<UIEventTrigger>();
-            if (trigger != null) EventDelegate.Execute(trigger.onClick);
+            try
+            {
+                target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                UIButton button = target.GetComponent<UIButton>();
+                if (button != null && button.isEnabled) EventDelegate.Execute(button.onClick);
+                UIEventTrigger trigger = target.GetComponent<UIEventTrigger>();
+                if (trigger != null) EventDelegate.Execute(trigger.onClick);
+            }
+            // As in the player, a handler's exception is logged and the game goes on.
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 }

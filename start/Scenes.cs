@@ -146,6 +146,12 @@ namespace Start
                             Link(sliding.GetComponent<TweenPosition>(), slider, "OnTweenComplete");
                         }
                         break;
+                    case "Temperament":
+                        // The info page's four spider poses, one shown per temperament.
+                        GameObject[] poses = new GameObject[4];
+                        for (int i = 0; i < poses.Length; i++) poses[i] = Child(script.gameObject, "Spider" + i);
+                        script.GetType().GetField("m_Spider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, poses);
+                        break;
                     case "GrowthLevelPopup":
                         // The growth page is the popup's content and shows with it.
                         Component growth = Field<Component>(script, "m_GrowthLevel");

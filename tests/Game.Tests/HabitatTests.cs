@@ -172,6 +172,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFlashMovieLoadsTheHabitatSceneAndItsCareCallbacksRun()
+        {
+            string device = StartRunner.NewDevice();
+            string output = StartRunner.Run(device,
+                "wait 3\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\nwait 1\nflash SetSpider MexicanRedknee\n" +
+                "flash LoadLevelByName SpiderUnlock\nwait 1\nflash OnTransitionInStart\nflash OnTransitionInEnd\nwait 2\n" +
+                "flash OnTransitionOutStart\nflash TriggerHumiditySpray\nflash SetNewTemperature 28\nflash RenameCurrentSpider\n" +
+                "answer Ok \"Sparky!\"\nwait 1\nquit\n", "--server", Offline, "--scene", "mainMenu");
+
+            // The curtains close on the menu, the movie reports them closed, the scene loads behind them and one
+            // movie (the first scene's, kept) opens them on the habitat's buttons.
+            int curtains = At(output, "flash> LoadNewMenu(SpiderUnlock)");
+            int loaded = At(output, "flash> SetLoadPercent(1)", curtains);
+            At(output, "flash> AddMenuButton(Back)", loaded);
+            Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(output, "Scaleform Cam.Start\\(\\) Called").Count);
+            // Spraying raises the humidity from half to 53%; the temperature is set; the prompt names the spider.
+            At(output, "flash> SetTempHumidData(53|Too Dry|50|Ideal|25)", loaded);
+            At(output, "Temperature value set: 28", loaded);
+            At(output, "flash> SetOverviewData(Sparky|Mexican Redknee|", loaded);
+        }
+
+        [Fact]
         public void GemSpeedUpsAndCoinFeedingAreRefusedWithoutFunds()
         {
             string device = Keeper(5);

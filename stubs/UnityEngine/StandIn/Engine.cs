@@ -96,6 +96,8 @@ namespace UnityEngine.StandIn
             foreach (Component c in deferred)
                 if (!c.m_Destroyed && c.gameObject.activeInHierarchy) Awaken(c);
             Broadcast("OnLevelWasLoaded", SceneIndex(name));
+            // What the new scene's objects destroyed as they woke (a copy of a kept object) is gone before any Start.
+            ProcessDestroyQueue();
         }
 
         internal static int SceneIndex(string name) { return s_Scenes.Keys.ToList().IndexOf(name); }
