@@ -20,11 +20,14 @@ namespace Start
             string[] parts = path.Split('/');
             if (parts.Length == 3 && parts[0] == "Spiders" && parts[2] == "SpiderDataBundle") return go => Bundle(go, parts[1]);
             if (parts.Length == 2 && parts[0] == "Habitats") return Habitat;
+            if (parts.Length == 2 && parts[0] == "Food2" && parts[1].EndsWith("Dead") && FoodKind(parts[1].Substring(0, parts[1].Length - 4)) != null) return DeadFood;
+            if (parts.Length == 2 && parts[0] == "Food2" && FoodKind(parts[1]) != null) return go => Food(go, FoodKind(parts[1]));
             switch (path)
             {
                 case "Spiders/SpiderUnlockCommon": return SpiderUnlockCommon;
                 case "Crates/Regular": return Crate;
                 case "DailyPrizeGame": return DailyPrizeGame;
+                case "Pickups/GenericPickup": return GenericPickup;
                 default: return null;
             }
         }
@@ -65,17 +68,21 @@ namespace Start
             spider.SetActive(false);
             controller.sceneSpider = spider.GetComponent<DeliverySpider>();
             Child(go, "DeliveryCamera", "CrateDeliveryCamera", "DeliveryCameraSettings");
+            Child(go, "FloorCollider", "BoxCollider", "DeliveryFloor");
             Child(go, "PickupEmitter", "PickupEmitter");
+            Child(go, "PickupTargetXP");
+            Child(go, "PickupTargetCurrency");
             Child(go, "RangeMarker", "RangeMarker");
             Child(go, "HumiditySprayer", "HumiditySprayer");
             Child(go, "ScreenCleaner", "ScreenCleaner");
             Child(go, "GooSplatter", "GooSplatter");
         }
 
-        /// <summary>A habitat: its floor, which the spider walks on and the food lands on.</summary>
+        /// <summary>A habitat: its floor, which the spider walks on and the food lands on (the controller's floor
+        /// collider, which it finds on waking, is in the common part).</summary>
         private static void Habitat(GameObject go)
         {
-            Child(go, "Floor", "BoxCollider", "DeliveryFloor").tag = "Floor";
+            Child(go, "Floor", "BoxCollider").tag = "Floor";
         }
 
         /// <summary>The delivery crate: the crate the player taps, its second stage and its ribbon.</summary>
@@ -103,6 +110,53 @@ namespace Start
                 slot.transform.position = new Vector3(i - 1f, 0f, 0f);
                 game.crates[i] = crate.GetComponent<DailyPrizeCrate>();
             }
+        }
+
+        /// <summary>A coin or XP pickup: the body it falls with, the collider a tap hits, its sound and fade, and the
+        /// billboard and the sprites it shows, its shadow, and the collider taps hit once it rests (on a child: a hit on it is a hit on the pickup's body).</summary>
+        private static void GenericPickup(GameObject go)
+        {
+            Pickup pickup = (Pickup)Add(go, "Pickup", "Rigidbody", "BoxCollider", "Animation", "AudioSource");
+            Child(go, "Billboard", "Billboard");
+            pickup.secondaryCollider = Child(go, "RestingCollider", "BoxCollider").GetComponent<BoxCollider>();
+            pickup.secondaryCollider.enabled = false;
+            pickup.shadowTransform = Child(go, "Shadow").transform;
+            pickup.innerSprites = Child(go, "Sprites", "MeshRenderer", "AnimatedPickupSprites").GetComponent<AnimatedPickupSprites>();
+            // Its sprite sheet: 4 by 4 frames (Pickup.Init starts each pickup on one of 16).
+            pickup.innerSprites.uvTileX = 4;
+            pickup.innerSprites.uvTileY = 4;
+        }
+
+        /// <summary>
+        /// How each food of the species' food lists moves once dropped (FoodData names them): flies and moths fly,
+        /// crickets and locusts hop, worms and caterpillars crawl as worms, roaches and beetles crawl.
+        /// </summary>
+        private static string FoodKind(string food)
+        {
+            switch (food)
+            {
+                case "Fly": case "Moth": return "FlyingFood";
+                case "Cricket": case "Locust": return "HoppingFood";
+                case "Silkworm": case "Mealworm": case "Caterpillar": return "WormFood";
+                case "Cockroach": case "StagBeetle": return "CrawlingFood";
+                default: return null;
+            }
+        }
+
+        /// <summary>A live food: the body it falls with, the collider the spider and the taps meet, its model's
+        /// animator, and for a flyer the part a tap on it hits.</summary>
+        private static void Food(GameObject go, string kind)
+        {
+            Add(go, "Rigidbody", "BoxCollider", "AudioSource");
+            Child(go, "Model", "Animator");
+            if (kind == "FlyingFood") Child(go, "Touchable", "FlyingFoodTouchable");
+            Add(go, kind);
+        }
+
+        /// <summary>What is left of a food once eaten: a tap clears it.</summary>
+        private static void DeadFood(GameObject go)
+        {
+            Add(go, "BoxCollider", "DeadFoodPickup");
         }
 
         private static GameObject Child(GameObject parent, string name, params string[] types)

@@ -191,17 +191,23 @@ namespace Start
         {
             GameObject target = GameObject.Find(objectName);
             if (target == null) { Console.WriteLine("tap: no active object named " + objectName); return; }
-            // A widget's touch is taken by NGUI's camera: the scene's raycasts find nothing under it.
+            // A widget's touch is taken by NGUI's camera: the game camera's raycasts find nothing under it.
             bool widget = target.GetComponent<UIWidget>() != null || target.GetComponent<UIButton>() != null || target.GetComponent<UIEventTrigger>() != null;
+            for (Transform t = target.transform; t != null && !widget; t = t.parent) widget = t.GetComponents<UIRoot>().Length > 0;
             Engine.Tap(widget ? null : target);
             Engine.RunFrames(2 + Engine.AfterTouchFrames);
             // NGUI's camera delivers the click to the touched widget: its OnClick message and its button's handlers.
             if (target == null || !target.activeInHierarchy) return;
-            target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-            UIButton button = target.GetComponent<UIButton>();
-            if (button != null && button.isEnabled) EventDelegate.Execute(button.onClick);
-            UIEventTrigger trigger = target.GetComponent<UIEventTrigger>();
-            if (trigger != null) EventDelegate.Execute(trigger.onClick);
+            try
+            {
+                target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                UIButton button = target.GetComponent<UIButton>();
+                if (button != null && button.isEnabled) EventDelegate.Execute(button.onClick);
+                UIEventTrigger trigger = target.GetComponent<UIEventTrigger>();
+                if (trigger != null) EventDelegate.Execute(trigger.onClick);
+            }
+            // As in the player, a handler's exception is logged and the game goes on.
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 }

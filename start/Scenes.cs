@@ -65,6 +65,9 @@ namespace Start
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<Animation>();
+            // Where the habitat camera looks from: above and in front of the tank, at its centre.
+            camera.transform.position = new Vector3(0f, 4.6f, -14.35f);
+            camera.transform.rotation = Quaternion.LookRotation(-camera.transform.position);
 
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
@@ -111,15 +114,7 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
-                        // The menu bar's buttons: the template's click runs its MenuBarButton's OnPress, and the grid holds
-                        // only the buttons the code adds (a placeholder grid would make up any button asked for by name).
-                        GameObject template = Field<GameObject>(script, "m_ButtonTemplate");
-                        UIGrid buttons = Field<UIGrid>(script, "m_ButtonGrid");
-                        if (template == null || buttons == null) break;
-                        template.GetComponent<UIButton>().onClick.Add(new EventDelegate(template.GetComponent<MenuBarButton>(), "OnPress"));
-                        script.GetType().GetField("m_ButtonGrid", BindingFlags.Instance | BindingFlags.NonPublic)
-                            .SetValue(script, Child(buttons.transform.parent.gameObject, buttons.name).AddComponent<UIGrid>());
-                        Object.Destroy(buttons.gameObject);
+                        if (script is MenuBar) MenuButtons(script);
                         break;
                     case "LoadingScreen":
                         Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
@@ -231,6 +226,39 @@ namespace Start
                         script.GetType().GetField("m_Currencies", BindingFlags.Instance | BindingFlags.NonPublic)
                             .SetValue(script, new[] { new Texture2D(1, 1) { name = "Gold" }, new Texture2D(1, 1) { name = "Gems" } });
                         break;
+                    case "SpiderAttributeGrid":
+                        // The health and mood icons each hold their sliding gem bar, which the scene shows closed.
+                        foreach (string attribute in new[] { "m_WellBeingButton", "m_MoodButton" })
+                        {
+                            GameObject button = Field<GameObject>(script, attribute);
+                            if (button == null) continue;
+                            AttributeGridBar slider = Child(button, "SlidingBar").AddComponent<AttributeGridBar>();
+                            Transform sliding = Field<Transform>(slider, "m_BarTransform");
+                            sliding.localPosition = new Vector3(-120f, 0f, 0f);
+                            Link(sliding.GetComponent<TweenPosition>(), slider, "OnTweenComplete");
+                        }
+                        break;
+                    case "Temperament":
+                        // The info page's four spider poses, one shown per temperament.
+                        GameObject[] poses = new GameObject[4];
+                        for (int i = 0; i < poses.Length; i++) poses[i] = Child(script.gameObject, "Spider" + i);
+                        script.GetType().GetField("m_Spider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, poses);
+                        break;
+                    case "GrowthLevelPopup":
+                        // The growth page is the popup's content and shows with it.
+                        Component growth = Field<Component>(script, "m_GrowthLevel");
+                        if (growth != null) growth.gameObject.SetActive(true);
+                        break;
+                    case "FoodPopup":
+                        // The popup's three food buttons show with it; a click on one feeds (or unlocks) its food.
+                        foreach (string food in new[] { "m_Food1", "m_Food2", "m_Food3" })
+                        {
+                            FoodButton button = Field<FoodButton>(script, food);
+                            if (button == null) continue;
+                            button.gameObject.SetActive(true);
+                            button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "ButtonEvent_FeedSpider"));
+                        }
+                        break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");
                         if (grid != null) grid.maxPerLine = 3;
@@ -268,6 +296,20 @@ namespace Start
                 adverts.adSpaces = new[] { "MainMenuVideo", "MainMenuInterstitial" }
                     .Select(name => new FFAdverts.AdSpaceData { name = name, androidID = name, size = AdvertSize.Fullscreen }).ToArray();
             }
+        }
+
+        /// <summary>
+        /// The menu bar's buttons: the grid it adds them to (empty at start, so the names the game gives are the
+        /// only ones in it) and the button template, whose click runs the button's callback (MenuBarButton.OnPress).
+        /// </summary>
+        private static void MenuButtons(MonoBehaviour bar)
+        {
+            FieldInfo grid = bar.GetType().GetField("m_ButtonGrid", BindingFlags.Instance | BindingFlags.NonPublic);
+            grid.SetValue(bar, Child(bar.gameObject, "ButtonGrid").AddComponent<UIGrid>());
+            GameObject template = Child(bar.gameObject, "ButtonTemplate");
+            MenuBarButton button = template.AddComponent<MenuBarButton>();
+            template.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "OnPress"));
+            bar.GetType().GetField("m_ButtonTemplate", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bar, template);
         }
 
         private static T Field<T>(object owner, string name) where T : class

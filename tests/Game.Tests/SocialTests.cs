@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -166,9 +167,14 @@ namespace Game.Tests
         {
             using (ServerRunner server = new ServerRunner())
             {
+                // The menus set the button up when they open again: here after the day's prize (yesterday's was taken).
                 string device = ReturningPlayer(server);
+                string file = Path.Combine(device, "PlayerPrefs.json");
+                JsonObject prefs = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+                prefs["LastRewardString"] = "s:" + DateTime.Today.AddDays(-1);
+                File.WriteAllText(file, prefs.ToJsonString());
                 string output = StartRunner.Run(device, "wait 8\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n"
-                    + "call StoreButton OnPress\nwait 5\ncall AdButton ButtonEvent_WatchAdvert\nwait 1\nquit\n", "--server", server.Address);
+                    + "tap DailyPrizeCrate2\nwait 5\ncall DailyPopup StopPopup\nwait 3\ncall AdButton ButtonEvent_WatchAdvert\nwait 1\nquit\n", "--server", server.Address);
 
                 int shown = At(output, "label UI Root/MenuUI/AdButton/RewardText: +5");
                 int played = At(output, "FFVungle: video shown for space MainMenuVideo and played to its end.", shown);

@@ -99,6 +99,8 @@ namespace UnityEngine.StandIn
             // anything starts.
             ProcessDestroyQueue();
             Broadcast("OnLevelWasLoaded", SceneIndex(name));
+            // What the new scene's objects destroyed as they woke (a copy of a kept object) is gone before any Start.
+            ProcessDestroyQueue();
         }
 
         internal static int SceneIndex(string name) { return s_Scenes.Keys.ToList().IndexOf(name); }
