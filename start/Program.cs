@@ -20,6 +20,7 @@ namespace Start
     ///   swipe &lt;x1&gt; &lt;y1&gt; &lt;x2&gt; &lt;y2&gt; [frames]  a one-finger touch moving between two screen points (0-1 across)
     ///   drag &lt;object name&gt; &lt;x1&gt; &lt;y1&gt; &lt;x2&gt; &lt;y2&gt; [frames]  the same, on that object (raycasts hit it)
     ///   key &lt;KeyCode&gt;                   a key pressed and released (the device's back key is Escape)
+    ///   slide &lt;object name&gt; &lt;value&gt;     the user moves that slider to a value (0 to 1)
     ///   answer &lt;button&gt; [text...]        the user's answer to the oldest open dialog (native or SDK)
     ///   frames &lt;n&gt;, wait &lt;seconds&gt;, pause, resume, quit (also at the end of input)
     /// Options: --data DIR (the device's data folder), --server HOST:PORT (the game server), --scene NAME.
@@ -84,6 +85,7 @@ namespace Start
                 case "swipe": Swipe(null, rest); return true;
                 case "drag": if (rest.Length >= 5) Swipe(rest[0], rest.Skip(1).ToArray()); else Console.WriteLine("drag: needs <object> <x1> <y1> <x2> <y2>"); return true;
                 case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest[0], true)); Engine.RunFrames(2); return true;
+                case "slide": if (rest.Length >= 2) Slide(rest[0], float.Parse(rest[1], CultureInfo.InvariantCulture)); else Console.WriteLine("slide: needs <object> <value>"); return true;
                 case "answer": if (!Dialogs.Answer(rest)) Console.WriteLine("answer: no dialog is open"); return true;
                 default: Console.WriteLine("unknown input: " + words[0]); return true;
             }
@@ -185,6 +187,16 @@ namespace Start
                 .Select(t => new Vector2((p[0] + (p[2] - p[0]) * t) * Screen.width, (p[1] + (p[3] - p[1]) * t) * Screen.height)).ToArray();
             Engine.Touch(points, target);
             Engine.RunFrames(frames + Engine.AfterTouchFrames);
+        }
+
+        /// <summary>The user moves a slider (NGUI's UISlider, a scroll bar) on that object to a value from 0 to 1.</summary>
+        private static void Slide(string objectName, float value)
+        {
+            GameObject target = GameObject.Find(objectName);
+            UIProgressBar bar = target == null ? null : target.GetComponent<UIProgressBar>();
+            if (bar == null) { Console.WriteLine("slide: no active slider named " + objectName); return; }
+            bar.value = value;
+            Engine.RunFrames(1);
         }
 
         private static void Tap(string objectName)

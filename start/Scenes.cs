@@ -93,6 +93,10 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
+                        // Each menu-bar button (a copy of the template) runs its callback when clicked.
+                        GameObject template = script is MenuBar ? Field<GameObject>(script, "m_ButtonTemplate") : null;
+                        if (template != null)
+                            (template.GetComponent<UIButton>() ?? template.AddComponent<UIButton>()).onClick.Add(new EventDelegate(template.GetComponent<MenuBarButton>(), "OnPress"));
                         break;
                     case "LoadingScreen":
                         Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
@@ -126,6 +130,15 @@ namespace Start
                             Component part = Field<Component>(script, reward);
                             if (part != null) part.transform.parent = Child(script.gameObject, part.name + "Group").transform;
                         }
+                        break;
+                    case "SettingsPopup":
+                        Component page = Field<Component>(script, "m_Settings");
+                        if (page != null) page.gameObject.SetActive(true);
+                        break;
+                    case "SettingsPage":
+                        // Each on/off slider reports its changes to the page.
+                        foreach (string row in new[] { "ChildLock", "Music" })
+                            script.transform.FindChild(row).gameObject.AddComponent<UISlider>().onChange.Add(new EventDelegate(script, "Update" + row));
                         break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");

@@ -1,5 +1,5 @@
 // Stand-in for NGUI: UIProgressBar and the bars built on it, UISlider and UIScrollBar. They keep their value
-// (0 to 1) and run onChange each time it changes.
+// (0 to 1) and run onChange each time it changes while the bar is active (as NGUI does).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,7 +17,7 @@ public class UIProgressBar : MonoBehaviour
             float v = Mathf.Clamp01(value);
             if (v == mValue) return;
             mValue = v;
-            EventDelegate.Execute(onChange);
+            if (enabled && gameObject.activeInHierarchy) EventDelegate.Execute(onChange);
         }
     }
 }

@@ -104,13 +104,14 @@ namespace UnityEngine.StandIn
         {
             if (!go.m_IsPlaceholder || go.m_Destroyed || !typeof(Component).IsAssignableFrom(type)) return null;
             Type concrete = Concrete(type);
-            return concrete.IsAbstract ? null : go.AddComponent(concrete);
+            return concrete.IsAbstract ? null : go.FindComponent(concrete) ?? go.AddComponent(concrete);
         }
 
-        /// <summary>A child the code asks a placeholder object for by name: added blank.</summary>
+        /// <summary>A child the code asks a placeholder object for by name: added blank. A grid or table holds only the
+        /// children the code puts in it (a lookup there asks whether the code has added one).</summary>
         public static Transform MissingChild(Transform parent, string name)
         {
-            if (!parent.gameObject.m_IsPlaceholder) return null;
+            if (!parent.gameObject.m_IsPlaceholder || parent.gameObject.m_Components.Any(c => c.GetType().Name == "UIGrid" || c.GetType().Name == "UITable")) return null;
             GameObject child = new GameObject(name, parent.gameObject.m_IsAsset);
             child.m_IsPlaceholder = true;
             child.transform.AttachTo(parent);
