@@ -1,4 +1,7 @@
+using System;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -21,6 +24,27 @@ namespace Game.Tests
             File.WriteAllText(file, File.ReadAllText(file).Replace("\"" + key + "\": \"" + from + "\"", "\"" + key + "\": \"" + to + "\""));
         }
 
+        /// <summary>
+        /// A player with an opened spider (the first crate smashed and the spider named), who has since finished the
+        /// tutorial and was last on two hours ago.
+        /// </summary>
+        private static string PlayerAwayTwoHours()
+        {
+            string device = StartRunner.NewDevice();
+            StartRunner.Run(device, Launch + "tap MexicanRedkneePolaroid\nwait 5\ntap Crate\nwait 8\ncall GoalComplete ActivateRewards\n"
+                + "call GoalCompletePopup StopPopup\nwait 2\ncall CrateDeliveryController TriggerRename\nanswer Ok Fluffy\nwait 1\npause\nquit\n", "--server", Offline);
+            SetPref(device, "TutorialComplete", "s:False", "s:True");
+            string lastOn = StartRunner.Pref(device, "LastOnTimeString");
+            DateTime away = DateTime.ParseExact(lastOn, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture).AddHours(-2);
+            SetPref(device, "LastOnTimeString", "s:" + lastOn, "s:" + away.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
+            return device;
+        }
+
+        private static float SpiderValue(string device, string field)
+        {
+            return float.Parse(Regex.Match(StartRunner.Pref(device, "MexicanRedknee"), "\"" + field + "\":([0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
+        }
+
         [Fact]
         public void NgSettingsSaveTheSlidersAndCopyTheIdAndTheNextLaunchShowsThem()
         {
@@ -41,6 +65,37 @@ namespace Game.Tests
 
             Assert.Contains("label UI Root/MenuUI/SettingsPopup/Settings/ChildLock/Description: Child lock is on.", second);
             Assert.Equal("False", StartRunner.Pref(device, "MusicActive"));
+        }
+
+        [Fact]
+        public void ReturningDecaysTheSpiderAndPauseAndTheBackKeySaveIt()
+        {
+            string device = PlayerAwayTwoHours();
+            float played = float.Parse(StartRunner.Pref(device, "TotalTimePlayed"), CultureInfo.InvariantCulture);
+
+            string output = StartRunner.Run(device, Launch + "pause\nresume\nkey Escape\nanswer OK\nframes 7\nquit\n", "--server", Offline);
+
+            // Mood and health fall by the decay per minute (at the spider's temperature) over the time away.
+            float perMinute = SpiderAttributeData.GetNewDecayMinute(25, new[] { 24, 28 });
+            foreach (string field in new[] { "m_Mood", "m_Health" })
+            {
+                float minutes = (75 - SpiderValue(device, field)) / perMinute;
+                Assert.InRange(minutes, 120f, 126f);
+            }
+            Assert.True(float.Parse(StartRunner.Pref(device, "TotalTimePlayed"), CultureInfo.InvariantCulture) > played);
+            Assert.Contains("[Notification] scheduled #1 \"SpiderCare_1\"", output);
+            // The back key asks before quitting; OK saves and quits (the lines after it are not read).
+            Assert.Contains("NativeDialogs: \"Quit\": Close the application? [OK] [Cancel]", output);
+            Assert.DoesNotContain("> frames 7", output);
+        }
+
+        [Fact]
+        public void TheBackKeyDuringTheTutorialAsksNothing()
+        {
+            string output = StartRunner.Run(StartRunner.NewDevice(), Launch + "key Escape\nframes 7\nquit\n", "--server", Offline);
+
+            Assert.DoesNotContain("Close the application?", output);
+            Assert.Contains("> frames 7", output);
         }
 
         [Fact]
