@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -36,8 +37,9 @@ namespace Start
             camera.AddComponent<Camera>();
             Add(camera, "ScaleformCam");
             Add(new GameObject("FacebookController"), "RSPCore");
+            // A manager that stays across loads (FFAdverts) is not brought again by a later scene.
             foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts" })
-                Add(new GameObject(manager), manager);
+                if (manager != "FFAdverts" || Object.FindObjectOfType<FFAdverts>() == null) Add(new GameObject(manager), manager);
             // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
@@ -69,6 +71,9 @@ namespace Start
                 "LocalisationManager", "SpidersStoreManager", "BrivaRo.Store.SpidersIAPManager", "SpidersMetrics", "FFAdverts",
                 "TextAssetManager", "FFAudioPoolManager", "GameLoader" })
                 Add(new GameObject(manager.Substring(manager.LastIndexOf('.') + 1)), manager);
+            // The advert spaces the game names (FFAdverts' inspector list): the menu's video and interstitial.
+            Object.FindObjectOfType<FFAdverts>().adSpaces = new[] { "MainMenuVideo", "MainMenuInterstitial" }
+                .Select(space => new FFAdverts.AdSpaceData { name = space, size = AdvertSize.Fullscreen }).ToArray();
             SceneSettings(uiRoot);
         }
 
@@ -93,10 +98,9 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
-                        // Each menu-bar button (a copy of the template) runs its callback when clicked.
-                        GameObject template = script is MenuBar ? Field<GameObject>(script, "m_ButtonTemplate") : null;
-                        if (template != null)
-                            (template.GetComponent<UIButton>() ?? template.AddComponent<UIButton>()).onClick.Add(new EventDelegate(template.GetComponent<MenuBarButton>(), "OnPress"));
+                        // Each menu-bar button and swap-bar tile (a copy of the template) runs its handler when clicked.
+                        if (script is MenuBar) Template(script, "m_ButtonTemplate", typeof(MenuBarButton), "OnPress");
+                        if (script is SpiderSwapBar) Template(script, "m_TileTemplate", typeof(SpiderSwapButton), "ButtonEvent_GoToSpider");
                         break;
                     case "LoadingScreen":
                         Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
@@ -157,6 +161,20 @@ namespace Start
         private static void Link(UITweener tween, MonoBehaviour target, string method)
         {
             if (tween != null) tween.onFinished.Add(new EventDelegate(target, method));
+        }
+
+        /// <summary>
+        /// A template the script copies: kept in an inactive holder (it stays still; its copies are active), with a
+        /// button whose click runs the method of the template's component of that type.
+        /// </summary>
+        private static void Template(MonoBehaviour owner, string field, Type type, string method)
+        {
+            GameObject template = Field<GameObject>(owner, field);
+            if (template == null) return;
+            GameObject holder = Child(owner.gameObject, "Templates");
+            holder.SetActive(false);
+            template.transform.parent = holder.transform;
+            (template.GetComponent<UIButton>() ?? template.AddComponent<UIButton>()).onClick.Add(new EventDelegate((MonoBehaviour)template.GetComponent(type), method));
         }
 
         private static GameObject Child(GameObject parent, string name)

@@ -25,15 +25,22 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A player with an opened spider (the first crate smashed and the spider named), who has since finished the
-        /// tutorial and was last on two hours ago.
+        /// A player with an opened spider (the first crate smashed and the spider named Fluffy), who has since finished
+        /// the tutorial.
         /// </summary>
-        private static string PlayerAwayTwoHours()
+        private static string PlayerPastTheTutorial()
         {
             string device = StartRunner.NewDevice();
             StartRunner.Run(device, Launch + "tap MexicanRedkneePolaroid\nwait 5\ntap Crate\nwait 8\ncall GoalComplete ActivateRewards\n"
                 + "call GoalCompletePopup StopPopup\nwait 2\ncall CrateDeliveryController TriggerRename\nanswer Ok Fluffy\nwait 1\npause\nquit\n", "--server", Offline);
             SetPref(device, "TutorialComplete", "s:False", "s:True");
+            return device;
+        }
+
+        /// <summary>That player, last on two hours ago.</summary>
+        private static string PlayerAwayTwoHours()
+        {
+            string device = PlayerPastTheTutorial();
             string lastOn = StartRunner.Pref(device, "LastOnTimeString");
             DateTime away = DateTime.ParseExact(lastOn, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture).AddHours(-2);
             SetPref(device, "LastOnTimeString", "s:" + lastOn, "s:" + away.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
@@ -96,6 +103,53 @@ namespace Game.Tests
 
             Assert.DoesNotContain("Close the application?", output);
             Assert.Contains("> frames 7", output);
+        }
+
+        [Fact]
+        public void NgNavigationSwapsHabitatsAndGoesBackToTheRosterAndThroughTheStore()
+        {
+            string device = PlayerPastTheTutorial();
+            // A second spider (bought, its crate smashed, named), then from its habitat: the swap bar's tile for Fluffy,
+            // BACK to the roster, the store and BACK again.
+            string output = StartRunner.Run(device, Launch + "tap BlueFangPolaroid\nwait 5\ntap Crate\nwait 8\ncall CrateDeliveryController TriggerRename\n"
+                + "answer Ok Bluey\nwait 2\ntap Fluffy\nwait 5\npause\nresume\ntap BACK\nwait 5\ncall StoreButton OnPress\nwait 5\ntap BACK\nwait 5\n"
+                + "tap MexicanRedkneePolaroid\nquit\n", "--server", Offline);
+
+            int swapped = output.IndexOf("Init with bundle started.", output.IndexOf("> tap Fluffy"));
+            Assert.True(swapped > 0, "the swap loads a habitat");
+            Assert.Contains("SpiderCondition {Species=MexicanRedknee", output.Substring(swapped));
+            int roster = output.IndexOf("label UI Root/MenuUI/RosterMenu/Grid/BlueFangPolaroid/Label: Bluey", output.IndexOf("> tap BACK"));
+            Assert.True(roster > 0, "BACK shows the roster");
+            int store = output.IndexOf("label UI Root/MenuUI/StoreMenu/Grid/Gems01/Quantity: x10", roster);
+            Assert.True(store > 0, "the store button opens the store");
+            Assert.Contains("[UI]Spider Clicked: FluffyOpened", output.Substring(store));
+            // Each unload saved the spiders: Bluey is opened in the saved state.
+            Assert.Contains("\"m_IsOpened\":true", StartRunner.Pref(device, "BlueFang"));
+        }
+
+        /// <summary>The movie's curtain callbacks around a scene change: closed, then open.</summary>
+        private const string Curtains = "flash OnTransitionInStart\nflash OnTransitionInEnd\nwait 1\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\n";
+
+        [Fact]
+        public void SfScenesChangeBehindTheCurtainsAndTheMovieShowsEachMenu()
+        {
+            string output = StartRunner.Run(StartRunner.NewDevice(), "wait 3\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\n"
+                + "flash SetSpider MexicanRedknee\nflash LoadLevelByName SpiderUnlock false\nflash LoadLevelByName ARScene false\n" + Curtains
+                + "flash LoadLevelByName ARScene false\n" + Curtains + "flash MenuBarButtonPressed Back\nquit\n",
+                "--scene", "mainMenu", "--server", Offline);
+
+            // The curtains close on the main menu; a second change asked for meanwhile is ignored.
+            int closing = output.IndexOf("flash> LoadNewMenu(SpiderUnlock)");
+            Assert.True(closing > 0);
+            int toAr = output.IndexOf("flash> LoadNewMenu(AR)");
+            Assert.True(toAr > output.IndexOf("> flash OnTransitionOutEnd", closing), "the AR change waits for the curtains");
+            // Behind closed curtains the habitat scene loads (its camera finds the movie already there), then its menu shows.
+            int loaded = output.IndexOf("flash> SetLoadPercent(1)", closing);
+            Assert.True(loaded > 0 && loaded < toAr);
+            Assert.Contains("flash> AddMenuButton(Back)", output.Substring(loaded, toAr - loaded));
+            Assert.DoesNotContain("CreateGameHud() running", output.Substring(loaded));
+            // In AR, Back during the tutorial offers to skip it.
+            Assert.Contains("flash> ShowTutorialSkipPopup(NO)", output.Substring(toAr));
         }
 
         [Fact]

@@ -361,6 +361,9 @@ namespace UnityEngine.StandIn
                     string scene = s_PendingScene;
                     s_PendingScene = null;
                     LoadScene(scene);
+                    // What the new scene's objects destroyed in their Awake (duplicate singletons) goes with the
+                    // loading frame: it never starts.
+                    ProcessDestroyQueue();
                 }
             }
             finally
