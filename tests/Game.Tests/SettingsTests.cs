@@ -153,6 +153,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SfFullResetAsksFirstAndOnOkWipesGoalsTutorialAndPlayer()
+        {
+            string device = StartRunner.NewDevice();
+            string output = StartRunner.Run(device, "wait 3\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\nflash DebugBoostXP\n"
+                + "flash DebugBoostGems\nflash RequestFullReset\nanswer Cancel\nflash RequestPlayerStatsData stats\n"
+                + "flash RequestFullReset\nanswer OK\nflash RequestPlayerStatsData stats\nflash RequestQuestData quests\nflash SendXP\nquit\n",
+                "--scene", "mainMenu", "--server", Offline);
+
+            Assert.Contains("NativeDialogs: \"Reset\": Are you sure you want to reset all player data?", output);
+            // Cancel keeps the level and the currency; OK starts the player over and saves the new player.
+            int cancelled = output.IndexOf("> answer Cancel");
+            int confirmed = output.IndexOf("> answer OK");
+            Assert.Contains("flash> ProcessStatsData(3|Arachnid Amateur Grade 1|0|1|0 days 0 hours 0 mins.|500|50)", output.Substring(cancelled, confirmed - cancelled));
+            string after = output.Substring(confirmed);
+            Assert.Contains("Full Reset confirmed.", after);
+            Assert.Contains("flash> ProcessStatsData(1|Arachnid Amateur Grade 1|0|0|0 days 0 hours 0 mins.|0|0)", after);
+            Assert.Contains("flash> ProcessGoalData(Reveal your first creepy arachnid", after);
+            Assert.Contains("flash> UpdateExperienceLevel(1|0|250)", after);
+            Assert.Equal("1", StartRunner.Pref(device, "PlayerStats_Level"));
+            Assert.Equal("0", StartRunner.Pref(device, "PlayerStats_Gold"));
+            Assert.True(File.Exists(Path.Combine(device, "1.2.1", "GoalData_0.xml")), "the reset saves the fresh data");
+        }
+
+        [Fact]
         public void SfOptionsPanelShowsTheMuteChildLockAndQualityChoices()
         {
             string output = StartRunner.Run(StartRunner.NewDevice(), "wait 3\nflash MenuBarButtonPressed Settings\nflash SetOptionsPanel popup false\n"
