@@ -1,10 +1,13 @@
 // Stand-in for Prime31's Play Game Services plugin (PlayGameServices): sign-in signs in one local player (fixed id and
 // name); achievements the game unlocks or increments are kept for the run; cloud (app state) data saved with
-// setStateData is kept in memory for the run and given back by stateDataForKey/loadCloudDataForKey. Prints each call.
+// setStateData is the signed-in player's, kept in the data folder (the device's Google account, which the Google Play
+// Games plugin signs in too) and given back by stateDataForKey/loadCloudDataForKey. Prints each call.
 // Results are announced through GPGManager's events, at once.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 
 public static class PlayGameServices
 {
@@ -13,7 +16,6 @@ public static class PlayGameServices
 
     private static bool s_SignedIn;
     private static readonly Dictionary<string, GPGAchievementMetadata> s_Achievements = new Dictionary<string, GPGAchievementMetadata>();
-    private static readonly Dictionary<int, string> s_CloudData = new Dictionary<int, string>();
 
     public static bool isSignedIn()
     {
@@ -100,13 +102,17 @@ public static class PlayGameServices
     public static void setStateData(string data, int key)
     {
         Debug.Log("[PlayGameServices] setStateData(key " + key + ", " + (data == null ? 0 : data.Length) + " chars)");
-        s_CloudData[key] = data;
+        if (!AccountSignedIn)
+        {
+            return;
+        }
+        Directory.CreateDirectory(Path.GetDirectoryName(SlotFile(key)));
+        File.WriteAllText(SlotFile(key), data ?? "");
     }
 
     public static string stateDataForKey(int key)
     {
-        string data;
-        s_CloudData.TryGetValue(key, out data);
+        string data = AccountSignedIn && File.Exists(SlotFile(key)) ? File.ReadAllText(SlotFile(key)) : null;
         Debug.Log("[PlayGameServices] stateDataForKey(" + key + "): " + (data == null ? "none" : data.Length + " chars"));
         return data;
     }
@@ -114,14 +120,13 @@ public static class PlayGameServices
     public static void loadCloudDataForKey(int key, bool useRemoteDataForConflictResolution)
     {
         Debug.Log("[PlayGameServices] loadCloudDataForKey(" + key + ", " + useRemoteDataForConflictResolution + ")");
-        string data;
-        if (!s_SignedIn)
+        if (!AccountSignedIn)
         {
             GPGManager.OnLoadCloudDataForKeyFailed("not signed in");
         }
-        else if (s_CloudData.TryGetValue(key, out data) && data != null)
+        else if (File.Exists(SlotFile(key)))
         {
-            GPGManager.OnLoadCloudDataForKeySucceeded(key, data);
+            GPGManager.OnLoadCloudDataForKeySucceeded(key, File.ReadAllText(SlotFile(key)));
         }
         else
         {
@@ -132,13 +137,25 @@ public static class PlayGameServices
     public static void deleteCloudDataForKey(int key, bool useRemoteDataForConflictResolution)
     {
         Debug.Log("[PlayGameServices] deleteCloudDataForKey(" + key + ", " + useRemoteDataForConflictResolution + ")");
-        s_CloudData.Remove(key);
+        if (AccountSignedIn) File.Delete(SlotFile(key));
     }
 
     public static void clearCloudDataForKey(int key, bool useRemoteDataForConflictResolution)
     {
         Debug.Log("[PlayGameServices] clearCloudDataForKey(" + key + ", " + useRemoteDataForConflictResolution + ")");
-        s_CloudData.Remove(key);
+        if (AccountSignedIn) File.Delete(SlotFile(key));
+    }
+
+    /// <summary>The device's Google account is signed in, through this plugin or through the Google Play Games plugin.</summary>
+    private static bool AccountSignedIn
+    {
+        get { return s_SignedIn || (Social.Active is GooglePlayGames.PlayGamesPlatform && Social.localUser.authenticated); }
+    }
+
+    /// <summary>The file in the data folder that holds the local player's saved data of that slot.</summary>
+    private static string SlotFile(int key)
+    {
+        return Path.Combine(Application.persistentDataPath, "PlayGameServices", LocalPlayerId, "slot" + key + ".txt");
     }
 
     private static void SignInLocalPlayer()

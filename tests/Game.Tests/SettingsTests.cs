@@ -176,6 +176,64 @@ namespace Game.Tests
             Assert.True(File.Exists(Path.Combine(device, "1.2.1", "GoalData_0.xml")), "the reset saves the fresh data");
         }
 
+        /// <summary>
+        /// A device whose Scaleform run signed in to Google Play and saved (the full reset saves through the legacy save
+        /// code, which uploads to the player's Google Play save), then had the app reinstalled: its data is gone but the
+        /// account's saves stay, and the new install has its own file key. Returns the first install's key and the new one.
+        /// </summary>
+        private static int[] UploadThenReinstall(string device)
+        {
+            StartRunner.Run(device, "wait 3\nflash MenuBarButtonPressed googlePlay\nflash RequestFullReset\nanswer OK\nquit\n",
+                "--scene", "mainMenu", "--server", Offline);
+            int oldKey = int.Parse(StartRunner.Pref(device, "Guard"));
+            int newKey = oldKey % 254 + 1;
+            foreach (string entry in Directory.GetFileSystemEntries(device))
+                if (Path.GetFileName(entry) != "PlayGameServices")
+                {
+                    if (Directory.Exists(entry)) Directory.Delete(entry, true); else File.Delete(entry);
+                }
+            File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{ \"Guard\": \"i:" + newKey + "\" }");
+            return new[] { oldKey, newKey };
+        }
+
+        [Theory]
+        [InlineData("ButtonEvent_CloudDataButton", true)]
+        [InlineData("ButtonEvent_LocalDataButton", false)]
+        public void AnOldGooglePlaySaveBesideALocalSaveIsOfferedAndTheChoiceApplies(string button, bool cloud)
+        {
+            string device = StartRunner.NewDevice();
+            int[] keys = UploadThenReinstall(device);
+            // The new install saved on its own (offline, not signed in), an hour before this launch.
+            StartRunner.Run(device, "wait 3\nflash RequestFullReset\nanswer OK\nquit\n", "--scene", "mainMenu", "--server", Offline);
+            string saved = StartRunner.Pref(device, "localTimeStamp");
+            string earlier = DateTime.ParseExact(saved, "dd/MM/yyyy H:mm:ss", CultureInfo.InvariantCulture).AddHours(-1)
+                .ToString("dd/MM/yyyy H:mm:ss", CultureInfo.InvariantCulture);
+            SetPref(device, "localTimeStamp", "s:" + saved, "s:" + earlier);
+
+            string output = StartRunner.Run(device, "wait 5\ncall OldCloudConflictPopup " + button + "\nwait 3\nquit\n", "--server", Offline);
+
+            Assert.Contains("label UI Root/UI/OldCloudConflictPopup/Header: Save Conflict", output);
+            Assert.Contains("label UI Root/UI/OldCloudConflictPopup/CloudGrid/DataItemTemplate(Clone)/DataText", output);
+            Assert.Contains("label UI Root/MenuUI/WelcomeMessage/Title: Welcome!", output.Substring(output.IndexOf("> call OldCloudConflictPopup")));
+            // Taking the cloud save takes its file key as well; the launch checks the Google save only once.
+            Assert.Equal((cloud ? keys[0] : keys[1]).ToString(), StartRunner.Pref(device, "Guard"));
+            Assert.Equal("True", StartRunner.Pref(device, "AttemptedGoogleLoad"));
+        }
+
+        [Fact]
+        public void AnOldGooglePlaySaveLoadsWithoutAskingOnADeviceWithNoSave()
+        {
+            string device = StartRunner.NewDevice();
+            int[] keys = UploadThenReinstall(device);
+
+            string output = StartRunner.Run(device, "wait 5\nquit\n", "--server", Offline);
+
+            Assert.Contains("[IntroVideo]Data hase been loaded from the cloud.", output);
+            Assert.Contains("No local data so defaulting to cloud data", output);
+            Assert.DoesNotContain("label UI Root/UI/OldCloudConflictPopup", output);
+            Assert.Equal(keys[0].ToString(), StartRunner.Pref(device, "Guard"));
+        }
+
         [Fact]
         public void SfOptionsPanelShowsTheMuteChildLockAndQualityChoices()
         {
