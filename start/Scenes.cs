@@ -38,8 +38,9 @@ namespace Start
             camera.AddComponent<Camera>();
             Add(camera, "ScaleformCam");
             Add(new GameObject("FacebookController"), "RSPCore");
+            // A manager that stays across loads (FFAdverts) is not brought again by a later scene.
             foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts" })
-                Add(new GameObject(manager), manager);
+                if (manager != "FFAdverts" || Object.FindObjectOfType<FFAdverts>() == null) Add(new GameObject(manager), manager);
             // What the shared Facebook code (VelreLorFacebook) reaches: the user store, the player's currency, the popups
             // and their text.
             foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager" })
@@ -114,7 +115,9 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
-                        if (script is MenuBar) MenuButtons(script);
+                        // Each menu-bar button and swap-bar tile (a copy of the template) runs its handler when clicked.
+                        if (script is MenuBar) Template(script, "m_ButtonTemplate", typeof(MenuBarButton), "OnPress");
+                        if (script is SpiderSwapBar) Template(script, "m_TileTemplate", typeof(SpiderSwapButton), "ButtonEvent_GoToSpider");
                         break;
                     case "LoadingScreen":
                         Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
@@ -259,6 +262,11 @@ namespace Start
                             button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "ButtonEvent_FeedSpider"));
                         }
                         break;
+                    case "SettingsPage":
+                        // Each on/off slider reports its changes to the page.
+                        foreach (string row in new[] { "ChildLock", "Music" })
+                            script.transform.FindChild(row).gameObject.AddComponent<UISlider>().onChange.Add(new EventDelegate(script, "Update" + row));
+                        break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");
                         if (grid != null) grid.maxPerLine = 3;
@@ -298,20 +306,6 @@ namespace Start
             }
         }
 
-        /// <summary>
-        /// The menu bar's buttons: the grid it adds them to (empty at start, so the names the game gives are the
-        /// only ones in it) and the button template, whose click runs the button's callback (MenuBarButton.OnPress).
-        /// </summary>
-        private static void MenuButtons(MonoBehaviour bar)
-        {
-            FieldInfo grid = bar.GetType().GetField("m_ButtonGrid", BindingFlags.Instance | BindingFlags.NonPublic);
-            grid.SetValue(bar, Child(bar.gameObject, "ButtonGrid").AddComponent<UIGrid>());
-            GameObject template = Child(bar.gameObject, "ButtonTemplate");
-            MenuBarButton button = template.AddComponent<MenuBarButton>();
-            template.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "OnPress"));
-            bar.GetType().GetField("m_ButtonTemplate", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bar, template);
-        }
-
         private static T Field<T>(object owner, string name) where T : class
         {
             FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -348,6 +342,20 @@ namespace Start
         private static void Link(UITweener tween, MonoBehaviour target, string method)
         {
             if (tween != null) tween.onFinished.Add(new EventDelegate(target, method));
+        }
+
+        /// <summary>
+        /// A template the script copies: kept in an inactive holder (it stays still; its copies are active), with a
+        /// button whose click runs the method of the template's component of that type.
+        /// </summary>
+        private static void Template(MonoBehaviour owner, string field, Type type, string method)
+        {
+            GameObject template = Field<GameObject>(owner, field);
+            if (template == null) return;
+            GameObject holder = Child(owner.gameObject, "Templates");
+            holder.SetActive(false);
+            template.transform.parent = holder.transform;
+            (template.GetComponent<UIButton>() ?? template.AddComponent<UIButton>()).onClick.Add(new EventDelegate((MonoBehaviour)template.GetComponent(type), method));
         }
 
         private static GameObject Child(GameObject parent, string name)

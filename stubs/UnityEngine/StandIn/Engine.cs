@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop (not a UnityEngine type): keeps the live objects, calls the
-// MonoBehaviour messages in Unity's order, runs frames at a fixed time step, destroys objects at the end of a frame
+// MonoBehaviour messages in Unity's order, runs frames at a fixed time step, destroys objects after the update loop of a frame
 // and loads the scenes that the start registers. The start (start/) drives it.
 using System;
 using System.Collections.Generic;
@@ -99,8 +99,6 @@ namespace UnityEngine.StandIn
             // anything starts.
             ProcessDestroyQueue();
             Broadcast("OnLevelWasLoaded", SceneIndex(name));
-            // What the new scene's objects destroyed as they woke (a copy of a kept object) is gone before any Start.
-            ProcessDestroyQueue();
         }
 
         internal static int SceneIndex(string name) { return s_Scenes.Keys.ToList().IndexOf(name); }
@@ -355,6 +353,8 @@ namespace UnityEngine.StandIn
                 Invokes.Run();
                 Coroutines.RunUpdatePhase();
                 CallAll("LateUpdate", true);
+                // Objects destroyed this frame go after the update loop, before rendering and the end of the frame.
+                ProcessDestroyQueue();
                 foreach (Camera camera in FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToList()) camera.Render();
                 CallAll("OnGUI", true);
                 InEndOfFrame = true;
