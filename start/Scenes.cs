@@ -70,6 +70,18 @@ namespace Start
                 "TextAssetManager", "FFAudioPoolManager", "GameLoader" })
                 Add(new GameObject(manager.Substring(manager.LastIndexOf('.') + 1)), manager);
             SceneSettings(uiRoot);
+            AdSpaces();
+        }
+
+        /// <summary>The advert spaces FFAdverts's inspector lists: the two the game shows, named as the ad priority sectors.</summary>
+        private static void AdSpaces()
+        {
+            FFAdverts adverts = Object.FindObjectOfType<FFAdverts>();
+            adverts.adSpaces = new[]
+            {
+                new FFAdverts.AdSpaceData { name = "MainMenuVideo", size = AdvertSize.Fullscreen },
+                new FFAdverts.AdSpaceData { name = "MainMenuInterstitial", size = AdvertSize.Fullscreen },
+            };
         }
 
         /// <summary>
@@ -126,6 +138,23 @@ namespace Start
                             Component part = Field<Component>(script, reward);
                             if (part != null) part.transform.parent = Child(script.gameObject, part.name + "Group").transform;
                         }
+                        break;
+                    case "StoreUI":
+                        // A store tile's button begins the purchase of its item.
+                        foreach (string template in new[] { "m_TileTemplate", "m_SpiderWranglerTemplate" })
+                        {
+                            GameObject tile = Field<GameObject>(script, template);
+                            if (tile != null) tile.GetComponent<UIButton>().onClick.Add(new EventDelegate(tile.GetComponent<StoreBar>(), "ButtonEvent_BeginPurchase"));
+                        }
+                        break;
+                    case "BoughtPopup":
+                        // The flying currency's two textures, gold then gems (blank art).
+                        script.GetType().GetField("m_Currencies", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .SetValue(script, new[] { new Texture2D(1, 1) { name = "Gold" }, new Texture2D(1, 1) { name = "Gems" } });
+                        break;
+                    case "ARUI":
+                        // The AR screen wakes with the scene and waits hidden until the game goes to AR.
+                        script.gameObject.SetActive(false);
                         break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");

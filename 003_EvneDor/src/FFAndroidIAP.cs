@@ -61,8 +61,7 @@ public class FFAndroidIAP
 		}
 		else
 		{
-			Debug.LogError("FFAndroidIAP: no billing service for Android target " + BuildConfig.instance.androidTarget + ", purchases are unavailable.");
-			return;
+			_store = new FFGooglePlayPurchase();
 		}
 
 		_store.AddListeners();

@@ -1,7 +1,9 @@
 // Stand-in for Unity IAP / Google Play billing: the store answers unpaid. Initialisation succeeds with the products
-// the game defines (without prices); a purchase fails as not paid (PaymentDeclined); a restore finds nothing. Only a
-// test may mark a product paid, with UnityPurchasing.SetPaidForTest; the next purchase of it then succeeds once.
-// Answers come at once, through the game's IStoreListener.
+// the game defines (without prices); a purchase fails as not paid (PaymentDeclined); a restore finds only the
+// non-consumables this account owns. Only a test may mark a product paid, with UnityPurchasing.SetPaidForTest; the
+// next purchase of it then succeeds once, and a paid non-consumable is owned (a restore delivers it). Initialisation
+// answers at once; purchases and restores answer on the next frame, as a store answers after its own dialog, through
+// the game's IStoreListener.
 using System;
 using System.Collections.Generic;
 
@@ -10,6 +12,7 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         private static readonly Dictionary<string, int> s_PaidForTest = new Dictionary<string, int>();
+        private static readonly HashSet<string> s_Owned = new HashSet<string>();
 
         /// <summary>
         /// Connects to the store with the builder's products; fails with NoProductsAvailable when there are none.
@@ -56,6 +59,19 @@ namespace UnityEngine.Purchasing
             }
             return false;
         }
+
+        /// <summary>A non-consumable the account owns: bought here, or paid by a test (which a restore then takes).</summary>
+        internal static bool Owns(ProductDefinition definition)
+        {
+            if (definition.type != ProductType.NonConsumable) return false;
+            if (!s_Owned.Contains(definition.id) && TakePaid(definition.id)) s_Owned.Add(definition.id);
+            return s_Owned.Contains(definition.id);
+        }
+
+        internal static void Bought(ProductDefinition definition)
+        {
+            if (definition.type == ProductType.NonConsumable) s_Owned.Add(definition.id);
+        }
     }
 
     /// <summary>The connected store: its products, purchases and the Google Play extension.</summary>
@@ -63,10 +79,12 @@ namespace UnityEngine.Purchasing
     {
         private readonly IStoreListener m_Listener;
         private readonly ProductCollection m_Products;
+        private readonly List<ProductDefinition> m_Definitions;
 
         public StandInStore(IStoreListener listener, List<ProductDefinition> definitions)
         {
             m_Listener = listener;
+            m_Definitions = definitions;
             List<Product> products = new List<Product>();
             foreach (ProductDefinition definition in definitions)
             {
@@ -85,19 +103,20 @@ namespace UnityEngine.Purchasing
             if (product == null || m_Products.WithID(product.definition.id) != product)
             {
                 Debug.Log("[Billing] InitiatePurchase: unknown product, purchase fails");
-                m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
+                StandIn.Engine.NextUpdate(() => m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
                 return;
             }
 
             if (UnityPurchasing.TakePaid(product.definition.id))
             {
                 Debug.Log("[Billing] InitiatePurchase(" + product.definition.id + "): paid by the test, purchase succeeds");
-                m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
+                UnityPurchasing.Bought(product.definition);
+                StandIn.Engine.NextUpdate(() => m_Listener.ProcessPurchase(new PurchaseEventArgs(product)));
                 return;
             }
 
             Debug.Log("[Billing] InitiatePurchase(" + product.definition.id + "): not paid, purchase fails");
-            m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+            StandIn.Engine.NextUpdate(() => m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
         }
 
         public T GetExtension<T>() where T : IStoreExtension
@@ -105,13 +124,20 @@ namespace UnityEngine.Purchasing
             return (T)(object)this;
         }
 
+        /// <summary>Delivers each owned non-consumable through ProcessPurchase, then reports the restore done.</summary>
         public void RestoreTransactions(Action<bool> callback)
         {
-            Debug.Log("[Billing] RestoreTransactions: no purchases found");
-            if (callback != null)
+            List<Product> owned = new List<Product>();
+            foreach (ProductDefinition definition in m_Definitions)
             {
-                callback(true);
+                if (UnityPurchasing.Owns(definition)) owned.Add(m_Products.WithID(definition.id));
             }
+            Debug.Log("[Billing] RestoreTransactions: " + (owned.Count == 0 ? "no purchases found" : "restoring " + string.Join(", ", owned.ConvertAll(p => p.definition.id))));
+            StandIn.Engine.NextUpdate(() =>
+            {
+                foreach (Product product in owned) m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
+                if (callback != null) callback(true);
+            });
         }
     }
 }

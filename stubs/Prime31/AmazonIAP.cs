@@ -1,7 +1,7 @@
 // Stand-in for Prime31's Amazon In-App Purchasing plugin (AmazonIAP): the store holds no catalogue, so an item data
 // request reports every SKU unavailable, and a purchase fails as unpaid. Only a test may mark a SKU paid, with
 // SetPaidForTest; the next purchase of that SKU then succeeds once. Results are announced through AmazonIAPManager's
-// events, at once.
+// events: item data at once, a purchase's result on the next frame (after the store's own dialog).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,11 +23,11 @@ public static class AmazonIAP
         {
             s_PaidForTest[sku] = paid - 1;
             Debug.Log("[AmazonIAP] initiatePurchaseRequest(" + sku + "): paid by the test, purchase succeeds");
-            AmazonIAPManager.OnPurchaseSuccessful(new AmazonReceipt(sku));
+            UnityEngine.StandIn.Engine.NextUpdate(() => AmazonIAPManager.OnPurchaseSuccessful(new AmazonReceipt(sku)));
             return;
         }
         Debug.Log("[AmazonIAP] initiatePurchaseRequest(" + sku + "): not paid, purchase fails");
-        AmazonIAPManager.OnPurchaseFailed("FAILED");
+        UnityEngine.StandIn.Engine.NextUpdate(() => AmazonIAPManager.OnPurchaseFailed("FAILED"));
     }
 
     public static void Log(string message)

@@ -29,6 +29,12 @@ namespace Game.Tests
         /// <summary>Runs the start on that data folder with the typed lines; returns what it printed.</summary>
         public static string Run(string dataDir, string input, params string[] options)
         {
+            return Run(dataDir, input, null, options);
+        }
+
+        /// <summary>The same, with these environment variables set for the start's process.</summary>
+        public static string Run(string dataDir, string input, System.Collections.Generic.IDictionary<string, string> environment, params string[] options)
+        {
             ProcessStartInfo info = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardInput = true,
@@ -37,6 +43,7 @@ namespace Game.Tests
                 UseShellExecute = false,
             };
             info.ArgumentList.Add(typeof(Start.Program).Assembly.Location);
+            if (environment != null) foreach (var pair in environment) info.Environment[pair.Key] = pair.Value;
             info.ArgumentList.Add("--data");
             info.ArgumentList.Add(dataDir);
             foreach (string option in options) info.ArgumentList.Add(option);
