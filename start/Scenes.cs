@@ -36,8 +36,9 @@ namespace Start
             camera.AddComponent<Camera>();
             Add(camera, "ScaleformCam");
             Add(new GameObject("FacebookController"), "RSPCore");
-            foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts" })
+            foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts", "SalesController" })
                 Add(new GameObject(manager), manager);
+            foreach (FFAdverts adverts in Object.FindObjectsOfType<FFAdverts>()) AdSpaces(adverts);
             // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
@@ -70,13 +71,12 @@ namespace Start
                 "TextAssetManager", "FFAudioPoolManager", "GameLoader" })
                 Add(new GameObject(manager.Substring(manager.LastIndexOf('.') + 1)), manager);
             SceneSettings(uiRoot);
-            AdSpaces();
+            AdSpaces(Object.FindObjectOfType<FFAdverts>());
         }
 
         /// <summary>The advert spaces FFAdverts's inspector lists: the two the game shows, named as the ad priority sectors.</summary>
-        private static void AdSpaces()
+        private static void AdSpaces(FFAdverts adverts)
         {
-            FFAdverts adverts = Object.FindObjectOfType<FFAdverts>();
             adverts.adSpaces = new[]
             {
                 new FFAdverts.AdSpaceData { name = "MainMenuVideo", size = AdvertSize.Fullscreen },
@@ -105,6 +105,10 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
+                        // A menu bar button's click runs the action it was added with.
+                        GameObject button = Field<GameObject>(script, "m_ButtonTemplate");
+                        if (button != null && script.GetType().Name == "MenuBar")
+                            button.GetComponent<UIButton>().onClick.Add(new EventDelegate(button.GetComponent<MenuBarButton>(), "OnPress"));
                         break;
                     case "LoadingScreen":
                         Link(Field<UITweener>(script, "m_LeftPanel"), script, "FadeComplete");
@@ -117,6 +121,18 @@ namespace Start
                             Component part = Field<Component>(script, hud);
                             if (part != null) part.gameObject.SetActive(true);
                         }
+                        // The currency rain sits in a group whose render queue the popups set in front of or behind them.
+                        Component rain = Field<Component>(script, "m_CurrencyRain");
+                        if (rain != null)
+                        {
+                            rain.transform.parent = Child(script.gameObject, "CurrencyRainQueue").transform;
+                            rain.transform.parent.gameObject.AddComponent<RenderQueueModifier>();
+                        }
+                        break;
+                    case "ConvertPopup":
+                    case "SettingsPopup":
+                        Component page = Field<Component>(script, script.GetType().Name == "ConvertPopup" ? "m_ConvertGems" : "m_Settings");
+                        if (page != null) page.gameObject.SetActive(true);
                         break;
                     case "GoalCompletePopup":
                         Component goal = Field<Component>(script, "m_GoalComplete");

@@ -5,11 +5,16 @@ using UnityEngine;
 /// </summary>
 public static class Generic
 {
-    /// <summary>Destroys every child object of the transform.</summary>
+    /// <summary>
+    /// Destroys every child object of the transform. The children leave it at once, so that new
+    /// children added this frame under the same names (a menu bar's buttons) are not taken for them.
+    /// </summary>
     public static void DestroyChildren(Transform lParent)
     {
-        foreach (Transform lChild in lParent)
+        for (int i = lParent.childCount - 1; i >= 0; i--)
         {
+            Transform lChild = lParent.GetChild(i);
+            lChild.parent = null;
             Object.Destroy(lChild.gameObject);
         }
     }

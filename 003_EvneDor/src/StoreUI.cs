@@ -336,6 +336,13 @@ public class StoreUI : ParchmentMenu
             lPayout = lGemPayout.decryptedGems;
         }
 
+        // With the child lock on, no real-money purchase is made; the popup closes the fade panel.
+        if (lCostData != null && SingletonMonoBehaviour<User>.Instance.GetBool(User.m_ChildLockActive))
+        {
+            SingletonMonoBehaviour<MenuUI>.Instance.ChildLockPopup.StartPopup();
+            return;
+        }
+
         SpidersStoreManager.Instance.Purchase(lStoreItem, new StoreManagerBase.SuccessHandler( lStoreItem2 =>
         {
             PurchaseFadePanelOut();

@@ -11,6 +11,8 @@ namespace Game.Tests
     {
         private const string Menu = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n";
         private const string Store = Menu + "call StoreButton OnPress\nwait 3\n";
+        // The cloud sync the menu runs once a minute, then quit.
+        private const string Sync = "wait 61\nquit\n";
 
         /// <summary>
         /// A device whose save (the game's own PlayerPrefs keys) is a player past the tutorial at that level, with
@@ -54,14 +56,15 @@ namespace Game.Tests
             using (ServerRunner server = new ServerRunner())
             {
                 string device = PlayerPastTutorial(5, 100, 3);
-                string output = RunPaid(device, Store + "tap Gems01\nwait 2\ntap Gems01\nwait 2\nquit\n", new[] { "rss_gems_00" }, "--server", server.Address);
+                string output = RunPaid(device, Store + "tap Gems02\nwait 2\ntap Gems02\nwait 2\n" + Sync, new[] { "rss_gems_01" }, "--server", server.Address);
 
-                // The first gem bundle pays twice its 10 gems (the popup names the bundle's 10); the second purchase,
+                // The first gem bundle pays twice its 25 gems (the popup names the bundle's 25); the second purchase,
                 // not paid, grants nothing.
                 int goal = At(output, "[GoalSystem] Goal complete: FirstGemPurchase");
-                int bought = At(output, "label UI Root/UI/BoughtPopup/BoughtTweener/Text: 10 gems added!", goal);
-                At(output, "[Billing] InitiatePurchase(rss_gems_00): not paid, purchase fails", bought);
-                Assert.Equal("23", StartRunner.Pref(device, "Gems"));
+                int bought = At(output, "label UI Root/UI/BoughtPopup/BoughtTweener/Text: 25 gems added!", goal);
+                At(output, "[Billing] InitiatePurchase(rss_gems_01): not paid, purchase fails", bought);
+                Assert.Equal("53", StartRunner.Pref(device, "Gems"));
+                Assert.Equal(53, server.Document("User").GetProperty("Gems").GetInt32());
             }
         }
     }

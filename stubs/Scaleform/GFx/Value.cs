@@ -39,6 +39,12 @@ namespace Scaleform.GFx
             return member;
         }
 
+        /// <summary>Gives the member of that name this data (the Flash object a typed flash line describes).</summary>
+        internal void SetMemberData(string name, object data)
+        {
+            GetMember(name).m_Data = data;
+        }
+
         /// <summary>The value as a string; an undefined value gives the empty string.</summary>
         public string GetString()
         {

@@ -1,6 +1,7 @@
 // Stand-in for Scaleform (Autodesk Scaleform for Unity): the Flash movie calling the game (not a Scaleform type). The
 // start delivers a typed line `flash <Method> [args...]` through Call; the movie's registration callback goes the
-// same way. Each call reaches a public instance method of the live movie by name, as ExternalInterface calls do.
+// same way. Each call reaches a public instance method of the live movie by name, as ExternalInterface calls do; an
+// argument written {name=value,...} is a Flash object with those members.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -101,6 +102,27 @@ namespace Scaleform.StandIn
             return null;
         }
 
+        /// <summary>
+        /// A Flash object written {name=value,name=value}: its members hold true/false as booleans, numbers as numbers
+        /// and anything else as text.
+        /// </summary>
+        private static Value FlashObject(Movie movie, string text)
+        {
+            Value obj = new Value(null, null, movie.GetID());
+            foreach (string pair in text.Substring(1, text.Length - 2).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                string name = (eq < 0 ? pair : pair.Substring(0, eq)).Trim();
+                string data = eq < 0 ? string.Empty : pair.Substring(eq + 1).Trim();
+                bool flag;
+                double number;
+                if (bool.TryParse(data, out flag)) obj.SetMemberData(name, flag);
+                else if (double.TryParse(data, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) obj.SetMemberData(name, number);
+                else obj.SetMemberData(name, data);
+            }
+            return obj;
+        }
+
         private static bool TryConvert(Movie movie, string text, Type type, out object value)
         {
             value = null;
@@ -111,7 +133,7 @@ namespace Scaleform.StandIn
             }
             if (type == typeof(Value))
             {
-                value = new Value(null, text, movie.GetID());
+                value = text.StartsWith("{") && text.EndsWith("}") ? FlashObject(movie, text) : new Value(null, text, movie.GetID());
                 return true;
             }
             if (type == typeof(bool))

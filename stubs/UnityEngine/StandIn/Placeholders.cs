@@ -92,6 +92,8 @@ namespace UnityEngine.StandIn
             "UIButton", "UIEventTrigger", "UISpriteAnimation", "UITweener", "SpringPanel"
         };
 
+        private static readonly HashSet<string> s_Layouts = new HashSet<string> { "UIGrid", "UITable" };
+
         private static bool IsPart(Type t)
         {
             for (Type b = t; b != null && b != typeof(MonoBehaviour) && b != typeof(Behaviour) && b != typeof(Component); b = b.BaseType)
@@ -107,10 +109,11 @@ namespace UnityEngine.StandIn
             return concrete.IsAbstract ? null : go.AddComponent(concrete);
         }
 
-        /// <summary>A child the code asks a placeholder object for by name: added blank.</summary>
+        /// <summary>A child the code asks a placeholder object for by name: added blank. A layout's (grid's or table's)
+        /// children are the ones the code puts in it, so none is made up for it.</summary>
         public static Transform MissingChild(Transform parent, string name)
         {
-            if (!parent.gameObject.m_IsPlaceholder) return null;
+            if (!parent.gameObject.m_IsPlaceholder || parent.gameObject.m_Components.Any(c => c is MonoBehaviour && s_Layouts.Contains(c.GetType().Name))) return null;
             GameObject child = new GameObject(name, parent.gameObject.m_IsAsset);
             child.m_IsPlaceholder = true;
             child.transform.AttachTo(parent);
