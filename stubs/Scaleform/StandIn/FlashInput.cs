@@ -104,7 +104,7 @@ namespace Scaleform.StandIn
 
         /// <summary>
         /// A Flash object written {name=value,name=value}: its members hold true/false as booleans, numbers as numbers
-        /// and anything else as text.
+        /// and anything else as text; a dotted name (bar0.itemID) is a member of a member.
         /// </summary>
         private static Value FlashObject(Movie movie, string text)
         {
@@ -113,12 +113,18 @@ namespace Scaleform.StandIn
             {
                 int eq = pair.IndexOf('=');
                 string name = (eq < 0 ? pair : pair.Substring(0, eq)).Trim();
+                Value owner = obj;
+                for (int dot = name.IndexOf('.'); dot >= 0; dot = name.IndexOf('.'))
+                {
+                    owner = owner.GetMember(name.Substring(0, dot));
+                    name = name.Substring(dot + 1);
+                }
                 string data = eq < 0 ? string.Empty : pair.Substring(eq + 1).Trim();
                 bool flag;
                 double number;
-                if (bool.TryParse(data, out flag)) obj.SetMemberData(name, flag);
-                else if (double.TryParse(data, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) obj.SetMemberData(name, number);
-                else obj.SetMemberData(name, data);
+                if (bool.TryParse(data, out flag)) owner.SetMemberData(name, flag);
+                else if (double.TryParse(data, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) owner.SetMemberData(name, number);
+                else owner.SetMemberData(name, data);
             }
             return obj;
         }
