@@ -33,6 +33,10 @@ public class FFGooglePlayPurchase : IAndroidStore, IStoreListener
         UnityPurchasing.Initialize(this, builder);
     }
 
+    /// <summary>
+    /// Unity IAP answers through this store itself (its IStoreListener), so there are no events to
+    /// subscribe to or leave.
+    /// </summary>
     public void AddListeners()
     {
     }

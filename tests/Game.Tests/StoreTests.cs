@@ -154,6 +154,7 @@ namespace Game.Tests
                 At(output, "flash> UpdateCurrency(450|1)", doubler);
                 At(output, "[Billing] RestoreTransactions: no purchases found", doubler);
                 Assert.Equal("50", StartRunner.Pref(device, "PlayerStats_Gold"));
+                Assert.DoesNotContain("grant debug purchase", output);
 
                 // The first gems bought are doubled: 25 gems give 50.
                 string gems = RunPaid(StartRunner.NewDevice(), FlashSkip + "flash MakeStorePurchase GemBundle2 false\nwait 1\nquit\n",
@@ -297,6 +298,8 @@ namespace Game.Tests
                 // Back on the roster, the Robot costs its sale price of 60 gems.
                 int robot = At(output, "[Flurry] logEvent Spider Purchased {Species=Robot}", discount);
                 At(output, "label UI Root/UI/CurrencyButton/GemText: 10", robot);
+                // Pressing the store button in the store scrolls to the sale item.
+                Assert.DoesNotContain("Exception", output);
                 Assert.Equal("True", Spider(device, "Robot", "m_IsBought"));
             }
         }
