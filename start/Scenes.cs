@@ -39,7 +39,7 @@ namespace Start
             Add(camera, "ScaleformCam");
             Add(new GameObject("FacebookController"), "RSPCore");
             // A manager that stays across loads (FFAdverts) is not brought again by a later scene.
-            foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts" })
+            foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts", "SalesController" })
                 if (manager != "FFAdverts" || Object.FindObjectOfType<FFAdverts>() == null) Add(new GameObject(manager), manager);
             // What the shared Facebook code (VelreLorFacebook) reaches: the user store, the player's currency, the popups
             // and their text.
@@ -148,7 +148,8 @@ namespace Start
                         break;
                     case "SettingsPopup":
                     case "LevelUpPopup":
-                        Component page = Field<Component>(script, script is SettingsPopup ? "m_Settings" : "m_LevelUp");
+                    case "ConvertPopup":
+                        Component page = Field<Component>(script, script is SettingsPopup ? "m_Settings" : script is LevelUpPopup ? "m_LevelUp" : "m_ConvertGems");
                         if (page != null) page.gameObject.SetActive(true);
                         break;
                     case "GoalComplete":
@@ -220,9 +221,12 @@ namespace Start
                         foreach (string screen in new[] { "Connect", "Waiting", "Facebook" }) friends.transform.FindChild(screen).tag = "DoNotShow";
                         break;
                     case "StoreUI":
-                        // A store tile: its click starts the purchase.
-                        GameObject tile = Field<GameObject>(script, "m_TileTemplate");
-                        if (tile != null) tile.GetComponent<UIButton>().onClick.Add(new EventDelegate(tile.GetComponent<StoreBar>(), "ButtonEvent_BeginPurchase"));
+                        // A store tile's button begins the purchase of its item.
+                        foreach (string template in new[] { "m_TileTemplate", "m_SpiderWranglerTemplate" })
+                        {
+                            GameObject tile = Field<GameObject>(script, template);
+                            if (tile != null) tile.GetComponent<UIButton>().onClick.Add(new EventDelegate(tile.GetComponent<StoreBar>(), "ButtonEvent_BeginPurchase"));
+                        }
                         break;
                     case "BoughtPopup":
                         // The particles' textures: gold, then gems (blank art).
