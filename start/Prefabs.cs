@@ -24,6 +24,10 @@ namespace Start
             {
                 case "Spiders/SpiderUnlockCommon": return SpiderUnlockCommon;
                 case "Crates/Regular": return Crate;
+                case "Teleporter": return Teleporter;
+                case "ARScenePrefab":
+                case "ARPack": return ARScene;
+                case "Crates/RegularAR": return ARCrates;
                 default: return null;
             }
         }
@@ -69,12 +73,13 @@ namespace Start
             Child(go, "HumiditySprayer", "HumiditySprayer");
             Child(go, "ScreenCleaner", "ScreenCleaner");
             Child(go, "GooSplatter", "GooSplatter");
+            // The floor the controller finds in its Awake, before the habitat is added.
+            Child(go, "Floor", "BoxCollider", "DeliveryFloor").tag = "Floor";
         }
 
-        /// <summary>A habitat: its floor, which the spider walks on and the food lands on.</summary>
+        /// <summary>A habitat: its art only (the floor the spider walks on is the common part's).</summary>
         private static void Habitat(GameObject go)
         {
-            Child(go, "Floor", "BoxCollider", "DeliveryFloor").tag = "Floor";
         }
 
         /// <summary>The delivery crate: the crate the player taps, its second stage and its ribbon.</summary>
@@ -82,6 +87,80 @@ namespace Start
         {
             GameObject crate = Child(go, "Crate", "BoxCollider", "Animation", "AudioSource", "DeliveryCrate1");
             Child(crate, "Ribbon", "CrateRibbon");
+        }
+
+        /// <summary>
+        /// The teleporter the habitat spider leaves through for AR: its grow and shrink clips sit on the parent of the
+        /// teleporter itself (whose animation's events show the spiral, hide the spider and change the scene).
+        /// </summary>
+        private static void Teleporter(GameObject go)
+        {
+            go.AddComponent<Animation>();
+            Child(go, "Teleporter", "Animation", "DeliveryCollectionTeleporter");
+        }
+
+        /// <summary>
+        /// The AR scene: the AR camera (Vuforia's behaviour), the user-defined target builder, the controller, the
+        /// pointer to an off-screen spider, the shadow caster, and the target template the controller copies for each
+        /// target it builds. The template holds, inactive until its target is found, the delivery target (the spider
+        /// and its crate group) in its shrinking container, the floor the spider walks on and the tap marker.
+        /// </summary>
+        private static void ARScene(GameObject go)
+        {
+            GameObject camera = Child(go, "ARCamera", "Camera", "Vuforia.VuforiaBehaviour");
+            GameObject builder = Child(go, "UserDefinedTargetBuilder", "Vuforia.UserDefinedTargetBuildingBehaviour");
+            GameObject template = Child(go, "UserDefinedTarget", "Vuforia.ImageTargetBehaviour", "ARTargetLostAndFound");
+            GameObject container = Child(template, "TargetContainer", "Animation");
+            GameObject delivery = Child(container, "DeliveryTarget", "AudioSource", "Animation");
+            ARCrateSwapper swapper = (ARCrateSwapper)Add(Child(delivery, "CrateGroup", "Animation"), "ARCrateSwapper");
+            Crates(swapper.gameObject, swapper);
+            ARSpider spider = (ARSpider)Add(Child(delivery, "ARSpider", "BoxCollider"), "ARSpider", "SwipeDetector");
+            ARDeliveryTarget target = (ARDeliveryTarget)Add(delivery, "ARDeliveryTarget");
+            Point(target, "crateGroup", swapper);
+            Point(target, "spider", spider);
+            Child(template, "Floor", "BoxCollider", "ARFloor");
+            Child(template, "TargetMarker", "MeshRenderer", "TargetMarker");
+            foreach (Transform part in template.transform) part.gameObject.SetActive(false);
+            Child(go, "PointToSpider", "PointToSpider");
+            GameObject shadow = Child(go, "Shadow", "Camera", "CharacterShadowAlt");
+            ARTestController controller = (ARTestController)Add(Child(go, "ARController"), "ARTestController");
+            Point(controller, "qcarBehaviour", camera.GetComponent<Vuforia.VuforiaBehaviour>());
+            Point(controller, "targetBuilder", builder.GetComponent<Vuforia.UserDefinedTargetBuildingBehaviour>());
+            Point(controller, "imageTargetTemplate", template.GetComponent<Vuforia.ImageTargetBehaviour>());
+            Point(controller, "shadow", shadow.GetComponent<CharacterShadowAlt>());
+            Point(controller, "swapper", swapper);
+        }
+
+        /// <summary>A special spider's AR crates, which the crate swapper puts in place of the scene's.</summary>
+        private static void ARCrates(GameObject go)
+        {
+            Crates(go, null);
+        }
+
+        /// <summary>The AR crate pair: the crate the player taps and its exploding second stage.</summary>
+        private static void Crates(GameObject go, ARCrateSwapper swapper)
+        {
+            DeliveryCrate2 second = (DeliveryCrate2)Add(Child(go, "Crate_Secondary", "Animation"), "DeliveryCrate2");
+            GameObject primary = Child(go, "Crate_Primary", "BoxCollider", "Animation", "AudioSource");
+            DeliveryCrate3 crate = (DeliveryCrate3)Add(primary, "DeliveryCrate3");
+            Child(primary, "Ribbon", "CrateRibbon");
+            Point(crate, "stage2Crate", second);
+            if (swapper == null) return;
+            Point(swapper, "crate1", crate);
+            Point(swapper, "crate2", second);
+        }
+
+        /// <summary>
+        /// Points a serialised field at a part of the prefab; the blank placeholder the engine made for it when the
+        /// component was added is taken out of the prefab.
+        /// </summary>
+        private static void Point(Component owner, string field, UnityEngine.Object value)
+        {
+            System.Reflection.FieldInfo f = owner.GetType().GetField(field);
+            UnityEngine.Object old = f.GetValue(owner) as UnityEngine.Object;
+            f.SetValue(owner, value);
+            GameObject blank = old is Component ? ((Component)old).gameObject : old as GameObject;
+            if (blank != null && old != value && blank.transform.parent == owner.transform) blank.transform.parent = null;
         }
 
         private static GameObject Child(GameObject parent, string name, params string[] types)

@@ -50,6 +50,7 @@ namespace Start
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<Animation>();
+            Add(camera, "DelayedScreenshot"); // the photos are taken as the game camera renders
 
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
@@ -126,6 +127,17 @@ namespace Start
                             Component part = Field<Component>(script, reward);
                             if (part != null) part.transform.parent = Child(script.gameObject, part.name + "Group").transform;
                         }
+                        break;
+                    case "ARUI":
+                        // The AR and camera buttons bounce when clicked; the end of the bounce takes the action.
+                        foreach (string button in new[] { "m_ARButton", "m_CamButton" })
+                        {
+                            GameObject part = Field<GameObject>(script, button);
+                            if (part != null) part.GetComponent<UIButton>().onClick.Add(new EventDelegate(part.GetComponent<TweenScale>(), "PlayForward"));
+                        }
+                        // The camera button is the screenshot screen's own.
+                        GameObject cam = Field<GameObject>(script, "m_CamButton"), shot = Field<GameObject>(script, "m_ScreenshotScene");
+                        if (cam != null && shot != null) cam.transform.parent = shot.transform;
                         break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");

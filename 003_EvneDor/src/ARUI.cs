@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// AR screen controller: menu bars, tutorial video, screenshot mode and the AR play-time, streak
-/// and photo goals.
+/// AR screen controller: menu bars, tutorial video, screenshot mode and the AR play-time and
+/// streak goals (the photo goal is counted by ARTestController when the photo is saved).
 /// </summary>
 public class ARUI : SingletonMonoBehaviour<ARUI>
 {
@@ -262,7 +262,6 @@ public class ARUI : SingletonMonoBehaviour<ARUI>
         UI.Instance.MenuBar.gameObject.SetActive(true);
         m_ScreenshotScene.transform.FindChild("CamButton").gameObject.SetActive(true);
         m_ScreenshotScene.SetActive(false);
-        GoalSystem.instance.ModifyObjectiveValue("TAKE_PHOTO", 1, true);
     }
     #endregion
 }

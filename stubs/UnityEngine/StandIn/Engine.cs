@@ -350,6 +350,8 @@ namespace UnityEngine.StandIn
                 Invokes.Run();
                 Coroutines.RunUpdatePhase();
                 CallAll("LateUpdate", true);
+                // As in Unity, objects destroyed in the frame's update are gone before it renders.
+                ProcessDestroyQueue();
                 foreach (Camera camera in FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToList()) camera.Render();
                 CallAll("OnGUI", true);
                 InEndOfFrame = true;

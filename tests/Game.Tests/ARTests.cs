@@ -1,0 +1,138 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>AR, photos, replays and the toy-box scan (jobs E1-E4) from the start, in the NGUI game and the Flash scenes.</summary>
+    public class ARTests
+    {
+        /// <summary>The launch up to the roster.</summary>
+        private const string Launch = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n";
+
+        /// <summary>
+        /// The habitat and the AR button: the spider, at the centre, leaves through the teleporter, whose animation
+        /// ends by changing the scene (its event delivered by name: the stand-in animation sends none).
+        /// </summary>
+        private const string ToAR = Launch + "tap MexicanRedkneePolaroid\nwait 5\ncall HabitatARButton ButtonEvent_GoToAR\nwait 1\n"
+            + "call DeliveryCollectionTeleporter TriggerHide\nwait 5\n";
+
+        /// <summary>The goal popup: each reward revealed, then closed.</summary>
+        private const string CloseGoal = "call GoalComplete ActivateRewards\ncall GoalComplete ActivateRewards\n"
+            + "call GoalComplete ActivateRewards\ncall GoalCompletePopup StopPopup\nwait 1\n";
+
+        private static int At(string output, string line, int from = 0)
+        {
+            int index = output.IndexOf(line, from, StringComparison.Ordinal);
+            Assert.True(index >= 0, "missing: " + line);
+            return index;
+        }
+
+        private static string Yesterday
+        {
+            get { return DateTime.Today.AddDays(-1).ToString("MM/dd/yyyy 00:00:00", CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>
+        /// A player who has raised the first spider: a first run to the roster, then the save written through the game's
+        /// own keys (the spider grown up and opened, with no name yet so it waits in the middle of its habitat; the
+        /// tutorial done; the level its XP gives; the two growth goals done; the last AR visit yesterday).
+        /// </summary>
+        private static string AdultSpiderDevice(ServerRunner server, int lifeStage = 3, bool arTutorialDone = true)
+        {
+            string device = StartRunner.NewDevice();
+            StartRunner.Run(device, Launch + "quit\n", "--server", server.Address);
+            string file = Path.Combine(device, "PlayerPrefs.json");
+            JsonObject prefs = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+            JsonObject spider = JsonNode.Parse(prefs["MexicanRedknee"].GetValue<string>().Substring(2)).AsObject();
+            spider["m_CurrentLifeStage"] = lifeStage;
+            spider["m_IsOpened"] = true;
+            spider["m_FirstTimeDelivery"] = false;
+            prefs["MexicanRedknee"] = "s:" + spider.ToJsonString();
+            prefs["TutorialComplete"] = "s:True";
+            prefs["ARTutorialComplete"] = "s:" + arTutorialDone;
+            prefs["LastARString"] = "s:" + Yesterday;
+            prefs["Level"] = "i:8";
+            prefs["Exp"] = "i:7000";
+            prefs["GoalDataXML"] = prefs["GoalDataXML"].GetValue<string>().Replace("<completedGoals />",
+                "<completedGoals><string>MoltJuvenile-MexicanRedknee</string><string>MoltFull-MexicanRedknee</string></completedGoals>");
+            File.WriteAllText(file, prefs.ToJsonString());
+            return device;
+        }
+
+        [Fact]
+        public void AdultSpiderGoesToARIsPlacedOnTheScannedTargetEarnsItsTimeAndComesBack()
+        {
+            using (ServerRunner server = new ServerRunner())
+            {
+                string device = AdultSpiderDevice(server);
+                // The AR button bounces and scans; the delivery target's animation events show and hide the crate,
+                // whose tap reveals the spider; two minutes pass; back to the habitat.
+                string output = StartRunner.Run(device, ToAR + "tap ARButton\nwait 2\n"
+                    + "call ARDeliveryTarget ShowCrate\ncall ARDeliveryTarget TriggerHide\nwait 1\n" + CloseGoal + "wait 4\n"
+                    + "tap Crate_Primary\nwait 4\n" + CloseGoal + "wait 125\ncall ARUI BackButton\nwait 5\nquit\n", "--server", server.Address);
+
+                int teleport = At(output, "TELEPORT TO AUGMENTED REALITY");
+                int scanning = At(output, "Entering scanning mode.", teleport);
+                int built = At(output, "Vuforia: created trackable 1 'UserDefinedTarget-0' on UserDefinedTarget(Clone)", scanning);
+                int tracked = At(output, "Vuforia: target 'UserDefinedTarget-0' TRACKED", built);
+                int placed = At(output, "ARSpider.Start() complete.", tracked);
+                int crate = At(output, "[GoalSystem] Goal complete: TUT-ARCrate", placed);
+                int reward = At(output, "Triggering pickup burst for ARTimeStep", crate);
+                At(output, "Init with bundle started.", reward);
+
+                // The first visit is over, the streak day is today, and the goals reached in AR are saved and uploaded.
+                Assert.Equal("False", StartRunner.Pref(device, "FirstARVisit"));
+                Assert.Equal(DateTime.Today.ToString("MM/dd/yyyy 00:00:00", CultureInfo.InvariantCulture), StartRunner.Pref(device, "LastARString"));
+                Assert.Contains("<string>TUT-ARCrate</string>", StartRunner.Pref(device, "GoalDataXML"));
+                Assert.False(server.Document("User").GetProperty("FirstARVisit").GetBoolean());
+            }
+        }
+
+        [Fact]
+        public void APhotoInARAndOneInTheHabitatAreSavedAndCountOnceTowardsThePhotoGoals()
+        {
+            using (ServerRunner server = new ServerRunner())
+            {
+                string device = AdultSpiderDevice(server);
+                string output = StartRunner.Run(device, ToAR + "tap ARButton\nwait 2\ncall ARUI ScreenshotScene\nwait 1\n"
+                    + "tap CamButton\nwait 3\n" + CloseGoal + "call ARUI BackButton\nwait 5\ncall GameUI ScreenshotSetup\nwait 3\nquit\n",
+                    "--server", server.Address);
+
+                int ar = At(output, "ScreenshotManager: saved " + Path.Combine(device, "RSPScreenshot.png"));
+                int saved = At(output, "label UI Root/UI/ImageSavedPopup/Text: Image saved to your photos!", ar);
+                int goal = At(output, "[GoalSystem] Goal complete: TUT-TakePhoto", saved);
+                int habitat = At(output, "ScreenshotManager: saved", goal);
+                At(output, "[Flurry] logEvent ScreenshotTaken-HABITAT", habitat);
+                Assert.True(File.Exists(Path.Combine(device, "RSPScreenshot.png")));
+                Assert.Contains("objective=\"TAKE_PHOTO\" value=\"1\"", StartRunner.Pref(device, "GoalDataXML"));
+            }
+        }
+
+        [Fact]
+        public void ASpiderTooYoungIsRefusedAndLeavingBeforeTheARTutorialEndsAsksToSkipIt()
+        {
+            using (ServerRunner server = new ServerRunner())
+            {
+                string young = AdultSpiderDevice(server, lifeStage: 1);
+                string refused = StartRunner.Run(young, ToAR + "quit\n", "--server", server.Address);
+                Assert.Contains("is too young to go out into the real world.", refused);
+                Assert.DoesNotContain("TELEPORT TO AUGMENTED REALITY", refused);
+                Assert.Equal("True", StartRunner.Pref(young, "FirstARVisit"));
+            }
+            using (ServerRunner server = new ServerRunner())
+            {
+                string device = AdultSpiderDevice(server, arTutorialDone: false);
+                string output = StartRunner.Run(device, ToAR + "call ARUI BackButton\nwait 1\ncall ARSkipTutorialPopup YesButton\nwait 5\nquit\n",
+                    "--server", server.Address);
+                int skip = At(output, "label UI Root/ARUI/ARSkipTutorialPopup/Header:");
+                At(output, "Init with bundle started.", skip);
+                Assert.Contains("<string>ARTime-5</string>", StartRunner.Pref(device, "GoalDataXML"));
+                Assert.Equal("False", StartRunner.Pref(device, "ARTutorialComplete"));
+            }
+        }
+    }
+}
