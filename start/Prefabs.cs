@@ -68,18 +68,19 @@ namespace Start
             spider.SetActive(false);
             controller.sceneSpider = spider.GetComponent<DeliverySpider>();
             Child(go, "DeliveryCamera", "CrateDeliveryCamera", "DeliveryCameraSettings");
+            Child(go, "FloorCollider", "BoxCollider", "DeliveryFloor");
             Child(go, "PickupEmitter", "PickupEmitter");
             Child(go, "RangeMarker", "RangeMarker");
             Child(go, "HumiditySprayer", "HumiditySprayer");
             Child(go, "ScreenCleaner", "ScreenCleaner");
             Child(go, "GooSplatter", "GooSplatter");
-            // The floor the controller finds in its Awake, before the habitat is added.
-            Child(go, "Floor", "BoxCollider", "DeliveryFloor").tag = "Floor";
         }
 
-        /// <summary>A habitat: its art only (the floor the spider walks on is the common part's).</summary>
+        /// <summary>A habitat: its floor, which the spider walks on and the food lands on (the controller's floor
+        /// collider, which it finds on waking, is in the common part).</summary>
         private static void Habitat(GameObject go)
         {
+            Child(go, "Floor", "BoxCollider").tag = "Floor";
         }
 
         /// <summary>The delivery crate: the crate the player taps, its second stage and its ribbon.</summary>

@@ -187,20 +187,13 @@ namespace Start
             Engine.RunFrames(frames + Engine.AfterTouchFrames);
         }
 
-        /// <summary>Whether the object is one of NGUI's (under a UIRoot).</summary>
-        private static bool InUI(GameObject go)
-        {
-            for (Transform t = go.transform; t != null; t = t.parent)
-                if (t.GetComponent<UIRoot>() != null) return true;
-            return false;
-        }
-
         private static void Tap(string objectName)
         {
             GameObject target = GameObject.Find(objectName);
             if (target == null) { Console.WriteLine("tap: no active object named " + objectName); return; }
-            // A widget of NGUI's UI is touched through the UI camera: the game's raycasts into the world do not hit it.
-            Engine.Tap(InUI(target) ? null : target);
+            // A widget's touch is taken by NGUI's camera: the scene's raycasts find nothing under it.
+            bool widget = target.GetComponent<UIWidget>() != null || target.GetComponent<UIButton>() != null || target.GetComponent<UIEventTrigger>() != null;
+            Engine.Tap(widget ? null : target);
             Engine.RunFrames(2 + Engine.AfterTouchFrames);
             // NGUI's camera delivers the click to the touched widget: its OnClick message and its button's handlers.
             if (target == null || !target.activeInHierarchy) return;
