@@ -106,7 +106,7 @@ namespace Start
         /// target it builds. The template holds, inactive until its target is found, the delivery target (the spider
         /// and its crate group) in its shrinking container, the floor the spider walks on and the tap marker.
         /// </summary>
-        private static void ARScene(GameObject go)
+        internal static void ARScene(GameObject go)
         {
             GameObject camera = Child(go, "ARCamera", "Camera", "Vuforia.VuforiaBehaviour");
             GameObject builder = Child(go, "UserDefinedTargetBuilder", "Vuforia.UserDefinedTargetBuildingBehaviour");

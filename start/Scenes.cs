@@ -22,6 +22,29 @@ namespace Start
         {
             Engine.RegisterScene(First, BuildMain);
             foreach (string scene in FlashScenes) Engine.RegisterScene(scene, BuildFlashScene);
+            Engine.RegisterScene("ARScene", BuildARScene);
+        }
+
+        /// <summary>
+        /// The Flash AR scene: what the ARScenePrefab holds (the AR camera, the target builder, the controller and the
+        /// target template), the photo taken as the camera renders, and what the AR controller's code reaches: the
+        /// user store, the spider data, the game
+        /// controller (the AR spider's bundle), the screens it shows its popups and goals on, and the "MainGame"
+        /// object its targets go under.
+        /// </summary>
+        private static void BuildARScene()
+        {
+            BuildFlashScene();
+            Add(GameObject.Find("Main Camera"), "DelayedScreenshot");
+            GameObject screens = new GameObject("UI Root");
+            Add(screens, "UIRoot");
+            foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager", "FFAudioPoolManager", "SpiderDataController", "GameController", "UI", "ARUI" })
+                if (Object.FindObjectOfType(Program.GameType(shared)) == null)
+                    Add(shared.StartsWith("UI") || shared.StartsWith("AR") ? Child(screens, shared) : new GameObject(shared), shared);
+            SceneSettings(screens);
+            GameObject mainGame = new GameObject("MainGame");
+            mainGame.tag = "MainGame";
+            Prefabs.ARScene(Child(mainGame, "ARScene"));
         }
 
         /// <summary>
@@ -38,6 +61,8 @@ namespace Start
             Add(new GameObject("FacebookController"), "RSPCore");
             foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts" })
                 Add(new GameObject(manager), manager);
+            // The replay recorder keeps the thumbnails Everyplay takes beside it.
+            Add(GameObject.Find("VideoRecording"), "EveryplayThumbnailPool");
             // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");

@@ -63,6 +63,19 @@ namespace Game.Tests
             return device;
         }
 
+        /// <summary>
+        /// The Flash menu, a spider picked, the AR button (GotoAR): the curtains close, the AR video plays in the
+        /// ARTutorial scene, then the ARScene loads and the curtains open on it.
+        /// </summary>
+        private const string FlashToAR = "wait 5\nflash SetMainMenuObject mainMenu\nflash RequestMainMenuInit\nflash SetSpider MexicanRedknee\n"
+            + "flash GotoAR\nflash OnTransitionInEnd\nwait 1\nflash LeaveARTutorial\nwait 1\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\n"
+            + "flash RequestARInit\n";
+
+        private static string Flash(string device, string input)
+        {
+            return StartRunner.Run(device, input + "quit\n", "--scene", "mainMenu", "--server", "127.0.0.1:1");
+        }
+
         [Fact]
         public void AdultSpiderGoesToARIsPlacedOnTheScannedTargetEarnsItsTimeAndComesBack()
         {
@@ -110,6 +123,58 @@ namespace Game.Tests
                 Assert.True(File.Exists(Path.Combine(device, "RSPScreenshot.png")));
                 Assert.Contains("objective=\"TAKE_PHOTO\" value=\"1\"", StartRunner.Pref(device, "GoalDataXML"));
             }
+        }
+
+        [Fact]
+        public void FlashARScansPlacesTheSpiderTurnsTheTorchOnAndOffAndLeavesThroughTheTutorialSkip()
+        {
+            string output = Flash(StartRunner.NewDevice(), FlashToAR + "flash ARUIMainButtonPressed\nwait 2\nflash MenuBarButtonPressed Light\n"
+                + "flash MenuBarButtonPressed Light\nflash MenuBarButtonPressed AR\nflash MenuBarButtonPressed Back\nflash ConfirmARTutorialSkip\n");
+
+            int video = At(output, "Leaving ARTutorial. loading ARScene and swapping to ARUI");
+            int light = At(output, "flash> AddMenuButton(Light)", At(output, "Vuforia: CameraDevice.SetFlashTorchMode(False)", video));
+            int built = At(output, "Vuforia: created trackable 1 'UserDefinedTarget-0' on UserDefinedTarget(Clone)", light);
+            int placed = At(output, "ARSpider.Start() complete.", At(output, "Vuforia: target 'UserDefinedTarget-0' TRACKED", built));
+            int on = At(output, "Vuforia: CameraDevice.SetFlashTorchMode(True)", placed);
+            int off = At(output, "Vuforia: CameraDevice.SetFlashTorchMode(False)", on);
+            int rescan = At(output, "Entering scanning mode.", off);
+            // The AR tutorial is not done: leaving asks to skip it, and the skip goes back to the habitat.
+            int skip = At(output, "flash> ShowTutorialSkipPopup(NO)", rescan);
+            At(output, "flash> LoadNewMenu(SpiderUnlock)", skip);
+        }
+
+        [Fact]
+        public void AFlashARPhotoIsSavedAndCountsTowardsThePhotoGoal()
+        {
+            string device = StartRunner.NewDevice();
+            string output = Flash(device, FlashToAR + "flash ARUIMainButtonPressed\nwait 2\nflash MenuBarButtonPressed Camera\n"
+                + "flash EnterARScreenshotMode\nflash ARUIMainButtonPressed\nwait 2\n");
+
+            int mode = At(output, "flash> EnterScreenshotMode()");
+            int saved = At(output, "ScreenshotManager: saved " + Path.Combine(device, "RSPScreenshot.png"), mode);
+            At(output, "[GoalSystem] Goal complete: TUT-TakePhoto", saved);
+            Assert.True(File.Exists(Path.Combine(device, "RSPScreenshot.png")));
+        }
+
+        [Fact]
+        public void ReplaysRecordTheARVisitOnceEnabledAndItsSharingOffersTheThumbnail()
+        {
+            // The tutorial skipped (replays are recorded after it), replays switched on, the feed watched; then AR.
+            string output = Flash(StartRunner.NewDevice(), "wait 5\nflash SetMainMenuObject mainMenu\nflash RequestMainMenuInit\n"
+                + "flash SetEveryplayEnabled true\nflash SetEveryplayCommentary Off\nflash WatchEveryplayReplays\nflash SkipTutorial\nanswer OK\n"
+                + "wait 2\nflash OnTransitionInEnd\nwait 2\n" + FlashToAR.Substring(FlashToAR.IndexOf("flash SetSpider"))
+                + "wait 2\nflash MenuBarButtonPressed Back\nflash ShowEverplayThumbnail\nflash EverplayPopupResponse true\n");
+
+            int warned = At(output, "flash> TriggerGeneralPopup(Warning, Recording replays can cause slow performance");
+            int feed = At(output, "Everyplay: ShowWithPath(/feed/game)", warned);
+            int recording = At(output, "Everyplay: StartRecording", At(output, "Leaving ARTutorial.", feed));
+            int thumbnail = At(output, "Everyplay: TakeThumbnail", recording);
+            int stopped = At(output, "Everyplay: StopRecording", thumbnail);
+            int prompt = At(output, "flash> DisplayEverplayPrompt(true)", stopped);
+            int preview = At(output, "Setting thumbnail to thumbnail index: 0", prompt);
+            int shared = At(output, "Everyplay: ShowSharingModal (metadata: Species=Mexican Redknee)", preview);
+            // Closing the sharing view leaves AR.
+            At(output, "flash> LoadNewMenu(SpiderUnlock)", shared);
         }
 
         [Fact]
