@@ -28,6 +28,8 @@ namespace Start
                 case "ARScenePrefab":
                 case "ARPack": return ARScene;
                 case "Crates/RegularAR": return ARCrates;
+                case "TRUFly":
+                case "TRUMoth": return Flyer;
                 default: return null;
             }
         }
@@ -130,6 +132,12 @@ namespace Start
             Point(controller, "imageTargetTemplate", template.GetComponent<Vuforia.ImageTargetBehaviour>());
             Point(controller, "shadow", shadow.GetComponent<CharacterShadowAlt>());
             Point(controller, "swapper", swapper);
+        }
+
+        /// <summary>A fly or moth of the toy spider's game: the collider a tap hits, its animator, the flyer.</summary>
+        private static void Flyer(GameObject go)
+        {
+            Add(go, "BoxCollider", "Animator", "TRUFlyer");
         }
 
         /// <summary>A special spider's AR crates, which the crate swapper puts in place of the scene's.</summary>

@@ -23,6 +23,62 @@ namespace Start
             Engine.RegisterScene(First, BuildMain);
             foreach (string scene in FlashScenes) Engine.RegisterScene(scene, BuildFlashScene);
             Engine.RegisterScene("ARScene", BuildARScene);
+            Engine.RegisterScene("TRUScan", BuildTRUScan);
+        }
+
+        /// <summary>
+        /// The toy-box scan: the scanner's screen, and the image target of the box's back (a target of the app's own
+        /// database) with the highlight shown over it and the box the player pokes to unlock the toy spider.
+        /// </summary>
+        private static void BuildTRUScan()
+        {
+            BuildFlashScene();
+            Add(new GameObject("TRUScannerUI"), "TRUScannerUI");
+            GameObject target = ImageTarget("TRUBoxTarget", "TRUBox");
+            target.transform.position = new Vector3(0f, -2f, 10f);
+            TRUScanTarget scan = (TRUScanTarget)Add(target, "TRUScanTarget");
+            GameObject box = Child(target, "ScanBox");
+            box.AddComponent<BoxCollider>();
+            ((TRUScanBox)Add(box, "TRUScanBox")).uiPlane = scan.uiPlane;
+        }
+
+        /// <summary>
+        /// The toy spider's fly-catching game, on the image target of its box: the game's controller, the spider with
+        /// its web (the tip it pulls a fly in by, at the far end of the full-length strand), the box it comes out of,
+        /// and the floor a finger turns the spider on.
+        /// </summary>
+        private static void TRUGame(GameObject parent)
+        {
+            GameObject target = ImageTarget("TRUBoxTarget", "TRUBox");
+            target.transform.parent = parent.transform;
+            target.transform.position = new Vector3(0f, -2f, 10f);
+            Add(target, "TRUImageTarget");
+            Add(Child(target, "TRUController"), "TRUController");
+            GameObject spider = Child(target, "TRUSpider");
+            spider.AddComponent<BoxCollider>();
+            GameObject web = Child(spider, "WebLine");
+            web.AddComponent<Animation>();
+            web.AddComponent<SkinnedMeshRenderer>();
+            WebLine line = (WebLine)Add(web, "WebLine");
+            line.tipTransform.localPosition = new Vector3(0f, 0f, -line.reach);
+            ((TRUSpider)Add(spider, "TRUSpider")).webLine = line;
+            GameObject box = Child(target, "TRUBox");
+            box.AddComponent<BoxCollider>();
+            box.AddComponent<Animation>();
+            Add(box, "TRUBox");
+            Child(target, "Floor").AddComponent<BoxCollider>().gameObject.tag = "Floor";
+        }
+
+        /// <summary>
+        /// An image target of the app's own target database, by the name the database gives it (the games put it in
+        /// front of the camera, below its line of sight).
+        /// </summary>
+        private static GameObject ImageTarget(string objectName, string targetName)
+        {
+            GameObject go = new GameObject(objectName);
+            Component target = Add(go, "Vuforia.ImageTargetBehaviour");
+            typeof(Vuforia.TrackableBehaviour).GetField("mTrackableName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, targetName);
+            return go;
         }
 
         /// <summary>
@@ -45,6 +101,7 @@ namespace Start
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
             Prefabs.ARScene(Child(mainGame, "ARScene"));
+            TRUGame(mainGame);
         }
 
         /// <summary>

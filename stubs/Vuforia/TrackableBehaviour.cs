@@ -1,6 +1,7 @@
 // Stand-in for Vuforia: TrackableBehaviour (+Status), ImageTargetBehaviour and ITrackableEventHandler. Each frame
 // the behaviour works out its status (TRACKED while its trackable is in an active data set, NOT_FOUND once it has
-// left it) and tells every registered handler that has not yet heard of that status, as Vuforia does in its update.
+// left it; a target of the app's own database, which the scene names, is in view from the start) and tells every
+// registered handler that has not yet heard of that status, as Vuforia does in its update.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -56,7 +57,7 @@ namespace Vuforia
         {
             if (m_Trackable == null)
             {
-                return Status.UNKNOWN;
+                return string.IsNullOrEmpty(mTrackableName) ? Status.UNKNOWN : Status.TRACKED;
             }
             return m_DataSet.IsActive && m_DataSet.Contains(m_Trackable) ? Status.TRACKED : Status.NOT_FOUND;
         }

@@ -178,6 +178,44 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheToyBoxScanFindsTheBoxAndItsPokeUnlocksTheToySpider()
+        {
+            // The menu's curtains open; the store's scan button loads the scan; its back button works once.
+            string output = Flash(StartRunner.NewDevice(), "wait 5\nflash SetMainMenuObject mainMenu\nflash RequestMainMenuInit\n"
+                + "flash OnTransitionOutEnd\nflash LoadTRUScan\nflash OnTransitionInEnd\nwait 1\nflash OnTransitionOutStart\n"
+                + "flash OnTransitionOutEnd\nwait 1\ntap ScanBox\nwait 2\nflash VisitTRUWebsite\nflash TRUScanReturnToStore\n"
+                + "flash TRUScanReturnToStore\n");
+
+            int scan = At(output, "flash> ShowTRUScanningUI()", At(output, "flash> LoadNewMenu(TRUScan)"));
+            int found = At(output, "TRUImage target found: TRUBoxTarget", At(output, "Vuforia: target 'TRUBox' TRACKED", scan));
+            int hint = At(output, "flash> TriggerPopup(TutorialPopup|Point your camera at the back of your toy spider box", found);
+            int poke = At(output, "Result is good.", hint);
+            int unlocked = At(output, "flash> ShowUnlockTRUPopup()", At(output, "[Flurry] logEvent TRU-Spider Unlocked", poke));
+            int site = At(output, "Application.OpenURL: http://www.spiders.example/toyredirect", unlocked);
+            int back = At(output, "flash> LoadNewMenu(MainMenu)", site);
+            At(output, "TRUScan unable to act on button, responses disabled.", back);
+        }
+
+        [Fact]
+        public void TheToySpidersFlyGameOpensItsBoxRunsAWaveTimesOutAndCanBeRetriedOrLeft()
+        {
+            string output = Flash(StartRunner.NewDevice(), FlashToAR.Replace("SetSpider MexicanRedknee", "SetSpider ToySpider")
+                + "wait 1\ntap TRUBox\nwait 5\nflash TRUStartGame\nflash TRUStartWave\nwait 1\ntap TRUFly(Clone)\nwait 52\n"
+                + "flash TRURetryRequest\nflash TRUQuitRequest\n");
+
+            int opening = At(output, "flash> ShowTRUOpening()", At(output, "Box tap"));
+            int card = At(output, "flash> ShowTRUWaveCard(1|5|46 secs|NO)", At(output, "flash> ShowTRUScoreBoard()", opening));
+            int flies = At(output, "Creating Fly Flyer", card);
+            Assert.Equal(5, System.Text.RegularExpressions.Regex.Matches(output, "Adding flyer to all active list.").Count);
+            // A fly out of the spider's reach is not webbed; the wave runs out with nothing caught.
+            int tapped = At(output, "Fly tap", flies);
+            Assert.DoesNotContain("ShootWeb called", output);
+            int over = At(output, "flash> TriggerPopup(tru|0|0|1|0|0|NO)", At(output, "high score is: 0", tapped));
+            int retry = At(output, "flash> ShowTRUWaveCard(1|5|46 secs|NO)", At(output, "Restart the TRU Game", over));
+            At(output, "flash> LoadNewMenu(SpiderUnlock)", retry);
+        }
+
+        [Fact]
         public void ASpiderTooYoungIsRefusedAndLeavingBeforeTheARTutorialEndsAsksToSkipIt()
         {
             using (ServerRunner server = new ServerRunner())
