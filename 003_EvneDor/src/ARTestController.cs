@@ -397,6 +397,27 @@ public class ARTestController : TouchableObjectController, IUserDefinedTargetEve
         {
             GoalSystem.instance.ModifyObjectiveValue("TAKE_PHOTO", 1, true, true);
         }
+
+        if (_socialEnabled)
+        {
+            _OfferPhotoPost();
+        }
+    }
+
+    /// <summary>
+    /// A player who uses Facebook is offered to post the photo: the Flash photo popup (posting earns 50 coins)
+    /// shows it in the preview, and the answer (PhotoUploadPopupResponse) posts it or drops the preview.
+    /// </summary>
+    void _OfferPhotoPost()
+    {
+        PhotoPreview.instance.SetPhoto(_screenshotPath);
+        PhotoPreview.instance.OnConfirm = delegate
+        {
+            VelreLorFacebook.PostScreenshot(_screenshotPath, true, null);
+            ScaleformMovie.instance.HidePhotoPreview();
+        };
+        PhotoPreview.instance.OnCancel = ScaleformMovie.instance.HidePhotoPreview;
+        ScaleformMovie.instance.TriggerPhotoUploadPopup("50");
     }
 
     IEnumerator _NotifyLocalSave()

@@ -144,16 +144,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFlashARPhotoIsSavedAndCountsTowardsThePhotoGoal()
+        public void AFlashARPhotoIsSavedCountsTowardsThePhotoGoalAndIsOfferedToFacebook()
         {
+            // A player who has used Facebook (the game's own key) logs in from the menu, then takes a photo in AR.
             string device = StartRunner.NewDevice();
-            string output = Flash(device, FlashToAR + "flash ARUIMainButtonPressed\nwait 2\nflash MenuBarButtonPressed Camera\n"
-                + "flash EnterARScreenshotMode\nflash ARUIMainButtonPressed\nwait 2\n");
+            File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"HasLoggedFb\":\"s:True\"}");
+            string photo = Path.Combine(device, "RSPScreenshot.png");
+            string output = Flash(device, FlashToAR.Replace("flash SetSpider", "flash LoginToFacebook\nflash SetSpider")
+                + "flash ARUIMainButtonPressed\nwait 2\nflash MenuBarButtonPressed Camera\nflash EnterARScreenshotMode\n"
+                + "flash ARUIMainButtonPressed\nwait 2\nflash PhotoUploadPopupEnterComplete\nflash PhotoUploadPopupResponse true\n");
 
             int mode = At(output, "flash> EnterScreenshotMode()");
-            int saved = At(output, "ScreenshotManager: saved " + Path.Combine(device, "RSPScreenshot.png"), mode);
-            At(output, "[GoalSystem] Goal complete: TUT-TakePhoto", saved);
-            Assert.True(File.Exists(Path.Combine(device, "RSPScreenshot.png")));
+            int saved = At(output, "ScreenshotManager: saved " + photo, mode);
+            int goal = At(output, "[GoalSystem] Goal complete: TUT-TakePhoto", saved);
+            Assert.True(File.Exists(photo));
+            // The post is offered with the photo in the preview; posting asks Facebook for the publish permission,
+            // which the Flash log-in does not ask for, so the post is given up and nothing is marked posted.
+            int offer = At(output, "flash> TriggerPhotoPopup(50)", At(output, "texture path provided: " + photo, goal));
+            int post = At(output, "PostScreenshot called for file: " + photo, At(output, "PhotoPreview.instance.SetVisible() called", offer));
+            At(output, "Permission retry failed too many times", At(output, "Checking for permission: publish_actions", post));
+            Assert.NotEqual("True", StartRunner.Pref(device, "PostedImageToFb"));
         }
 
         [Fact]
