@@ -35,7 +35,6 @@ namespace Start
             BuildFlashScene();
             Add(new GameObject("TRUScannerUI"), "TRUScannerUI");
             GameObject target = ImageTarget("TRUBoxTarget", "TRUBox");
-            target.transform.position = new Vector3(0f, -2f, 10f);
             TRUScanTarget scan = (TRUScanTarget)Add(target, "TRUScanTarget");
             GameObject box = Child(target, "ScanBox");
             box.AddComponent<BoxCollider>();
@@ -51,7 +50,6 @@ namespace Start
         {
             GameObject target = ImageTarget("TRUBoxTarget", "TRUBox");
             target.transform.parent = parent.transform;
-            target.transform.position = new Vector3(0f, -2f, 10f);
             Add(target, "TRUImageTarget");
             Add(Child(target, "TRUController"), "TRUController");
             GameObject spider = Child(target, "TRUSpider");
@@ -70,12 +68,13 @@ namespace Start
         }
 
         /// <summary>
-        /// An image target of the app's own target database, by the name the database gives it (the games put it in
-        /// front of the camera, below its line of sight).
+        /// An image target of the app's own target database, by the name the database gives it, where the camera sees
+        /// it: in front of it, below its line of sight.
         /// </summary>
         private static GameObject ImageTarget(string objectName, string targetName)
         {
             GameObject go = new GameObject(objectName);
+            go.transform.position = new Vector3(0f, -2f, 10f);
             Component target = Add(go, "Vuforia.ImageTargetBehaviour");
             typeof(Vuforia.TrackableBehaviour).GetField("mTrackableName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, targetName);
             return go;
@@ -92,11 +91,13 @@ namespace Start
         {
             BuildFlashScene();
             Add(GameObject.Find("Main Camera"), "DelayedScreenshot");
+            // Each one once: the Flash scenes may already hold some of them.
+            foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager", "FFAudioPoolManager", "SpiderDataController", "GameController" })
+                if (Object.FindObjectOfType(Program.GameType(shared)) == null) Add(new GameObject(shared), shared);
             GameObject screens = new GameObject("UI Root");
             Add(screens, "UIRoot");
-            foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager", "FFAudioPoolManager", "SpiderDataController", "GameController", "UI", "ARUI" })
-                if (Object.FindObjectOfType(Program.GameType(shared)) == null)
-                    Add(shared.StartsWith("UI") || shared.StartsWith("AR") ? Child(screens, shared) : new GameObject(shared), shared);
+            foreach (string screen in new[] { "UI", "ARUI" })
+                if (Object.FindObjectOfType(Program.GameType(screen)) == null) Add(Child(screens, screen), screen);
             SceneSettings(screens);
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
