@@ -236,6 +236,11 @@ namespace Game.Tests
                 Assert.DoesNotContain("TELEPORT TO AUGMENTED REALITY", refused);
                 Assert.Equal("True", StartRunner.Pref(young, "FirstARVisit"));
             }
+            // The Flash habitat's AR button refuses a spider that is not an adult.
+            string flash = Flash(StartRunner.NewDevice(), "wait 5\nflash SetMainMenuObject mainMenu\nflash RequestMainMenuInit\n"
+                + "flash OnTransitionOutEnd\nflash SetSpider MexicanRedknee\nflash LoadLevelByName SpiderUnlock\nflash OnTransitionInEnd\n"
+                + "wait 2\nflash MenuBarButtonPressed AR\n");
+            At(flash, "flash> TriggerGeneralPopup(Too Young, your spider must be an adult before you can use Augmented Reality.)");
             using (ServerRunner server = new ServerRunner())
             {
                 string device = AdultSpiderDevice(server, arTutorialDone: false);
