@@ -24,6 +24,88 @@ namespace Start
         {
             Engine.RegisterScene(First, BuildMain);
             foreach (string scene in FlashScenes) Engine.RegisterScene(scene, BuildFlashScene);
+            Engine.RegisterScene("ARScene", BuildARScene);
+            Engine.RegisterScene("TRUScan", BuildTRUScan);
+        }
+
+        /// <summary>
+        /// The toy-box scan: the scanner's screen, and the image target of the box's back (a target of the app's own
+        /// database) with the highlight shown over it and the box the player pokes to unlock the toy spider.
+        /// </summary>
+        private static void BuildTRUScan()
+        {
+            BuildFlashScene();
+            Add(new GameObject("TRUScannerUI"), "TRUScannerUI");
+            GameObject target = ImageTarget("TRUBoxTarget", "TRUBox");
+            TRUScanTarget scan = (TRUScanTarget)Add(target, "TRUScanTarget");
+            GameObject box = Child(target, "ScanBox");
+            box.AddComponent<BoxCollider>();
+            ((TRUScanBox)Add(box, "TRUScanBox")).uiPlane = scan.uiPlane;
+        }
+
+        /// <summary>
+        /// The toy spider's fly-catching game, on the image target of its box: the game's controller, the spider with
+        /// its web (the tip it pulls a fly in by, at the far end of the full-length strand), the box it comes out of,
+        /// and the floor a finger turns the spider on.
+        /// </summary>
+        private static void TRUGame(GameObject parent)
+        {
+            GameObject target = ImageTarget("TRUBoxTarget", "TRUBox");
+            target.transform.parent = parent.transform;
+            Add(target, "TRUImageTarget");
+            Add(Child(target, "TRUController"), "TRUController");
+            GameObject spider = Child(target, "TRUSpider");
+            spider.AddComponent<BoxCollider>();
+            GameObject web = Child(spider, "WebLine");
+            web.AddComponent<Animation>();
+            web.AddComponent<SkinnedMeshRenderer>();
+            WebLine line = (WebLine)Add(web, "WebLine");
+            line.tipTransform.localPosition = new Vector3(0f, 0f, -line.reach);
+            ((TRUSpider)Add(spider, "TRUSpider")).webLine = line;
+            GameObject box = Child(target, "TRUBox");
+            box.AddComponent<BoxCollider>();
+            box.AddComponent<Animation>();
+            Add(box, "TRUBox");
+            Child(target, "Floor").AddComponent<BoxCollider>().gameObject.tag = "Floor";
+        }
+
+        /// <summary>
+        /// An image target of the app's own target database, by the name the database gives it, where the camera sees
+        /// it: in front of it, below its line of sight.
+        /// </summary>
+        private static GameObject ImageTarget(string objectName, string targetName)
+        {
+            GameObject go = new GameObject(objectName);
+            go.transform.position = new Vector3(0f, -2f, 10f);
+            Component target = Add(go, "Vuforia.ImageTargetBehaviour");
+            typeof(Vuforia.TrackableBehaviour).GetField("mTrackableName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, targetName);
+            return go;
+        }
+
+        /// <summary>
+        /// The Flash AR scene: what the ARScenePrefab holds (the AR camera, the target builder, the controller and the
+        /// target template), the photo taken as the camera renders and its preview, the toy spider's game, and what the
+        /// AR controller's code reaches: the user store, player data, text, audio, spider data, the game controller
+        /// (the AR spider's bundle), the screens it shows its popups and goals on, and the "MainGame" object its
+        /// targets go under.
+        /// </summary>
+        private static void BuildARScene()
+        {
+            BuildFlashScene();
+            Add(GameObject.Find("Main Camera"), "DelayedScreenshot");
+            // Each one once: the Flash scenes may already hold some of them.
+            foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager", "FFAudioPoolManager", "SpiderDataController", "GameController" })
+                if (Object.FindObjectOfType(Program.GameType(shared)) == null) Add(new GameObject(shared), shared);
+            GameObject screens = new GameObject("UI Root");
+            Add(screens, "UIRoot");
+            foreach (string screen in new[] { "UI", "ARUI" })
+                if (Object.FindObjectOfType(Program.GameType(screen)) == null) Add(Child(screens, screen), screen);
+            SceneSettings(screens);
+            GameObject mainGame = new GameObject("MainGame");
+            mainGame.tag = "MainGame";
+            Prefabs.ARScene(Child(mainGame, "ARScene"));
+            Add(new GameObject("PhotoPreview"), "PhotoPreview");
+            TRUGame(mainGame);
         }
 
         /// <summary>
@@ -48,6 +130,8 @@ namespace Start
             GameObject ui = new GameObject("UI");
             Add(ui, "UI");
             SceneSettings(ui);
+            // The replay recorder keeps the thumbnails Everyplay takes beside it.
+            Add(GameObject.Find("VideoRecording"), "EveryplayThumbnailPool");
             // The goal pool the scene's goal system was given (GameLoader hands the same one over in the NGUI game).
             GoalSystem goals = Object.FindObjectOfType<GoalSystem>();
             goals.goalPoolXml = Resources.Load<TextAsset>("Goals/GoalPoolData");
@@ -69,6 +153,7 @@ namespace Start
             // Where the habitat camera looks from: above and in front of the tank, at its centre.
             camera.transform.position = new Vector3(0f, 4.6f, -14.35f);
             camera.transform.rotation = Quaternion.LookRotation(-camera.transform.position);
+            Add(camera, "DelayedScreenshot"); // the photos are taken as the game camera renders
 
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
@@ -270,6 +355,17 @@ namespace Start
                         // Each on/off slider reports its changes to the page.
                         foreach (string row in new[] { "ChildLock", "Music" })
                             script.transform.FindChild(row).gameObject.AddComponent<UISlider>().onChange.Add(new EventDelegate(script, "Update" + row));
+                        break;
+                    case "ARUI":
+                        // The AR and camera buttons bounce when clicked; the end of the bounce takes the action.
+                        foreach (string button in new[] { "m_ARButton", "m_CamButton" })
+                        {
+                            GameObject part = Field<GameObject>(script, button);
+                            if (part != null) part.GetComponent<UIButton>().onClick.Add(new EventDelegate(part.GetComponent<TweenScale>(), "PlayForward"));
+                        }
+                        // The camera button is the screenshot screen's own.
+                        GameObject cam = Field<GameObject>(script, "m_CamButton"), shot = Field<GameObject>(script, "m_ScreenshotScene");
+                        if (cam != null && shot != null) cam.transform.parent = shot.transform;
                         break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");

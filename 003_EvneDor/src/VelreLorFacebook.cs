@@ -79,18 +79,17 @@ public static class VelreLorFacebook
                     {
                         DebugLog("Attempting re-loging with publish perms request.");
                         
-                        // This login asks only for READ_PERMISSIONS, so publish_actions is not
-                        // requested here; the retry counter is what stops this path from looping.
-                        FB.LogInWithReadPermissions(READ_PERMISSIONS, (ILoginResult lResult) =>
+                        // The retry counter stops this path from looping if the player declines.
+                        FB.LogInWithPublishPermissions(PUBLISH_PERMISSIONS, (ILoginResult lResult) =>
                             {
                                 if (string.IsNullOrEmpty(lResult.Error))
                                 {
-                                    // Setting the counter to 3 means the next _InternalPhotoRetry
-                                    // call raises it to 4, so only one more permission check runs
+                                    // Setting the counter to 2 means the next _InternalPhotoRetry
+                                    // call raises it to 3, so only one more permission check runs
                                     // after a successful re-login; if publish_actions is still
                                     // missing, that check logs in again and the call after it
                                     // fails the request.
-                                    m_PhotoPermisionRetryCount = 3;
+                                    m_PhotoPermisionRetryCount = 2;
                                     _InternalPhotoRetry(lScreenshotPath, lIncreaseSharePhotoGoal, lResultCallback);
                                 }
                                 else
