@@ -26,6 +26,17 @@ namespace Start
             foreach (string scene in FlashScenes) Engine.RegisterScene(scene, BuildFlashScene);
             Engine.RegisterScene("ARScene", BuildARScene);
             Engine.RegisterScene("TRUScan", BuildTRUScan);
+            Engine.RegisterScene("CloudLoading", BuildCloudLoading);
+            Engine.RegisterScene("FirstScene", BuildFlashScene);
+        }
+
+        /// <summary>
+        /// The Scaleform game's launch (the scene DownloadObbExample loads after its check): the intro video, whose
+        /// controller loads the Google or local save and then loads "FirstScene", where the Flash movie starts.
+        /// </summary>
+        private static void BuildCloudLoading()
+        {
+            Add(new GameObject("IntroVideoController"), "IntroVideoController");
         }
 
         /// <summary>
@@ -124,8 +135,8 @@ namespace Start
             foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts", "SalesController" })
                 if (manager != "FFAdverts" || Object.FindObjectOfType<FFAdverts>() == null) Add(new GameObject(manager), manager);
             // What the shared Facebook code (VelreLorFacebook) reaches: the user store, the player's currency, the popups
-            // and their text.
-            foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager" })
+            // and their text; and what RSPCore's pause, resume and back-key code reaches: the spider data it saves and decays.
+            foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager", "SpiderDataController" })
                 Add(new GameObject(shared), shared);
             GameObject ui = new GameObject("UI");
             Add(ui, "UI");

@@ -95,8 +95,9 @@ public class Player : PlayerInformation
 	}
 
 	/// <summary>
-	/// Takes the player data and stats of the loaded save, or fresh ones when no save is loaded,
-	/// and brings the level in line with the XP.
+	/// Takes the player data and stats of the loaded save (GoalDataController's, or the one the Scaleform
+	/// launch loaded through GameDataController), or fresh ones when no save is loaded, and brings the
+	/// level in line with the XP.
 	/// </summary>
 	public void ReloadData()
 	{
@@ -106,6 +107,12 @@ public class Player : PlayerInformation
 		{
 			loadedData = PlayerInformationData.Load();
 			loadedStats = PlayerStats.LoadStats();
+		}
+		else if (GameDataController.gameData != null)
+		{
+			// The Scaleform launch (IntroVideoController) loads the save through GameDataController.
+			loadedData = GameDataController.gameData.playerInfo;
+			loadedStats = GameDataController.gameData.playerStats;
 		}
 
 		data = loadedData != null ? loadedData : new PlayerInformationData();

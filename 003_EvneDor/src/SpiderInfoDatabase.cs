@@ -678,6 +678,10 @@ public static class SpiderInfoDatabase
 		{
 			unlockedSpiders = GoalDataController.gameData.spiders;
 		}
+		else if (unlockedSpiders.Count == 0 && GameDataController.gameData != null && GameDataController.gameData.spiders != null)
+		{
+			unlockedSpiders = GameDataController.gameData.spiders;
+		}
 
 		List<SpiderUnlockData> fresh = null;
 		foreach (string species in spiderOrder)
