@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The Scaleform game's save and load (jobs A5 and G1 in the Flash flow), each run from the Flash launch: the intro
+    /// video loads the save, FirstScene starts the movie, whose curtains load the main menu.
+    /// </summary>
+    public class FlashSaveTests
+    {
+        private const string Offline = "127.0.0.1:1";
+
+        /// <summary>The Flash launch up to the main menu with its curtains open.</summary>
+        private const string Launch = "wait 3\nflash OnTransitionInStart\nflash OnTransitionInEnd\nwait 1\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\n";
+
+        private static string Run(string device, string input, IDictionary<string, string> environment = null)
+        {
+            return StartRunner.Run(device, Launch + input, environment, "--scene", "CloudLoading", "--server", Offline);
+        }
+
+        [Fact]
+        public void PauseSavesTheFlashGoalsAndTheTimePlayedAndTheNextFlashLaunchShowsTheGoals()
+        {
+            string device = StartRunner.NewDevice();
+            // The movie reports the first crate opened: the first goal completes and the naming goal follows.
+            string output = Run(device, "flash SetGoalObjective OPEN_CRATE 1\nwait 1\npause\nresume\nquit\n");
+
+            Assert.Contains("[GoalSystem] Goal activated: TUT-NameSpider", output);
+            Assert.DoesNotContain("Exception", output);
+            Assert.True(float.Parse(StartRunner.Pref(device, "TotalTimePlayed"), System.Globalization.CultureInfo.InvariantCulture) > 0f);
+            Assert.Contains("TUT-NameSpider", StartRunner.Pref(device, "GoalDataXML"));
+
+            string second = Run(device, "flash RequestQuestData quests\nquit\n");
+
+            Assert.Contains("flash> ProcessGoalData(Buy one get one free! Buy your first gems from the store and get twice the gems for free!~100~0~0~active|Name your fearsome spider.~200~100~1~active)", second);
+        }
+
+        [Fact]
+        public void AFlashPurchaseSavesTheGemsAndTheChoicesMadeBeforeItAndTheNextFlashLaunchLoadsThem()
+        {
+            string device = StartRunner.NewDevice();
+            Dictionary<string, string> paid = new Dictionary<string, string>
+            {
+                ["DOTNET_STARTUP_HOOKS"] = typeof(FlashSaveTests).Assembly.Location,
+                [StartupHook.PaidProducts] = "rss_gems_01",
+            };
+            string output = Run(device, "flash SetMuteFlag true\nflash SetChildLock true\nflash SetHighQuality false\n"
+                + "flash MakeStorePurchase GemBundle2 false\nwait 1\nquit\n", paid);
+
+            // The first gems bought are doubled, and the purchase saves the whole player (and uploads it to the device's
+            // Google Play account).
+            Assert.Contains("flash> UpdateCurrency(0|50)", output);
+            Assert.Contains("Saving complete!", output);
+            Assert.True(File.Exists(Path.Combine(device, "1.2.1", "TW-Info_1.xml")), "the purchase saves the player's data");
+
+            string second = Run(device, "flash SetMainMenuObject menu\nflash RequestMainMenuInit\nflash SetOptionsPanel popup false\nquit\n");
+
+            Assert.Contains("Data hase been loaded from the cloud.", second);
+            Assert.Contains("flash> ReceiveFirstPlayFlag(NO)", second);
+            Assert.Contains("flash> UpdateCurrency(0|50)", second);
+            Assert.Contains("flash> SetChildLock(YES)", second);
+            int panel = second.IndexOf("> flash SetOptionsPanel");
+            Assert.Contains("flash> SetHighQualityState(false)", second.Substring(panel));
+            Assert.Contains("flash> SetChildLockState(true)", second.Substring(panel));
+            Assert.Contains("flash> SetMuteState(true)", second.Substring(panel));
+        }
+
+        [Fact]
+        public void TheBackKeyInTheFlashMenuAsksOnceTheTutorialIsDoneAndOnOkSavesAndQuits()
+        {
+            // A new player: the back key asks nothing while the user store's tutorial is not done.
+            string first = Run(StartRunner.NewDevice(), "key Escape\nframes 7\nquit\n");
+            Assert.DoesNotContain("Close the application?", first);
+            Assert.Contains("> frames 7", first);
+
+            // A player whose user store has the tutorial done.
+            string device = StartRunner.NewDevice();
+            File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"LocalDataStructureVersion\":\"i:1\",\"TutorialComplete\":\"s:True\"}");
+            string output = Run(device, "flash SetGoalObjective OPEN_CRATE 1\nkey Escape\nanswer OK\nframes 7\nquit\n");
+
+            Assert.Contains("NativeDialogs: \"Quit\": Close the application? [OK] [Cancel]", output);
+            Assert.DoesNotContain("> frames 7", output);
+            Assert.Contains("TUT-NameSpider", StartRunner.Pref(device, "GoalDataXML"));
+        }
+    }
+}
