@@ -319,7 +319,8 @@ namespace Start
                             .SetValue(script, new[] { new Texture2D(1, 1) { name = "Gold" }, new Texture2D(1, 1) { name = "Gems" } });
                         break;
                     case "SpiderAttributeGrid":
-                        // The health and mood icons each hold their sliding gem bar, which the scene shows closed.
+                        // The health and mood icons each hold their sliding gem bar, which the scene shows closed: a
+                        // click on the icon slides it out or back, a click on the bar buys the refill.
                         foreach (string attribute in new[] { "m_WellBeingButton", "m_MoodButton" })
                         {
                             GameObject button = Field<GameObject>(script, attribute);
@@ -328,17 +329,47 @@ namespace Start
                             Transform sliding = Field<Transform>(slider, "m_BarTransform");
                             sliding.localPosition = new Vector3(-120f, 0f, 0f);
                             Link(sliding.GetComponent<TweenPosition>(), slider, "OnTweenComplete");
+                            button.transform.FindChild("Button").gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(slider, "ToggleBar"));
+                            sliding.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(slider, "ButtonEvent_InstantImprove"));
                         }
                         break;
-                    case "Temperament":
-                        // The info page's four spider poses, one shown per temperament.
+                    case "InfoPopup":
+                        // The card's pages hold their scripts, each a page its tab shows (tagged Page); the temperament
+                        // page has four spider poses, one shown per temperament. Each locked page's unlocker on the
+                        // info page buys it with its price disc (whose burst plays the atlas's burst frames), and the
+                        // tab it slides out shows that page.
+                        foreach (string name in new[] { "m_Info", "m_Habitat", "m_Origin", "m_Description", "m_Size", "m_Temperament" })
+                        {
+                            GameObject card = Field<GameObject>(script, name);
+                            if (card == null) continue;
+                            card.tag = "Page";
+                            card.AddComponent<GenericPage>();
+                            card.AddComponent(Program.GameType(name == "m_Habitat" ? "HabitatPage" : name.Substring(2)));
+                        }
+                        Component temperament = Field<GameObject>(script, "m_Temperament").GetComponent<Temperament>();
                         GameObject[] poses = new GameObject[4];
-                        for (int i = 0; i < poses.Length; i++) poses[i] = Child(script.gameObject, "Spider" + i);
-                        script.GetType().GetField("m_Spider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, poses);
+                        for (int i = 0; i < poses.Length; i++) poses[i] = Child(temperament.gameObject, "Spider" + i);
+                        SetField(temperament, "m_Spider", poses);
+                        foreach (TabUnlocker unlocker in Field<GameObject>(script, "m_Info").GetComponentsInChildren<TabUnlocker>(true))
+                        {
+                            GenericPage shown = Field<GameObject>(script, "m_" + unlocker.name).GetComponent<GenericPage>();
+                            Object.Destroy(Field<GenericPage>(unlocker, "m_Page").gameObject);
+                            SetField(unlocker, "m_Page", shown);
+                            Transform disc = unlocker.transform.FindChild("Disc");
+                            disc.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(unlocker, "OnPress"));
+                            GameObject burst = disc.FindChild("DisneyParticles").gameObject;
+                            UISpriteAnimation frames = burst.AddComponent<UISpriteAnimation>();
+                            frames.namePrefix = "burst_";
+                            frames.frameCount = 12;
+                            burst.SetActive(false);
+                            GameObject tab = Field<GameObject>(unlocker, "m_Tab").transform.FindChild("CardTabBG").gameObject;
+                            tab.AddComponent<UIButton>().onClick.Add(new EventDelegate(shown, "TabPress"));
+                        }
                         break;
                     case "GrowthLevelPopup":
-                        // The growth page is the popup's content and shows with it.
-                        Component growth = Field<Component>(script, "m_GrowthLevel");
+                    case "StatsOverview":
+                        // The growth page and the stats page are their popup's content and show with it.
+                        Component growth = Field<Component>(script, script is StatsOverview ? "m_Stats" : "m_GrowthLevel");
                         if (growth != null) growth.gameObject.SetActive(true);
                         break;
                     case "FoodPopup":

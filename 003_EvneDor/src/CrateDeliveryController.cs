@@ -159,7 +159,7 @@ public class CrateDeliveryController : TouchableObjectController {
 			DeadFoodPickup pickup = Instantiate(Resources.Load("Food2/" + SingletonMonoBehaviour<SpiderDataController>.Instance.m_SpiderData.m_FoodName, typeof(DeadFoodPickup))) as DeadFoodPickup;
 			pickup.transform.parent = GameObject.FindWithTag("MainGame").transform;
 			// Drops Unity's clone suffix so the saved name can be matched again.
-			pickup.name = pickup.name.Replace("(Clone)", string.Empty) + "- sInstance";
+			pickup.name = pickup.name.Replace("(Clone)", string.Empty);
 			pickup.transform.position = SingletonMonoBehaviour<SpiderDataController>.Instance.m_SpiderData.m_FoodPos;
 			pickup.transform.eulerAngles = SingletonMonoBehaviour<SpiderDataController>.Instance.m_SpiderData.m_FoodRot;
 			
