@@ -73,6 +73,8 @@ namespace Start
             spider.tag = "Player";
             spider.SetActive(false);
             controller.sceneSpider = spider.GetComponent<DeliverySpider>();
+            // The mouth the spider holds its food by (the food's parent while eaten: a tap on the food looks at it).
+            Point(controller.sceneSpider, "mouthAnchor", Child(spider, "MouthAnchor").transform);
             Child(go, "DeliveryCamera", "CrateDeliveryCamera", "DeliveryCameraSettings");
             Child(go, "FloorCollider", "BoxCollider", "DeliveryFloor");
             Child(go, "PickupEmitter", "PickupEmitter");

@@ -209,6 +209,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATapOnASpiderEatingItsResumedMealIsRefusedQuietly()
+        {
+            // The spider was eating a fly when the player left a moment ago: the fly is back in its mouth.
+            string now = DateTime.Now.ToString(CultureInfo.CurrentCulture);
+            string device = Keeper(0, spider =>
+            {
+                spider["m_IsFeeding"] = true;
+                spider["m_FoodName"] = "Fly";
+                spider["m_TimerCountdown"] = 500;
+                spider["m_TimerLeaveString"] = now;
+            });
+            string output = StartRunner.Run(device, ToHabitat + "tap Spider\nwait 2\npause\nquit\n", "--server", Offline);
+
+            At(output, "DROPABLE FOOD: setting dead to true.");
+            Assert.DoesNotContain("Exception", output);
+            JsonElement spider = Spider(device);
+            Assert.True(spider.GetProperty("m_IsFeeding").GetBoolean());
+            Assert.Equal("Fly", spider.GetProperty("m_FoodName").GetString());
+            Assert.Equal(0, spider.GetProperty("m_SpiderExp").GetInt32());
+        }
+
+        [Fact]
         public void GemRefillsAndInfoTabsAreRefusedWithoutFunds()
         {
             string device = Keeper(0);
