@@ -254,8 +254,22 @@ public class MessagesDatabase
         return GetElligibleMessages(false);
     }
 
+    /// <summary>
+    /// Picks an eligible advert, keeps it as the one the advert screen's purchase button buys, and
+    /// shows it: a spider's price in gems, an item's store price.
+    /// </summary>
     public static void TriggerAdvert()
     {
+        activeAdvert = GetElligibleMessages(true);
+        bool isSpider = activeAdvert.itemID.StartsWith(SPIDER_TAG);
+        string id = activeAdvert.itemID.Replace(SPIDER_TAG, string.Empty).Replace(ITEM_TAG, string.Empty);
+        SpiderInfoDatabase.SpiderInfo spider = isSpider ? SpiderInfoDatabase.GetSpiderInfo(id) : null;
+        StoreHelper.StoreItem item = activeAdvert.itemID.StartsWith(ITEM_TAG) ? StoreHelper.GetItem(id) : null;
+        string cost = spider != null ? spider.price.Replace("pr", string.Empty) : item != null ? item.priceString : string.Empty;
+
+        DebugLog("Advert selected: " + activeAdvert.title);
+        ScaleformMovie.instance.TriggerAdvertScreen(activeAdvert.frame, activeAdvert.title, activeAdvert.content, cost,
+            item != null && item.currency == StoreHelper.Currency.Real, isSpider, id);
     }
 
     /// <summary>
