@@ -52,8 +52,24 @@ namespace Start
         {
             GameObject target = ImageTarget("TRUBoxTarget", "TRUBox");
             target.transform.parent = parent.transform;
+            // The game's parts sit on the target, as a scene's children do: built at its origin, then moved with it.
+            Vector3 seen = target.transform.position;
+            target.transform.position = Vector3.zero;
             Add(target, "TRUImageTarget");
-            Add(Child(target, "TRUController"), "TRUController");
+            TRUController controller = (TRUController)Add(Child(target, "TRUController"), "TRUController");
+            // The ring the flies circle (the scene's WanderingPath, found before TRUFlyer makes its fallback ring), hung
+            // 2 above the controller with the fallback's wander speed, its outer swing at the range the spider shoots
+            // within. The tuning the code leaves to the scene: a caught fly escapes beyond the ring's swing (radius + 2
+            // swings), and each tap on the spider reels a tenth of the strand's reach in.
+            GameObject ring = Child(controller.gameObject, "WanderingPath");
+            ring.transform.localPosition = new Vector3(0f, 2f, 0f);
+            WanderingPath path = (WanderingPath)Add(ring, "WanderingPath");
+            path.wanderStrength = 1f;
+            path.radius = controller.captureRange - path.wanderStrength;
+            path.wanderSpeed = 0.25f;
+            controller.flyerEscapeDistanceMod = 2f;
+            controller.reelDuration = 0.5f;
+            controller.reelStrength = 0.2f;
             GameObject spider = Child(target, "TRUSpider");
             spider.AddComponent<BoxCollider>();
             GameObject web = Child(spider, "WebLine");
@@ -67,6 +83,7 @@ namespace Start
             box.AddComponent<Animation>();
             Add(box, "TRUBox");
             Child(target, "Floor").AddComponent<BoxCollider>().gameObject.tag = "Floor";
+            target.transform.position = seen;
         }
 
         /// <summary>

@@ -48,5 +48,26 @@ namespace Game.Tests
                 At(output, "flash> CloseWelcomeScreen()", bought);
             }
         }
+
+        // Issue 12 E4 --------------------------------------------------------------------------------------------
+
+        [Fact]
+        public void AFlyTheToySpiderWebsIsReeledInEatenAndScored()
+        {
+            // The Flash menu to AR with the toy spider; its box opened, the first wave started.
+            string output = StartRunner.Run(StartRunner.NewDevice(), "wait 5\nflash SetMainMenuObject mainMenu\nflash RequestMainMenuInit\n"
+                + "flash SetSpider ToySpider\nflash GotoAR\nflash OnTransitionInEnd\nwait 1\nflash LeaveARTutorial\nwait 1\n"
+                + "flash OnTransitionOutStart\nflash OnTransitionOutEnd\nflash RequestARInit\nwait 1\ntap TRUBox\nwait 5\n"
+                + "flash TRUStartGame\nflash TRUStartWave\nwait 1\n"
+                // Taps on a circling fly until one passes behind the spider within its range, then taps on the spider.
+                + string.Concat(System.Linq.Enumerable.Repeat("tap TRUFly(Clone)\nwait 1\n", 10)) + "tap TRUSpider\nwait 1\ntap TRUSpider\nwait 40\nquit\n",
+                "--scene", "mainMenu", "--server", Offline);
+
+            int caught = At(output, "Flyer captured", At(output, "ShootWeb called"));
+            int eaten = At(output, "SCORE", At(output, "Spider tap", caught));
+            int scored = At(output, "flash> UpdateTRUData(100)", At(output, "New high score set to: 100", eaten));
+            // The wave runs out: one fly caught on wave 1, 100 points, a new high score of 100.
+            At(output, "flash> TriggerPopup(tru|1|0|1|100|100|YES)", At(output, "high score is: 100", scored));
+        }
     }
 }
