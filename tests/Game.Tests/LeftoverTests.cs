@@ -69,5 +69,41 @@ namespace Game.Tests
             // The wave runs out: one fly caught on wave 1, 100 points, a new high score of 100.
             At(output, "flash> TriggerPopup(tru|1|0|1|100|100|YES)", At(output, "high score is: 100", scored));
         }
+
+        // Issue 14 F1 --------------------------------------------------------------------------------------------
+
+        /// <summary>The spider's stats card: growth sped up for gems, then the molt started.</summary>
+        private const string Molt = "call SpiderAttributeGrid ButtonEvent_GrowthLevel\nwait 1\ncall GrowthLevel SpeedGrowSpider\nwait 1\n"
+            + "call GrowthLevel MoltNowButton\n";
+
+        [Fact]
+        public void MoltingTheSpiderToAnAdultReportsTheRaiseSpiderAchievementWhenItsCrateOpens()
+        {
+            // A player who named the first spider, then finished the tutorial, with 35 gems (10 and 25 for the two speed-ups).
+            string device = StartRunner.NewDevice();
+            StartRunner.Run(device, "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\ntap MexicanRedkneePolaroid\nwait 5\n"
+                + "tap Crate\nwait 8\n" + string.Concat(System.Linq.Enumerable.Repeat("call GoalComplete ActivateRewards\n", 3))
+                + "call GoalCompletePopup StopPopup\nwait 3\ncall LevelUpPopup StopPopup\nwait 3\ntap CardBacking\nanswer Ok Fluffy\nwait 1\nquit\n", "--server", Offline);
+            string file = Path.Combine(device, "PlayerPrefs.json");
+            var prefs = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file));
+            foreach (string key in new[] { "TutorialComplete", "GotToSecondSpider", "ARTutorialComplete", "ConditionTutorialComplete" })
+                prefs[key] = "s:True";
+            prefs["Gems"] = "i:35";
+            File.WriteAllText(file, JsonSerializer.Serialize(prefs));
+
+            // Spiderling to juvenile (a 22.5 minute molt), then juvenile to adult (30 minutes); each crate opened by a tap.
+            string output = StartRunner.Run(device, "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n"
+                + "tap MexicanRedkneePolaroid\nwait 3\n" + Molt + "wait 1360\ntap Crate\nwait 8\ncall GoalComplete ActivateRewards\n"
+                + "call GoalCompletePopup StopPopup\nwait 3\n" + Molt + "wait 1810\ntap Crate\nwait 8\nquit\n", "--server", Offline);
+
+            int juvenile = At(output, "MOLTING HAS ENDED.");
+            int adult = At(output, "MOLTING HAS ENDED.", At(output, "Goal complete: MoltJuvenile-MexicanRedknee", juvenile));
+            // Only the adult's crate reports it.
+            Assert.True(output.IndexOf("ACHIEVEMENT_ID_RAISE_SPIDER", StringComparison.Ordinal) > adult);
+            At(output, "[PlayGamesPlatform] ReportProgress(ACHIEVEMENT_ID_RAISE_SPIDER, 100): now 100% (unlocked)", adult);
+            Assert.Contains("\"ACHIEVEMENT_ID_RAISE_SPIDER\":100", File.ReadAllText(Path.Combine(device, "PlayGamesPlatform.json")));
+            using (JsonDocument spider = JsonDocument.Parse(StartRunner.Pref(device, "MexicanRedknee")))
+                Assert.Equal(3, spider.RootElement.GetProperty("m_CurrentLifeStage").GetInt32());
+        }
     }
 }
