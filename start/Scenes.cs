@@ -26,6 +26,28 @@ namespace Start
             foreach (string scene in FlashScenes) Engine.RegisterScene(scene, BuildFlashScene);
             Engine.RegisterScene("ARScene", BuildARScene);
             Engine.RegisterScene("TRUScan", BuildTRUScan);
+            Engine.RegisterScene("SpiderUnlock", BuildSpiderUnlock);
+        }
+
+        /// <summary>
+        /// The Flash habitat: what the habitat's scripts reach (the spider data and game controllers, the glass, audio,
+        /// the achievements, the NGUI screens under a UI root) and, under the "MainGame" object, the common habitat
+        /// parts and the habitat of the spider the movie chose (SetSpider), from the prefab table.
+        /// </summary>
+        private static void BuildSpiderUnlock()
+        {
+            BuildFlashScene();
+            foreach (string shared in new[] { "SpiderDataController", "GameController", "DirtyGlass", "FFAudioPoolManager", "FFAchievementManager" })
+                Add(new GameObject(shared), shared);
+            GameObject screens = new GameObject("UI Root");
+            Add(screens, "UIRoot");
+            foreach (string screen in new[] { "GameUI", "TutorialUI" }) Add(Child(screens, screen), screen);
+            SceneSettings(screens);
+            ServiceSettings();
+            GameObject mainGame = new GameObject("MainGame");
+            mainGame.tag = "MainGame";
+            foreach (string prefab in new[] { "Spiders/SpiderUnlockCommon", "Habitats/" + SpiderInfoDatabase.activeDataBundle.m_NewHabitat })
+                Object.Instantiate(Resources.Load<GameObject>(prefab)).transform.parent = mainGame.transform;
         }
 
         /// <summary>
@@ -115,9 +137,11 @@ namespace Start
         /// </summary>
         private static void BuildFlashScene()
         {
-            GameObject camera = new GameObject("Main Camera");
+            // In the habitat the movie's camera is the game camera, which sits in a rig as in the NGUI game.
+            GameObject camera = Child(Child(new GameObject("CameraRig"), "CameraShake"), "Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            camera.AddComponent<Animation>();
             Add(camera, "ScaleformCam");
             Add(new GameObject("FacebookController"), "RSPCore");
             // A manager that stays across loads (FFAdverts) is not brought again by a later scene.

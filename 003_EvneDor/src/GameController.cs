@@ -12,7 +12,10 @@ using UnityEngine;
 
 public class GameController : SingletonMonoBehaviour<GameController> 
 {
-	public SpiderDataBundle m_Bundle;
+	/// <summary>
+	/// The bundle of the spider shown, which the Flash menus choose as SpiderInfoDatabase's active bundle.
+	/// </summary>
+	public SpiderDataBundle m_Bundle { get { return SpiderInfoDatabase.activeDataBundle; } set { SpiderInfoDatabase.activeDataBundle = value; } }
 	public AudioSource m_AmbientMusic;
 
 	GameObject m_SpiderUnlockCommon;

@@ -505,6 +505,7 @@ public class RSPCore : GameCore
 		}
 
 		VelreLorAdverts.SetupPlugins();
+		FoodDatabase.LoadAllFoodData();
 
 		FFFacebook fbController = GameObject.Find("FacebookController").AddComponent<FFFacebook>();
 		if(fbController != null)

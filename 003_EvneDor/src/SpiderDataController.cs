@@ -45,6 +45,25 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 	};
 
 	/// <summary>
+	/// In a Flash scene the spider shown is the one the movie chose (SpiderInfoDatabase's active species).
+	/// </summary>
+	public override void Awake()
+	{
+		base.Awake();
+		if (!string.IsNullOrEmpty(SpiderInfoDatabase.activeSpiderSpecies))
+		{
+			PopulateString();
+			// The toy spider is in the roster only once the player has it.
+			int index = m_SpiderInfoList.FindIndex(info => info.species == SpiderInfoDatabase.activeSpiderSpecies);
+			if (index >= 0)
+			{
+				m_SpiderData = m_SpiderDataList[index];
+				m_SpiderInfo = m_SpiderInfoList[index];
+			}
+		}
+	}
+
+	/// <summary>
 	/// Subscribed here so a cloud download rebuilds the roster from the downloaded keys.
 	/// </summary>
 	public void Start()
