@@ -46,6 +46,8 @@ namespace Start
             ServiceSettings();
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
+            // Loaded as the first scene, before the movie chose a spider, it holds no habitat.
+            if (SpiderInfoDatabase.activeDataBundle == null) return;
             foreach (string prefab in new[] { "Spiders/SpiderUnlockCommon", "Habitats/" + SpiderInfoDatabase.activeDataBundle.m_NewHabitat })
                 Object.Instantiate(Resources.Load<GameObject>(prefab)).transform.parent = mainGame.transform;
         }
