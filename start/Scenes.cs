@@ -28,6 +28,7 @@ namespace Start
             Engine.RegisterScene("TRUScan", BuildTRUScan);
             Engine.RegisterScene("CloudLoading", BuildCloudLoading);
             Engine.RegisterScene("FirstScene", BuildFlashScene);
+            Engine.RegisterScene("SpiderUnlock", BuildSpiderUnlock);
         }
 
         /// <summary>
@@ -37,6 +38,29 @@ namespace Start
         private static void BuildCloudLoading()
         {
             Add(new GameObject("IntroVideoController"), "IntroVideoController");
+        }
+
+        /// <summary>
+        /// The Flash habitat: what the habitat's scripts reach (the spider data and game controllers, the glass, audio,
+        /// the achievements, the NGUI screens under a UI root) and, under the "MainGame" object, the common habitat
+        /// parts and the habitat of the spider the movie chose (SetSpider), from the prefab table.
+        /// </summary>
+        private static void BuildSpiderUnlock()
+        {
+            BuildFlashScene();
+            foreach (string shared in new[] { "GameController", "DirtyGlass", "FFAudioPoolManager", "FFAchievementManager" })
+                Add(new GameObject(shared), shared);
+            GameObject screens = new GameObject("UI Root");
+            Add(screens, "UIRoot");
+            foreach (string screen in new[] { "GameUI", "TutorialUI" }) Add(Child(screens, screen), screen);
+            SceneSettings(screens);
+            ServiceSettings();
+            GameObject mainGame = new GameObject("MainGame");
+            mainGame.tag = "MainGame";
+            // Loaded as the first scene, before the movie chose a spider, it holds no habitat.
+            if (SpiderInfoDatabase.activeDataBundle == null) return;
+            foreach (string prefab in new[] { "Spiders/SpiderUnlockCommon", "Habitats/" + SpiderInfoDatabase.activeDataBundle.m_NewHabitat })
+                Object.Instantiate(Resources.Load<GameObject>(prefab)).transform.parent = mainGame.transform;
         }
 
         /// <summary>
@@ -143,9 +167,11 @@ namespace Start
         /// </summary>
         private static void BuildFlashScene()
         {
-            GameObject camera = new GameObject("Main Camera");
+            // In the habitat the movie's camera is the game camera, which sits in a rig as in the NGUI game.
+            GameObject camera = Child(Child(new GameObject("CameraRig"), "CameraShake"), "Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            camera.AddComponent<Animation>();
             Add(camera, "ScaleformCam");
             Add(new GameObject("FacebookController"), "RSPCore");
             // A manager that stays across loads (FFAdverts) is not brought again by a later scene.
