@@ -711,18 +711,18 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 		{
 			NativeDialogs.Instance.ShowPromptMessageBox("Name your " + m_SpiderInfo.localSpecies, string.Empty, 18, new string[] { "Ok" }, false, (s1, s2) =>
 			{
+				if (string.IsNullOrEmpty(s1))
+				{
+					s1 = m_SpiderInfo.localSpecies;
+				}
 				// The name is cleaned in this order: drop every character that is not a letter,
 				// digit or space, cut to 18 characters, then trim. Trimming last removes any space
-				// left at the cut. An empty name gives the species name whole, uncut.
+				// left at the cut.
 				Regex rgx = new Regex("[^a-zA-Z0-9 ]");
 				s1 = rgx.Replace(s1, string.Empty);
 				if (s1.Length > 18)
 					s1 = s1.Substring(0, 18);
 				s1 = s1.Trim();
-				if (string.IsNullOrEmpty(s1))
-				{
-					s1 = m_SpiderInfo.localSpecies;
-				}
 				m_SpiderData.m_SpiderNickname = Util.CapitalizeNames(s1);
 				RSPCore.instance.GenerateOrUpdateSpiderNotification();
 				PostNamingFunctions();

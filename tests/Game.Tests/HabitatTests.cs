@@ -85,12 +85,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnEmptyNameGivesTheSpeciesName()
+        public void AnEmptyNameGivesTheSpeciesNameCutToThePromptsLength()
         {
             string device = StartRunner.NewDevice();
             StartRunner.Run(device, FirstSpider + "answer Ok\nwait 1\nquit\n", "--server", Offline);
 
-            Assert.Equal("Mexican Redknee Tarantula", Spider(device).GetProperty("m_SpiderNickname").GetString());
+            Assert.Equal("Mexican Redknee Ta", Spider(device).GetProperty("m_SpiderNickname").GetString());
         }
 
         [Fact]
