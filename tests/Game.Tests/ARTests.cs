@@ -4,6 +4,7 @@ using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -23,13 +24,6 @@ namespace Game.Tests
         /// <summary>The goal popup: each reward revealed, then closed.</summary>
         private const string CloseGoal = "call GoalComplete ActivateRewards\ncall GoalComplete ActivateRewards\n"
             + "call GoalComplete ActivateRewards\ncall GoalCompletePopup StopPopup\nwait 1\n";
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from, StringComparison.Ordinal);
-            Assert.True(index >= 0, "missing: " + line);
-            return index;
-        }
 
         private static string Yesterday
         {

@@ -5,6 +5,8 @@ using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
+using static Game.Tests.StartRunner;
+using static Game.Tests.HabitatTests;
 
 namespace Game.Tests
 {
@@ -16,54 +18,11 @@ namespace Game.Tests
     {
         private const string Offline = "127.0.0.1:1";
 
-        /// <summary>A relaunch of a saved player into the first spider's habitat.</summary>
-        private const string ToHabitat = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\ntap MexicanRedkneePolaroid\nwait 3\n";
-
         /// <summary>From the habitat back to the roster and into the habitat again.</summary>
         private const string Again = "tap BACK\nwait 3\ntap MexicanRedkneePolaroid\nwait 3\n";
 
         private const string Grid = "UI Root/GameUI/SpiderAttributeGrid/";
         private const string InfoCard = "UI Root/GameUI/InfoPopup/Info/";
-
-        /// <summary>A new player's first spider, its crate opened and the spider named Fluffy.</summary>
-        private static readonly Lazy<string> s_Keeper = new Lazy<string>(() =>
-        {
-            string device = StartRunner.NewDevice();
-            StartRunner.Run(device, "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\ntap MexicanRedkneePolaroid\nwait 5\n"
-                + "tap Crate\nwait 8\ncall GoalComplete ActivateRewards\ncall GoalComplete ActivateRewards\ncall GoalComplete ActivateRewards\n"
-                + "call GoalCompletePopup StopPopup\nwait 3\ncall LevelUpPopup StopPopup\nwait 3\ntap CardBacking\nanswer Ok Fluffy\nwait 1\nquit\n",
-                "--server", Offline);
-            return device;
-        });
-
-        /// <summary>
-        /// A device whose player named the first spider and has since finished the tutorial, with the gems given (the
-        /// habitat's first entry then pays the level-up to level 5: 600 coins and 3 gems).
-        /// </summary>
-        private static string Keeper(int gems, Action<JsonObject> spider = null)
-        {
-            string device = StartRunner.NewDevice();
-            File.Copy(Path.Combine(s_Keeper.Value, "PlayerPrefs.json"), Path.Combine(device, "PlayerPrefs.json"));
-            EditPrefs(device, prefs =>
-            {
-                foreach (string key in new[] { "TutorialComplete", "GotToSecondSpider", "ARTutorialComplete", "ConditionTutorialComplete" })
-                    prefs[key] = "s:True";
-                prefs["Gems"] = "i:" + gems;
-                if (spider == null) return;
-                JsonObject data = JsonNode.Parse(prefs["MexicanRedknee"].GetValue<string>().Substring(2)).AsObject();
-                spider(data);
-                prefs["MexicanRedknee"] = "s:" + data.ToJsonString();
-            });
-            return device;
-        }
-
-        private static void EditPrefs(string device, Action<JsonObject> edit)
-        {
-            string file = Path.Combine(device, "PlayerPrefs.json");
-            JsonObject prefs = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-            edit(prefs);
-            File.WriteAllText(file, prefs.ToJsonString());
-        }
 
         /// <summary>The player was last on that many hours ago (the spider's mood and health decay over the time away).</summary>
         private static void Away(string device, int hours)
@@ -79,21 +38,6 @@ namespace Game.Tests
         private static void Broke(string device)
         {
             EditPrefs(device, prefs => { prefs["Coins"] = "i:0"; prefs["Level"] = "i:5"; prefs["Exp"] = "i:2500"; });
-        }
-
-        private static JsonElement Spider(string device)
-        {
-            using (JsonDocument doc = JsonDocument.Parse(StartRunner.Pref(device, "MexicanRedknee")))
-                return doc.RootElement.Clone();
-        }
-
-        private static int Int(string device, string key) { return int.Parse(StartRunner.Pref(device, key)); }
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from, StringComparison.Ordinal);
-            Assert.True(index >= 0, "missing: " + line);
-            return index;
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -57,13 +58,6 @@ namespace Game.Tests
             XElement item = Saved(device, "TW-Info").Element("PlayerInformationData").Element("Ints").Elements("item")
                 .First(i => i.Element("key").Value == name);
             return int.Parse(item.Element("value").Value);
-        }
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from, StringComparison.Ordinal);
-            Assert.True(index >= 0, "missing: " + line);
-            return index;
         }
 
         [Fact]

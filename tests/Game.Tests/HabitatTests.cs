@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -18,7 +20,7 @@ namespace Game.Tests
             "call GoalCompletePopup StopPopup\nwait 3\ncall LevelUpPopup StopPopup\nwait 3\ntap CardBacking\n";
 
         /// <summary>A relaunch of a saved player into the first spider's habitat.</summary>
-        private const string ToHabitat = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\ntap MexicanRedkneePolaroid\nwait 3\n";
+        internal const string ToHabitat = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\ntap MexicanRedkneePolaroid\nwait 3\n";
 
         private static readonly Lazy<string> s_Keeper = new Lazy<string>(() =>
         {
@@ -29,9 +31,10 @@ namespace Game.Tests
 
         /// <summary>
         /// A device whose player named the first spider and has since finished the tutorial (the care jobs that
-        /// pay out in mood and XP only do so after it), with the gems given.
+        /// pay out in mood and XP only do so after it), with the gems given and the first spider's saved data changed
+        /// as asked (the habitat's first entry then pays the level-up to level 5: 600 coins and 3 gems).
         /// </summary>
-        private static string Keeper(int gems)
+        internal static string Keeper(int gems, Action<JsonObject> spider = null)
         {
             string device = StartRunner.NewDevice();
             File.Copy(Path.Combine(s_Keeper.Value, "PlayerPrefs.json"), Path.Combine(device, "PlayerPrefs.json"));
@@ -40,32 +43,21 @@ namespace Game.Tests
                 foreach (string key in new[] { "TutorialComplete", "GotToSecondSpider", "ARTutorialComplete", "ConditionTutorialComplete" })
                     prefs[key] = "s:True";
                 prefs["Gems"] = "i:" + gems;
+                if (spider == null) return;
+                JsonObject data = JsonNode.Parse(prefs["MexicanRedknee"].GetValue<string>().Substring(2)).AsObject();
+                spider(data);
+                prefs["MexicanRedknee"] = "s:" + data.ToJsonString();
             });
             return device;
         }
 
-        private static void EditPrefs(string device, Action<System.Collections.Generic.Dictionary<string, string>> edit)
-        {
-            string file = Path.Combine(device, "PlayerPrefs.json");
-            var prefs = JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string>>(File.ReadAllText(file));
-            edit(prefs);
-            File.WriteAllText(file, JsonSerializer.Serialize(prefs));
-        }
-
-        private static JsonElement Spider(string device, string species = "MexicanRedknee")
+        internal static JsonElement Spider(string device, string species = "MexicanRedknee")
         {
             using (JsonDocument doc = JsonDocument.Parse(StartRunner.Pref(device, species)))
                 return doc.RootElement.Clone();
         }
 
-        private static int Int(string device, string key) { return int.Parse(StartRunner.Pref(device, key)); }
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from, StringComparison.Ordinal);
-            Assert.True(index >= 0, "missing: " + line);
-            return index;
-        }
+        internal static int Int(string device, string key) { return int.Parse(StartRunner.Pref(device, key)); }
 
         [Fact]
         public void TheDeliveredCrateOpensAndThePromptNamesTheSpider()

@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -7,13 +8,6 @@ namespace Game.Tests
     public class LaunchTests
     {
         private const string Launch = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n";
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from);
-            Assert.True(index >= 0, "missing: " + line);
-            return index;
-        }
 
         [Fact]
         public void LaunchRunsToTheRosterAndUploadsTheCloudKeys()

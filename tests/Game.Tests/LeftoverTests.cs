@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -13,13 +14,6 @@ namespace Game.Tests
     public class LeftoverTests
     {
         private const string Offline = "127.0.0.1:1";
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from, StringComparison.Ordinal);
-            Assert.True(index >= 0, "missing: " + line);
-            return index;
-        }
 
         // Issue 10 C7 --------------------------------------------------------------------------------------------
 

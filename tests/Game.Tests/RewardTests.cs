@@ -5,6 +5,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -23,13 +24,6 @@ namespace Game.Tests
 
         /// <summary>The Flash main menu as the movie opens it.</summary>
         private const string FlashMenu = "wait 5\nflash SetMainMenuObject mainMenu\nflash RequestMainMenuInit\n";
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from, StringComparison.Ordinal);
-            Assert.True(index >= 0, "missing after " + from + ": " + line);
-            return index;
-        }
 
         /// <summary>
         /// A device that has played before, its save changed as a later day would find it: the tutorial finished (it

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -13,13 +14,6 @@ namespace Game.Tests
     {
         private const string Launch = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n";
         private const string Login = "tap SETTINGS\ncall SettingsPage ButtonEvent_FacebookButton\nanswer Continue\n";
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from);
-            Assert.True(index >= 0, "missing: " + line);
-            return index;
-        }
 
         private static string Flash(string device, string input, string server = "127.0.0.1:1")
         {

@@ -16,6 +16,23 @@ namespace Game.Tests
             return dir;
         }
 
+        /// <summary>Where that line stands in the output, at or after a place (fails the test when it is missing).</summary>
+        public static int At(string output, string line, int from = 0)
+        {
+            int index = output.IndexOf(line, from, StringComparison.Ordinal);
+            Xunit.Assert.True(index >= 0, "missing after " + from + ": " + line);
+            return index;
+        }
+
+        /// <summary>Changes a device's saved PlayerPrefs (values typed as the stand-in keeps them: "s:text", "i:12").</summary>
+        public static void EditPrefs(string dataDir, Action<System.Text.Json.Nodes.JsonObject> edit)
+        {
+            string file = Path.Combine(dataDir, "PlayerPrefs.json");
+            System.Text.Json.Nodes.JsonObject prefs = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file)).AsObject();
+            edit(prefs);
+            File.WriteAllText(file, prefs.ToJsonString());
+        }
+
         /// <summary>A device's PlayerPrefs value of that key, as text (null when it has none).</summary>
         public static string Pref(string dataDir, string key)
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -51,13 +52,6 @@ namespace Game.Tests
         {
             using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(StartRunner.Pref(device, species)))
                 return doc.RootElement.GetProperty(field).ToString();
-        }
-
-        private static int At(string output, string line, int from = 0)
-        {
-            int index = output.IndexOf(line, from);
-            Assert.True(index >= 0, "missing: " + line + "\n" + output);
-            return index;
         }
 
         [Fact]
