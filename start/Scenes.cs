@@ -240,6 +240,13 @@ namespace Start
         /// parts of a popup that show whenever it does (the goal card in the goal popup, the settings and level-up
         /// pages), the daily popup's prize cards and streak discs, and the buttons the tutorial's steps name (tagged TutButton).
         /// </summary>
+        /// <summary>The popups whose content page (that field) shows whenever the popup does.</summary>
+        private static readonly System.Collections.Generic.Dictionary<string, string> s_PopupPages = new System.Collections.Generic.Dictionary<string, string>
+        {
+            { "GoalCompletePopup", "m_GoalComplete" }, { "SettingsPopup", "m_Settings" }, { "LevelUpPopup", "m_LevelUp" },
+            { "ConvertPopup", "m_ConvertGems" }, { "GrowthLevelPopup", "m_GrowthLevel" }, { "StatsOverview", "m_Stats" },
+        };
+
         private static void SceneSettings(GameObject root)
         {
             foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>(true))
@@ -282,25 +289,18 @@ namespace Start
                         }
                         break;
                     case "GoalCompletePopup":
-                        Component goal = Field<Component>(script, "m_GoalComplete");
-                        if (goal != null) goal.gameObject.SetActive(true);
-                        break;
                     case "SettingsPopup":
                     case "LevelUpPopup":
                     case "ConvertPopup":
-                        Component page = Field<Component>(script, script is SettingsPopup ? "m_Settings" : script is LevelUpPopup ? "m_LevelUp" : "m_ConvertGems");
+                    case "GrowthLevelPopup":
+                    case "StatsOverview":
+                        // The popup's content page shows with it.
+                        Component page = Field<Component>(script, s_PopupPages[script.GetType().Name]);
                         if (page != null) page.gameObject.SetActive(true);
                         break;
                     case "GoalComplete":
-                        // The sparkle over each reward plays the atlas's burst frames (burst_0 to burst_11).
-                        foreach (string sparkle in new[] { "m_StarSparkle", "m_GoldSparkle", "m_GemSparkle" })
-                        {
-                            GameObject burst = Field<GameObject>(script, sparkle);
-                            if (burst == null) continue;
-                            UISpriteAnimation frames = burst.GetComponent<UISpriteAnimation>() ?? burst.AddComponent<UISpriteAnimation>();
-                            frames.namePrefix = "burst_";
-                            frames.frameCount = 12;
-                        }
+                        // The sparkle over each reward plays the atlas's burst frames.
+                        Bursts(script, "m_StarSparkle", "m_GoldSparkle", "m_GemSparkle");
                         // Each reward's icon sits in its own group, which the card shows and hides.
                         foreach (string reward in new[] { "m_StarIcon", "m_GoldIcon", "m_GemIcon" })
                         {
@@ -419,12 +419,6 @@ namespace Start
                             GameObject tab = Field<GameObject>(unlocker, "m_Tab").transform.FindChild("CardTabBG").gameObject;
                             tab.AddComponent<UIButton>().onClick.Add(new EventDelegate(shown, "TabPress"));
                         }
-                        break;
-                    case "GrowthLevelPopup":
-                    case "StatsOverview":
-                        // The growth page and the stats page are their popup's content and show with it.
-                        Component growth = Field<Component>(script, script is StatsOverview ? "m_Stats" : "m_GrowthLevel");
-                        if (growth != null) growth.gameObject.SetActive(true);
                         break;
                     case "FoodPopup":
                         // The popup's three food buttons show with it; a click on one feeds (or unlocks) its food.
