@@ -13,12 +13,13 @@ namespace Start
     /// <summary>
     /// The start: does what the Unity player would. It registers the scene table, loads the first scene, and then
     /// reads typed lines from stdin, each an input event the engine, NGUI or the Flash movie would deliver:
-    ///   call &lt;Type&gt; &lt;Method&gt; [args...]   a button's handler on the active component of that type
+    ///   call &lt;Type&gt; &lt;Method&gt;            a button's handler (no arguments) on the active component of that type
     ///   flash &lt;Method&gt; [args...]          the Flash movie calling that ScaleformMovie callback
-    ///   tap &lt;object name&gt;                a touch on that object (runs the two frames of the touch; a widget
-    ///                                    then gets NGUI's click)
+    ///   tap &lt;object name&gt;                a touch on that object (runs the two frames of the touch; it gets
+    ///                                    NGUI's press, release and click)
     ///   swipe &lt;x1&gt; &lt;y1&gt; &lt;x2&gt; &lt;y2&gt; [frames]  a one-finger touch moving between two screen points (0-1 across)
-    ///   drag &lt;object name&gt; &lt;x1&gt; &lt;y1&gt; &lt;x2&gt; &lt;y2&gt; [frames]  the same, on that object (raycasts hit it)
+    ///   drag &lt;object name&gt; &lt;x1&gt; &lt;y1&gt; &lt;x2&gt; &lt;y2&gt; [frames]  the same, on that object (raycasts hit it; a widget
+    ///                                    gets NGUI's press, drags and release)
     ///   key &lt;KeyCode&gt;                   a key pressed and released (the device's back key is Escape)
     ///   slide &lt;object name&gt; &lt;value&gt;     the user moves that slider to a value (0 to 1)
     ///   answer &lt;button&gt; [text...]        the user's answer to the oldest open dialog (native or SDK)
@@ -79,7 +80,7 @@ namespace Start
                 case "quit": return false;
                 case "pause": Engine.Pause(true); return true;
                 case "resume": Engine.Pause(false); return true;
-                case "call": if (rest.Length >= 2) Call(rest[0], rest[1], rest.Skip(2).ToArray()); else Console.WriteLine("call: needs <Type> <Method>"); return true;
+                case "call": if (rest.Length == 2) Call(rest[0], rest[1]); else Console.WriteLine("call: needs <Type> <Method> and takes no arguments (a button's click passes none)"); return true;
                 case "flash": if (rest.Length >= 1) Flash(rest[0], rest.Skip(1).ToArray()); else Console.WriteLine("flash: needs <Method>"); return true;
                 case "tap": Tap(string.Join(" ", rest)); return true;
                 case "swipe": Swipe(null, rest); return true;
@@ -124,7 +125,7 @@ namespace Start
                 ?? typeof(Engine).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsNested);
         }
 
-        private static void Call(string typeName, string methodName, string[] args)
+        private static void Call(string typeName, string methodName)
         {
             Type type = GameType(typeName);
             UnityEngine.Object target = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
@@ -133,36 +134,28 @@ namespace Start
                 Console.WriteLine("call: no active " + typeName);
                 return;
             }
-            Invoke(target, methodName, args);
+            Invoke(target, methodName);
         }
 
-        private static void Invoke(object target, string methodName, string[] args)
+        /// <summary>A button's click or an engine message: a method of that name that takes no arguments.</summary>
+        private static void Invoke(object target, string methodName)
         {
             MethodInfo method = null;
             for (Type t = target.GetType(); t != null && method == null; t = t.BaseType)
                 method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+                    .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == 0);
             if (method == null)
             {
-                Console.WriteLine("call: " + target.GetType().Name + " has no method " + methodName + " taking " + args.Length + " argument(s)");
+                Console.WriteLine("call: " + target.GetType().Name + " has no method " + methodName + " taking no arguments");
                 return;
             }
             try
             {
-                ParameterInfo[] ps = method.GetParameters();
-                object result = method.Invoke(target, ps.Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
-                IEnumerator routine = result as IEnumerator;
+                IEnumerator routine = method.Invoke(target, null) as IEnumerator;
                 MonoBehaviour owner = target as MonoBehaviour;
                 if (routine != null && owner != null) owner.StartCoroutine(routine);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-        }
-
-        internal static object Convert(string text, Type type)
-        {
-            if (type == typeof(string)) return text;
-            if (type.IsEnum) return Enum.Parse(type, text, true);
-            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
         private static void Flash(string method, string[] args)
@@ -172,7 +165,8 @@ namespace Start
             input.GetMethod("Call").Invoke(null, new object[] { method, args });
         }
 
-        /// <summary>A touch from one point to another (0-1 across the screen) over some frames (5 unless given).</summary>
+        /// <summary>A touch from one point to another (0-1 across the screen) over some frames (5 unless given). On a
+        /// widget, NGUI's camera takes it: the widget gets its press, each move's drag and the release.</summary>
         private static void Swipe(string objectName, string[] args)
         {
             GameObject target = objectName == null ? null : GameObject.Find(objectName);
@@ -185,8 +179,22 @@ namespace Start
             int frames = Math.Max(2, args.Length > 4 ? int.Parse(args[4], CultureInfo.InvariantCulture) : 5);
             Vector2[] points = Enumerable.Range(0, frames).Select(i => (float)i / (frames - 1))
                 .Select(t => new Vector2((p[0] + (p[2] - p[0]) * t) * Screen.width, (p[1] + (p[3] - p[1]) * t) * Screen.height)).ToArray();
-            Engine.Touch(points, target);
-            Engine.RunFrames(frames + Engine.AfterTouchFrames);
+            if (target == null || !IsWidget(target))
+            {
+                Engine.Touch(points, target);
+                Engine.RunFrames(frames + Engine.AfterTouchFrames);
+                return;
+            }
+            Engine.Touch(points, null);
+            Notify(target, "OnPress", true);
+            for (int i = 1; i < frames; i++)
+            {
+                Engine.RunFrame();
+                Notify(target, "OnDrag", points[i] - points[i - 1]);
+            }
+            Engine.RunFrame();
+            Notify(target, "OnPress", false);
+            Engine.RunFrames(Engine.AfterTouchFrames);
         }
 
         /// <summary>The user moves a slider (NGUI's UISlider, a scroll bar) on that object to a value from 0 to 1.</summary>
@@ -199,16 +207,32 @@ namespace Start
             Engine.RunFrames(1);
         }
 
+        /// <summary>Whether NGUI's camera takes a touch on that object (a widget, a button, or anything under a UI root).</summary>
+        private static bool IsWidget(GameObject target)
+        {
+            bool widget = target.GetComponent<UIWidget>() != null || target.GetComponent<UIButton>() != null || target.GetComponent<UIEventTrigger>() != null;
+            for (Transform t = target.transform; t != null && !widget; t = t.parent) widget = t.GetComponents<UIRoot>().Length > 0;
+            return widget;
+        }
+
+        /// <summary>NGUI's camera sends the touched object a message while it is active.</summary>
+        private static void Notify(GameObject target, string message, object value)
+        {
+            if (target != null && target.activeInHierarchy) target.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
+        }
+
         private static void Tap(string objectName)
         {
             GameObject target = GameObject.Find(objectName);
             if (target == null) { Console.WriteLine("tap: no active object named " + objectName); return; }
             // A widget's touch is taken by NGUI's camera: the game camera's raycasts find nothing under it.
-            bool widget = target.GetComponent<UIWidget>() != null || target.GetComponent<UIButton>() != null || target.GetComponent<UIEventTrigger>() != null;
-            for (Transform t = target.transform; t != null && !widget; t = t.parent) widget = t.GetComponents<UIRoot>().Length > 0;
-            Engine.Tap(widget ? null : target);
+            Engine.Tap(IsWidget(target) ? null : target);
             Engine.RunFrames(2 + Engine.AfterTouchFrames);
-            // NGUI's camera delivers the click to the touched widget: its OnClick message and its button's handlers.
+            // NGUI's camera presses, releases and clicks the touched object: its OnPress and OnClick messages and its
+            // button's handlers. They come together, as a tap is over before any tween the press plays (tweens here
+            // take no time).
+            Notify(target, "OnPress", true);
+            Notify(target, "OnPress", false);
             if (target == null || !target.activeInHierarchy) return;
             try
             {

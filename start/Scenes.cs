@@ -238,7 +238,8 @@ namespace Start
         /// OnTweenComplete handlers expect), the roster grid's row length, the HUD (menu bar, currency, store
         /// and quest buttons), which the scene shows from the start and the screens hide and show again, and the
         /// parts of a popup that show whenever it does (the goal card in the goal popup, the settings and level-up
-        /// pages), the daily popup's prize cards and streak discs, and the buttons the tutorial's steps name (tagged TutButton).
+        /// pages), the daily popup's prize cards and streak discs, the buttons the tutorial's steps name (tagged TutButton),
+        /// the thermostat's dial and the cleaning price's link to its bar.
         /// </summary>
         /// <summary>The popups whose content page (that field) shows whenever the popup does.</summary>
         private static readonly System.Collections.Generic.Dictionary<string, string> s_PopupPages = new System.Collections.Generic.Dictionary<string, string>
@@ -261,8 +262,9 @@ namespace Start
                     case "AttributeGridBar":
                         Transform bar = Field<Transform>(script, "m_BarTransform");
                         if (bar != null) Link(bar.GetComponent<TweenPosition>(), script, "OnTweenComplete");
-                        // Each menu-bar button and swap-bar tile (a copy of the template) runs its handler when clicked.
-                        if (script is MenuBar) Template(script, "m_ButtonTemplate", typeof(MenuBarButton), "OnPress");
+                        // Each swap-bar tile (a copy of the template) runs its handler when clicked; a menu-bar button
+                        // handles its press itself.
+                        if (script is MenuBar) Template(script, "m_ButtonTemplate", typeof(MenuBarButton), null);
                         if (script is SpiderSwapBar) Template(script, "m_TileTemplate", typeof(SpiderSwapButton), "ButtonEvent_GoToSpider");
                         break;
                     case "LoadingScreen":
@@ -446,6 +448,27 @@ namespace Start
                         GameObject cam = Field<GameObject>(script, "m_CamButton"), shot = Field<GameObject>(script, "m_ScreenshotScene");
                         if (cam != null && shot != null) cam.transform.parent = shot.transform;
                         break;
+                    case "ConditionScreen":
+                        // The conditions tutorial's sprayer step points at the whole screen, and its thermostat step
+                        // at the screen's Temperature/Dial: the dial the user turns (its thermostat, in front of the UI
+                        // camera, which it is turned around). The sprayer's button raises the humidity.
+                        script.gameObject.tag = "TutButton";
+                        GameObject dial = Field<GameObject>(script, "m_ThermostatDial");
+                        Camera uiCamera = (root.GetComponentInChildren<UI>(true) ?? Object.FindObjectOfType<UI>()).UICamera;
+                        dial.name = "Dial";
+                        dial.transform.parent = script.transform.FindChild("Temperature");
+                        dial.transform.position = uiCamera.transform.position + uiCamera.transform.forward;
+                        Thermostat thermostat = dial.AddComponent<Thermostat>();
+                        foreach (string blank in new[] { "m_UICam", "m_ConditionScreen" }) Object.Destroy(Field<Component>(thermostat, blank).gameObject);
+                        SetField(thermostat, "m_UICam", uiCamera);
+                        SetField(thermostat, "m_ConditionScreen", script);
+                        script.transform.FindChild("Humidity").FindChild("SquirtButton").gameObject.AddComponent<UIButton>()
+                            .onClick.Add(new EventDelegate(script, "IncreaseHumidity"));
+                        break;
+                    case "ScreenConditionPopup":
+                        // The price follows the cleaning bar.
+                        Field<UIProgressBar>(script, "m_ProgressBar").onChange.Add(new EventDelegate(script, "UpdateCost"));
+                        break;
                     case "Roster":
                         UIGrid grid = Field<UIGrid>(script, "m_Grid");
                         if (grid != null) grid.maxPerLine = 3;
@@ -525,7 +548,7 @@ namespace Start
 
         /// <summary>
         /// A template the script copies: kept in an inactive holder (it stays still; its copies are active), with a
-        /// button whose click runs the method of the template's component of that type.
+        /// button whose click runs the method of the template's component of that type (if one is named).
         /// </summary>
         private static void Template(MonoBehaviour owner, string field, Type type, string method)
         {
@@ -534,7 +557,8 @@ namespace Start
             GameObject holder = Child(owner.gameObject, "Templates");
             holder.SetActive(false);
             template.transform.parent = holder.transform;
-            (template.GetComponent<UIButton>() ?? template.AddComponent<UIButton>()).onClick.Add(new EventDelegate((MonoBehaviour)template.GetComponent(type), method));
+            UIButton button = template.GetComponent<UIButton>() ?? template.AddComponent<UIButton>();
+            if (method != null) button.onClick.Add(new EventDelegate((MonoBehaviour)template.GetComponent(type), method));
         }
 
         private static GameObject Child(GameObject parent, string name)

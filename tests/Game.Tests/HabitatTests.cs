@@ -130,19 +130,38 @@ namespace Game.Tests
         [Fact]
         public void CleaningTheGlassAndSettingTheConditionsAreSaved()
         {
+            // A wipe across the glass lowers the clean's price; the thermostat's dial turned a quarter round
+            // (counter-clockwise, from 25 in a 0-50 range) sets 12.5.
             string device = Keeper(0);
             string output = StartRunner.Run(device, ToHabitat +
-                "call SpiderAttributeGrid ButtonEvent_ScreenCondition\nwait 1\ncall ScreenConditionPopup CleanButton\nwait 1\n" +
+                "call SpiderAttributeGrid ButtonEvent_ScreenCondition\nwait 1\nswipe 0.05 0.2 0.95 0.2 20\ncall ScreenConditionPopup CleanButton\nwait 1\n" +
                 "call SpiderAttributeGrid ButtonEvent_Conditions\nwait 1\ncall ConditionScreen IncreaseHumidity\n" +
-                "call ConditionScreen SetTemperature 30\ncall ConditionScreen FinishButton\nwait 1\npause\nquit\n", "--server", Offline);
+                "drag Dial 0.6 0.5 0.5 0.6\ncall ConditionScreen FinishButton\nwait 1\npause\nquit\n", "--server", Offline);
 
-            At(output, "Screen clean complete");
-            At(output, "label UI Root/GameUI/ConditionScreen/TemperatureLevel: 30°C");
-            Assert.Equal(1220, Int(device, "Coins"));
+            int wiped = At(output, "label UI Root/GameUI/ScreenConditionPopup/CostText: 25", At(output, "> swipe"));
+            At(output, "Screen clean complete", wiped);
+            At(output, "label UI Root/GameUI/ConditionScreen/TemperatureLevel: 12°C", At(output, "> drag Dial"));
+            Assert.Equal(1225, Int(device, "Coins"));
             JsonElement spider = Spider(device);
             Assert.Equal(0, spider.GetProperty("m_ScreenCondition").GetDouble());
-            Assert.Equal(30, spider.GetProperty("m_Temp").GetDouble());
+            Assert.Equal(12.5, spider.GetProperty("m_Temp").GetDouble(), 2);
             Assert.True(spider.GetProperty("m_Humidity").GetDouble() > 74);
+        }
+
+        [Fact]
+        public void TheConditionsTutorialRunsThroughTheSprayerAndTheThermostat()
+        {
+            string device = Keeper(0);
+            EditPrefs(device, prefs => prefs["ConditionTutorialComplete"] = "s:False");
+            string output = StartRunner.Run(device, ToHabitat + "call SpiderAttributeGrid ButtonEvent_Conditions\nwait 3\n"
+                + "tap CardBacking\nwait 2\ntap CardBacking\nwait 2\ntap SquirtButton\nwait 2\ndrag Dial 0.6 0.5 0.5 0.6\nwait 2\n"
+                + "tap CardBacking\nwait 2\ntap CardBacking\nwait 2\ncall ConditionScreen FinishButton\nwait 1\nquit\n", "--server", Offline);
+
+            int thermostat = At(output, "label UI Root/UI/TutorialPopup/TutorialText: Drag the thermostat to set the temperature.", At(output, "> tap SquirtButton"));
+            At(output, "label UI Root/UI/TutorialPopup/TutorialText: Temperature and humidity both affect how your spider feels.", At(output, "> drag Dial", thermostat));
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal("True", StartRunner.Pref(device, "ConditionTutorialComplete"));
+            Assert.Equal(12.5, Spider(device).GetProperty("m_Temp").GetDouble(), 2);
         }
 
         [Fact]

@@ -112,7 +112,7 @@ namespace Game.Tests
             // A second spider (bought, its crate smashed, named), then from its habitat: the swap bar's tile for Fluffy,
             // BACK to the roster, the store and BACK again.
             string output = StartRunner.Run(device, Launch + "tap BlueFangPolaroid\nwait 5\ntap Crate\nwait 8\ncall CrateDeliveryController TriggerRename\n"
-                + "answer Ok Bluey\nwait 2\ntap Fluffy\nwait 5\npause\nresume\ntap BACK\nwait 5\ncall StoreButton OnPress\nwait 5\ntap BACK\nwait 5\n"
+                + "answer Ok Bluey\nwait 2\ntap Fluffy\nwait 5\npause\nresume\ntap BACK\nwait 5\ntap StoreButton\nwait 5\ntap BACK\nwait 5\n"
                 + "tap MexicanRedkneePolaroid\nquit\n", "--server", Offline);
 
             int swapped = output.IndexOf("Init with bundle started.", output.IndexOf("> tap Fluffy"));

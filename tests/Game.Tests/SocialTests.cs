@@ -222,7 +222,7 @@ namespace Game.Tests
             {
                 string device = ReturningPlayer(server);
                 string output = StartRunner.Run(device, "wait 8\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n"
-                    + "call StoreButton OnPress\nwait 5\ntap Rate\nwait 1\ntap Rate\nwait 1\nquit\n", "--server", server.Address);
+                    + "tap StoreButton\nwait 5\ntap Rate\nwait 1\ntap Rate\nwait 1\nquit\n", "--server", server.Address);
 
                 int tile = At(output, "label UI Root/MenuUI/StoreMenu/Grid/Rate/Price: Rate App");
                 int url = At(output, "Application.OpenURL: market://details?id=com.example.app", tile);

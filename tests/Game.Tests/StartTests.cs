@@ -25,5 +25,18 @@ namespace Game.Tests
             Assert.Contains("flash> LoadNewMenuInstantly(MainMenu)", output);
             Assert.Contains("flash> ProcessGoalData(Reveal your first creepy arachnid", output);
         }
+
+        [Fact]
+        public void ACallIsAButtonsClickAndPassesNoArguments()
+        {
+            // Billing's callback and a currency grant take arguments, so no typed line reaches them.
+            string device = StartRunner.NewDevice();
+            string output = StartRunner.Run(device, "wait 5\ncall SpidersStoreManager OnUnrequestedPurchase rss_gems_05\n"
+                + "call PlayerDataController AddGems 5\nwait 1\nquit\n", "--server", "127.0.0.1:1");
+
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(output, "call: needs <Type> <Method> and takes no arguments").Count);
+            Assert.DoesNotContain("Granting restored purchase", output);
+            Assert.Equal("1", StartRunner.Pref(device, "Gems"));
+        }
     }
 }

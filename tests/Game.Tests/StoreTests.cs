@@ -11,7 +11,7 @@ namespace Game.Tests
     public class StoreTests
     {
         private const string Menu = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n";
-        private const string Store = Menu + "call StoreButton OnPress\nwait 3\n";
+        private const string Store = Menu + "tap StoreButton\nwait 3\n";
         // The cloud sync the menu runs once a minute, then quit.
         private const string Sync = "wait 61\nquit\n";
         // The Flash menu as it registers itself, then the tutorial's own skip (400 gold, 2 gems, level 6).
@@ -280,7 +280,7 @@ namespace Game.Tests
             using (ServerRunner server = new ServerRunner())
             {
                 string device = PlayerPastTutorial(5, 100, 70);
-                string output = StartRunner.Run(device, Store + "tap Gems01\nwait 2\ncall StoreButton OnPress\nwait 1\ntap BACK\nwait 3\n"
+                string output = StartRunner.Run(device, Store + "tap Gems01\nwait 2\ntap StoreButton\nwait 1\ntap BACK\nwait 3\n"
                     + "tap RobotPolaroid\nwait 2\nquit\n", "--server", server.Address);
 
                 // The server's sales: the Robot at 25% off on the roster, the smallest gem bundle on sale in the store
@@ -325,7 +325,7 @@ namespace Game.Tests
             using (ServerRunner server = new ServerRunner())
             {
                 // Below level 5 the store stays shut.
-                string young = StartRunner.Run(PlayerPastTutorial(4, 0, 0), Menu + "call StoreButton OnPress\nwait 1\nquit\n", "--server", server.Address);
+                string young = StartRunner.Run(PlayerPastTutorial(4, 0, 0), Menu + "tap StoreButton\nwait 1\nquit\n", "--server", server.Address);
                 At(young, "label UI Root/UI/TextAlertPopup/Text: The store opens at level 5.");
                 Assert.DoesNotContain("StoreMenu/Grid", young);
 
