@@ -272,6 +272,7 @@ public class ScaleformMovie : Movie
         // closed-curtain handling is skipped for this transition.
         if(needToGotoARTutorial)
         {
+            needToGotoARTutorial = false;
             Application.LoadLevel("ARTutorial");
         }
         else

@@ -123,7 +123,8 @@ namespace Game.Tests
         public void FlashARScansPlacesTheSpiderTurnsTheTorchOnAndOffAndLeavesThroughTheTutorialSkip()
         {
             string output = Flash(StartRunner.NewDevice(), FlashToAR + "flash ARUIMainButtonPressed\nwait 2\nflash MenuBarButtonPressed Light\n"
-                + "flash MenuBarButtonPressed Light\nflash MenuBarButtonPressed AR\nflash MenuBarButtonPressed Back\nflash ConfirmARTutorialSkip\n");
+                + "flash MenuBarButtonPressed Light\nflash MenuBarButtonPressed AR\nflash MenuBarButtonPressed Back\nflash ConfirmARTutorialSkip\n"
+                + "flash OnTransitionInStart\nflash OnTransitionInEnd\nwait 1\n");
 
             int video = At(output, "Leaving ARTutorial. loading ARScene and swapping to ARUI");
             int light = At(output, "flash> AddMenuButton(Light)", At(output, "Vuforia: CameraDevice.SetFlashTorchMode(False)", video));
@@ -132,9 +133,11 @@ namespace Game.Tests
             int on = At(output, "Vuforia: CameraDevice.SetFlashTorchMode(True)", placed);
             int off = At(output, "Vuforia: CameraDevice.SetFlashTorchMode(False)", on);
             int rescan = At(output, "Entering scanning mode.", off);
-            // The AR tutorial is not done: leaving asks to skip it, and the skip goes back to the habitat.
+            // The AR tutorial is not done: leaving asks to skip it, and the skip goes back to the habitat (not to the
+            // AR video again), which loads behind the closed curtains.
             int skip = At(output, "flash> ShowTutorialSkipPopup(NO)", rescan);
-            At(output, "flash> LoadNewMenu(SpiderUnlock)", skip);
+            int closed = At(output, "> flash OnTransitionInEnd", At(output, "flash> LoadNewMenu(SpiderUnlock)", skip));
+            At(output, "Init with bundle started.", At(output, "flash> SetLoadPercent(1)", closed));
         }
 
         [Fact]
