@@ -136,7 +136,7 @@ namespace Start
 
         /// <summary>
         /// The Flash AR scene: what the ARScenePrefab holds (the AR camera, the target builder, the controller and the
-        /// target template), the photo taken as the camera renders and its preview, the toy spider's game, and what the
+        /// target template), the photo taken as the camera renders, the toy spider's game, and what the
         /// AR controller's code reaches: the user store, player data, text, audio, spider data, the game controller
         /// (the AR spider's bundle), the screens it shows its popups and goals on, and the "MainGame" object its
         /// targets go under.
@@ -156,7 +156,6 @@ namespace Start
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
             Prefabs.ARScene(Child(mainGame, "ARScene"));
-            Add(new GameObject("PhotoPreview"), "PhotoPreview");
             TRUGame(mainGame);
         }
 

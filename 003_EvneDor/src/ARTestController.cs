@@ -406,10 +406,15 @@ public class ARTestController : TouchableObjectController, IUserDefinedTargetEve
 
     /// <summary>
     /// A player who uses Facebook is offered to post the photo: the Flash photo popup (posting earns 50 coins)
-    /// shows it in the preview, and the answer (PhotoUploadPopupResponse) posts it or drops the preview.
+    /// shows it in the preview, and the answer (PhotoUploadPopupResponse) posts it or drops the preview. The preview
+    /// is dropped (destroyed) after each answer, so each photo gets one from the game's preview prefab.
     /// </summary>
     void _OfferPhotoPost()
     {
+        if (PhotoPreview.instance == null)
+        {
+            Instantiate(Resources.Load("EverplayThumbnail", typeof(PhotoPreview)));
+        }
         PhotoPreview.instance.SetPhoto(_screenshotPath);
         PhotoPreview.instance.OnConfirm = delegate
         {

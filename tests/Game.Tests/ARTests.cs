@@ -165,6 +165,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondAndThirdFlashARPhotoInOneVisitAreEachSavedOfferedAndCountedOnce()
+        {
+            // A player who has used Facebook takes three photos in one AR visit, the first and second offers declined.
+            string device = StartRunner.NewDevice();
+            File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"HasLoggedFb\":\"s:True\"}");
+            string photo = "flash MenuBarButtonPressed Camera\nflash EnterARScreenshotMode\nflash ARUIMainButtonPressed\nwait 2\n";
+            string output = Flash(device, FlashToAR + "flash ARUIMainButtonPressed\nwait 2\n" + photo
+                + "flash PhotoUploadPopupResponse false\nwait 1\n" + photo + "flash PhotoUploadPopupResponse false\nwait 1\n" + photo);
+
+            int third = output.LastIndexOf("> flash MenuBarButtonPressed Camera", StringComparison.Ordinal);
+            At(output, "flash> TriggerPhotoPopup(50)", At(output, "ScreenshotManager: saved " + Path.Combine(device, "RSPScreenshot.png"),
+                third));
+            Assert.Equal(3, output.Split("flash> TriggerPhotoPopup(50)").Length - 1);
+            Assert.Equal(3, output.Split("MoonBug: [Metrics] ScreenshotTaken").Length - 1);
+            Assert.DoesNotContain("Goal complete: TakePhoto-5", output);
+            Assert.DoesNotContain("NullReferenceException", output);
+        }
+
+        [Fact]
         public void ReplaysRecordTheARVisitOnceEnabledAndItsSharingOffersTheThumbnail()
         {
             // The tutorial skipped (replays are recorded after it), replays switched on, the feed watched; then AR.
