@@ -55,6 +55,8 @@ namespace Start
             foreach (string screen in new[] { "GameUI", "TutorialUI" }) Add(Child(screens, screen), screen);
             SceneSettings(screens);
             ServiceSettings();
+            // The photos are taken as the game camera (the movie's, kept across loads) renders; it takes one.
+            if (Object.FindObjectOfType<DelayedScreenshot>() == null) Add(GameObject.Find("Main Camera"), "DelayedScreenshot");
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
             // Loaded as the first scene, before the movie chose a spider, it holds no habitat.

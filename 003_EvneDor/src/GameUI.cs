@@ -145,7 +145,7 @@ public class GameUI : SingletonMonoBehaviour<GameUI>
 
 	}
 
-	private void ScreenshotSetup()
+	public void ScreenshotSetup()
 	{
 		// The whole UI root is hidden so it does not appear in the screenshot; ScreenshotComplete
 		// must be called to restore it.

@@ -844,7 +844,7 @@ public class ScaleformMovie : Movie
                 }
                 else if(button.Equals("Camera", System.StringComparison.OrdinalIgnoreCase))
                 {
-                    CrateDeliveryCamera.instance.TriggerScreenshot();
+                    GameUI.Instance.ScreenshotSetup();
                 }
             }break;
 

@@ -205,6 +205,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCameraButtonSavesAPhotoOfTheHabitat()
+        {
+            string device = StartRunner.NewDevice();
+            string output = Run(device, Launch + Skip + Habitat("MexicanRedknee") + "flash MenuBarButtonPressed Camera\nwait 2\n");
+
+            int camera = At(output, "> flash MenuBarButtonPressed Camera");
+            int saved = At(output, "ScreenshotManager: saved " + Path.Combine(device, "RSPScreenshot.png"), camera);
+            At(output, "[Metrics] ScreenshotTaken-HABITAT", At(output, "label UI/ImageSavedPopup/Text: Image saved to your photos!", saved));
+            Assert.True(File.Exists(Path.Combine(device, "RSPScreenshot.png")));
+        }
+
+        [Fact]
         public void WithoutCoinsGemsOrTheTutorialTheCareCallbacksRefuse()
         {
             // A new player: no coins, no gems, the tutorial under way.
