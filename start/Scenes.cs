@@ -97,7 +97,8 @@ namespace Start
             // The ring the flies circle (the scene's WanderingPath, found before TRUFlyer makes its fallback ring), hung
             // 2 above the controller with the fallback's wander speed, its outer swing at the range the spider shoots
             // within. The tuning the code leaves to the scene: a caught fly escapes beyond the ring's swing (radius + 2
-            // swings), and each tap on the spider reels a tenth of the strand's reach in.
+            // swings), and each tap on the spider reels a tenth of the strand's reach in. A drag across the screen turns
+            // the spider half round, a wave's flies come one a second, and each second left when a wave is cleared pays 10.
             GameObject ring = Child(controller.gameObject, "WanderingPath");
             ring.transform.localPosition = new Vector3(0f, 2f, 0f);
             WanderingPath path = (WanderingPath)Add(ring, "WanderingPath");
@@ -107,6 +108,9 @@ namespace Start
             controller.flyerEscapeDistanceMod = 2f;
             controller.reelDuration = 0.5f;
             controller.reelStrength = 0.2f;
+            controller.rotationSpeed = Mathf.PI;
+            controller.delayBetweenSpawns = 1f;
+            controller.bonusScorePerSecond = 10;
             GameObject spider = Child(target, "TRUSpider");
             spider.AddComponent<BoxCollider>();
             GameObject web = Child(spider, "WebLine");

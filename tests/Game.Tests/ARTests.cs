@@ -231,14 +231,14 @@ namespace Game.Tests
                 + "flash TRURetryRequest\nflash TRUQuitRequest\n");
 
             int opening = At(output, "flash> ShowTRUOpening()", At(output, "Box tap"));
-            int card = At(output, "flash> ShowTRUWaveCard(1|5|46 secs|NO)", At(output, "flash> ShowTRUScoreBoard()", opening));
+            int card = At(output, "flash> ShowTRUWaveCard(1|5|48 secs|NO)", At(output, "flash> ShowTRUScoreBoard()", opening));
             int flies = At(output, "Creating Fly Flyer", card);
             Assert.Equal(5, System.Text.RegularExpressions.Regex.Matches(output, "Adding flyer to all active list.").Count);
             // A fly out of the spider's reach is not webbed; the wave runs out with nothing caught.
             int tapped = At(output, "Fly tap", flies);
             Assert.DoesNotContain("ShootWeb called", output);
             int over = At(output, "flash> TriggerPopup(tru|0|0|1|0|0|NO)", At(output, "high score is: 0", tapped));
-            int retry = At(output, "flash> ShowTRUWaveCard(1|5|46 secs|NO)", At(output, "Restart the TRU Game", over));
+            int retry = At(output, "flash> ShowTRUWaveCard(1|5|48 secs|NO)", At(output, "Restart the TRU Game", over));
             At(output, "flash> LoadNewMenu(SpiderUnlock)", retry);
         }
 
