@@ -142,10 +142,10 @@ namespace Start
 
         /// <summary>
         /// The Flash AR scene: what the ARScenePrefab holds (the AR camera, the target builder, the controller and the
-        /// target template), the photo taken as the camera renders, the toy spider's game, and what the
-        /// AR controller's code reaches: the user store, player data, text, audio, spider data, the game controller
-        /// (the AR spider's bundle), the screens it shows its popups and goals on, and the "MainGame" object its
-        /// targets go under.
+        /// target template), the photo taken as the camera renders, the toy spider's game (for the toy spider), and
+        /// what the AR controller's code reaches: the user store, player data, text, audio, spider data, the game
+        /// controller (the AR spider's bundle), the screens it shows its popups and goals on, and the "MainGame" object
+        /// its targets go under.
         /// </summary>
         private static void BuildARScene()
         {
@@ -162,7 +162,8 @@ namespace Start
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
             Prefabs.ARScene(Child(mainGame, "ARScene"));
-            TRUGame(mainGame);
+            // The toy box's game only where the toy spider goes out (the player points the camera at its box).
+            if ("ToySpider".Equals(SpiderInfoDatabase.activeSpiderSpecies, StringComparison.OrdinalIgnoreCase)) TRUGame(mainGame);
         }
 
         /// <summary>
