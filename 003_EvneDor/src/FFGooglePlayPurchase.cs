@@ -4,20 +4,25 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Google Play billing for FFAndroidIAP (the Google Android target), on Unity IAP. The store is
-/// connected with the SKUs asked about so far; a purchase of a SKU it has not registered connects
-/// again first. Every product is bought as a consumable: the Scaleform store keeps its own record
-/// of one-off items (gold doubler, pro pack). Answers go to FFAndroidIAP like the Amazon store's.
+/// connected with the SKUs asked about so far and the one-off items; a purchase of a SKU it has not
+/// registered, or a restore before the store is connected, connects again first. The one-off items
+/// (gold doubler, pro pack) are non-consumables, which a restore delivers again; the rest are
+/// consumables. Answers go to FFAndroidIAP like the Amazon store's, a delivery during a restore as
+/// restored.
 /// </summary>
 public class FFGooglePlayPurchase : IAndroidStore, IStoreListener
 {
+    private static readonly string[] NonConsumableSkus = { "rss_gold_double", "rss_pro_pack", "rss_discount_pro_pack" };
     private IStoreController _controller;
     private IExtensionProvider _extensions;
     private readonly List<string> _skus = new List<string>();
     private string _purchaseAfterInit;
+    private bool _restoreAfterInit;
+    private bool _restoring;
 
     public void Init(string[] skus)
     {
-        foreach (string sku in skus)
+        foreach (string sku in System.Linq.Enumerable.Concat(skus, NonConsumableSkus))
         {
             if (!_skus.Contains(sku))
             {
@@ -28,7 +33,8 @@ public class FFGooglePlayPurchase : IAndroidStore, IStoreListener
         ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
         foreach (string sku in _skus)
         {
-            builder.AddProduct(sku, ProductType.Consumable);
+            builder.AddProduct(sku, System.Array.IndexOf(NonConsumableSkus, sku) >= 0
+                ? ProductType.NonConsumable : ProductType.Consumable);
         }
         UnityPurchasing.Initialize(this, builder);
     }
@@ -61,10 +67,16 @@ public class FFGooglePlayPurchase : IAndroidStore, IStoreListener
     {
         if (_extensions == null)
         {
-            Debug.Log("FFGooglePlayPurchase: store not connected, nothing to restore.");
+            _restoreAfterInit = true;
+            Init(possibleSKUs);
             return;
         }
-        _extensions.GetExtension<IGooglePlayStoreExtensions>().RestoreTransactions(result => Debug.Log("FFGooglePlayPurchase: restore finished: " + result));
+        _restoring = true;
+        _extensions.GetExtension<IGooglePlayStoreExtensions>().RestoreTransactions(result =>
+        {
+            _restoring = false;
+            Debug.Log("FFGooglePlayPurchase: restore finished: " + result);
+        });
     }
 
     /// <summary>
@@ -92,6 +104,11 @@ public class FFGooglePlayPurchase : IAndroidStore, IStoreListener
             _purchaseAfterInit = null;
             Purchase(sku);
         }
+        if (_restoreAfterInit)
+        {
+            _restoreAfterInit = false;
+            RestorePurchases(new string[0]);
+        }
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)
@@ -106,7 +123,7 @@ public class FFGooglePlayPurchase : IAndroidStore, IStoreListener
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
     {
-        FFAndroidIAP.instance.OnAndroidItemPurhcase(args.purchasedProduct.definition.id, false);
+        FFAndroidIAP.instance.OnAndroidItemPurhcase(args.purchasedProduct.definition.id, _restoring);
         return PurchaseProcessingResult.Complete;
     }
 

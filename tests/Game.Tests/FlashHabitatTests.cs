@@ -38,7 +38,7 @@ namespace Game.Tests
         /// A part of the device's Flash save as GameDataController last wrote it (its newest slot file in 1.2.1, each
         /// byte XORed with the device's file key, "Guard" in its PlayerPrefs).
         /// </summary>
-        private static XDocument Saved(string device, string part)
+        internal static XDocument Saved(string device, string part)
         {
             int key = int.Parse(StartRunner.Pref(device, "Guard"));
             string file = Directory.GetFiles(Path.Combine(device, "1.2.1"), part + "_*.xml").OrderBy(File.GetLastWriteTimeUtc).Last();

@@ -144,9 +144,9 @@ namespace Game.Tests
                 // The declined purchase's answer releases the lock, so the gold doubler's purchase starts.
                 int declined = At(output, "StoreHelper.IAPFailed() called");
                 int doubler = At(output, "flash> ConfirmDoublerPurchase(", declined);
-                // Gold bought with a gem; a restore finds no one-off Google Play item.
+                // Gold bought with a gem; a restore finds the gold doubler the account owns.
                 At(output, "flash> UpdateCurrency(450|1)", doubler);
-                At(output, "[Billing] RestoreTransactions: no purchases found", doubler);
+                At(output, "[Billing] RestoreTransactions: restoring rss_gold_double", doubler);
                 Assert.Equal("50", StartRunner.Pref(device, "PlayerStats_Gold"));
                 Assert.DoesNotContain("grant debug purchase", output);
 
@@ -173,6 +173,20 @@ namespace Game.Tests
                 Assert.Equal("True", StartRunner.Pref(device, "SpiderWrangler"));
                 Assert.Equal("10", server.Document("User").GetProperty("OwnedItems").GetString());
             }
+        }
+
+        [Fact]
+        public void AFlashRestoreOnANewDeviceGivesTheOwnedGoldDoublerBack()
+        {
+            string device = StartRunner.NewDevice();
+            string output = RunPaid(device, FlashSkip + "flash RestorePurchases\nwait 1\nquit\n", new[] { "rss_gold_double" },
+                "--scene", "mainMenu", "--server", "127.0.0.1:1");
+
+            int restore = At(output, "[Billing] RestoreTransactions: restoring rss_gold_double");
+            int restored = At(output, "FFInAppPurchase: receipt validated for rss_gold_double (restored)", restore);
+            At(output, "flash> ConfirmDoublerPurchase(0, THANKS FOR BUYING)", restored);
+            Assert.Contains(FlashHabitatTests.Saved(device, "TW-Info").Descendants("item"),
+                i => i.Element("key").Value == "PURCHASEDGOLDDOUBLER" && i.Element("value").Value == "true");
         }
 
         [Fact]
