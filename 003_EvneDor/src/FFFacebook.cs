@@ -156,9 +156,9 @@ public class FFFacebook : MonoBehaviour
 			return;
 		}
 
-		// The SDK stand-in's Graph call takes text fields only, so the image bytes are not sent.
-		Dictionary<string, string> form = new Dictionary<string, string>();
-		form.Add("message", string.IsNullOrEmpty(link) ? caption : caption + "\n" + link);
+		WWWForm form = new WWWForm();
+		form.AddBinaryData("image", image, "image.png");
+		form.AddField("message", string.IsNullOrEmpty(link) ? caption : caption + "\n" + link);
 
 		FB.API("me/photos", HttpMethod.POST, callback, form);
 	}

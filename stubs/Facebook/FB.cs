@@ -3,7 +3,8 @@
 // (`answer Continue` logs in granting the permissions asked for, `answer Cancel` leaves it), the app request dialog
 // (`answer Send <friend id>...` sends it to the friends picked, `answer Cancel`) and the share dialog (`answer Post`,
 // `answer Cancel`). Graph calls are answered at once from what the stand-in was told: the user, the permissions
-// granted, the score the game posted (friends post none); every call prints what it was asked.
+// granted, the score the game posted (friends post none); every call prints what it was asked (a file sent in a form
+// by its size in bytes).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,6 +84,17 @@ namespace Facebook.Unity
             {
                 callback(result);
             }
+        }
+
+        /// <summary>The Graph call with a form that may carry files: each file is recorded by its size in bytes.</summary>
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData)
+        {
+            Dictionary<string, string> form = new Dictionary<string, string>(formData.Fields);
+            foreach (KeyValuePair<string, byte[]> file in formData.BinaryData)
+            {
+                form[file.Key] = file.Value.Length + " bytes";
+            }
+            API(query, method, callback, form);
         }
 
         public static void AppRequest(string message, IEnumerable<string> to, string filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
