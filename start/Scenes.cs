@@ -55,6 +55,8 @@ namespace Start
             foreach (string screen in new[] { "GameUI", "TutorialUI" }) Add(Child(screens, screen), screen);
             SceneSettings(screens);
             ServiceSettings();
+            // The photos are taken as the game camera (the movie's, kept across loads) renders; it takes one.
+            if (Object.FindObjectOfType<DelayedScreenshot>() == null) Add(GameObject.Find("Main Camera"), "DelayedScreenshot");
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
             // Loaded as the first scene, before the movie chose a spider, it holds no habitat.
@@ -95,7 +97,8 @@ namespace Start
             // The ring the flies circle (the scene's WanderingPath, found before TRUFlyer makes its fallback ring), hung
             // 2 above the controller with the fallback's wander speed, its outer swing at the range the spider shoots
             // within. The tuning the code leaves to the scene: a caught fly escapes beyond the ring's swing (radius + 2
-            // swings), and each tap on the spider reels a tenth of the strand's reach in.
+            // swings), and each tap on the spider reels a tenth of the strand's reach in. A drag across the screen turns
+            // the spider half round, a wave's flies come one a second, and each second left when a wave is cleared pays 10.
             GameObject ring = Child(controller.gameObject, "WanderingPath");
             ring.transform.localPosition = new Vector3(0f, 2f, 0f);
             WanderingPath path = (WanderingPath)Add(ring, "WanderingPath");
@@ -105,6 +108,9 @@ namespace Start
             controller.flyerEscapeDistanceMod = 2f;
             controller.reelDuration = 0.5f;
             controller.reelStrength = 0.2f;
+            controller.rotationSpeed = Mathf.PI;
+            controller.delayBetweenSpawns = 1f;
+            controller.bonusScorePerSecond = 10;
             GameObject spider = Child(target, "TRUSpider");
             spider.AddComponent<BoxCollider>();
             GameObject web = Child(spider, "WebLine");
@@ -136,10 +142,10 @@ namespace Start
 
         /// <summary>
         /// The Flash AR scene: what the ARScenePrefab holds (the AR camera, the target builder, the controller and the
-        /// target template), the photo taken as the camera renders and its preview, the toy spider's game, and what the
-        /// AR controller's code reaches: the user store, player data, text, audio, spider data, the game controller
-        /// (the AR spider's bundle), the screens it shows its popups and goals on, and the "MainGame" object its
-        /// targets go under.
+        /// target template), the photo taken as the camera renders, the toy spider's game (for the toy spider), and
+        /// what the AR controller's code reaches: the user store, player data, text, audio, spider data, the game
+        /// controller (the AR spider's bundle), the screens it shows its popups and goals on, and the "MainGame" object
+        /// its targets go under.
         /// </summary>
         private static void BuildARScene()
         {
@@ -156,8 +162,8 @@ namespace Start
             GameObject mainGame = new GameObject("MainGame");
             mainGame.tag = "MainGame";
             Prefabs.ARScene(Child(mainGame, "ARScene"));
-            Add(new GameObject("PhotoPreview"), "PhotoPreview");
-            TRUGame(mainGame);
+            // The toy box's game only where the toy spider goes out (the player points the camera at its box).
+            if ("ToySpider".Equals(SpiderInfoDatabase.activeSpiderSpecies, StringComparison.OrdinalIgnoreCase)) TRUGame(mainGame);
         }
 
         /// <summary>

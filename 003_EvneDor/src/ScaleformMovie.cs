@@ -272,6 +272,7 @@ public class ScaleformMovie : Movie
         // closed-curtain handling is skipped for this transition.
         if(needToGotoARTutorial)
         {
+            needToGotoARTutorial = false;
             Application.LoadLevel("ARTutorial");
         }
         else
@@ -843,7 +844,7 @@ public class ScaleformMovie : Movie
                 }
                 else if(button.Equals("Camera", System.StringComparison.OrdinalIgnoreCase))
                 {
-                    CrateDeliveryCamera.instance.TriggerScreenshot();
+                    GameUI.Instance.ScreenshotSetup();
                 }
             }break;
 

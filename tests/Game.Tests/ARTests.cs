@@ -123,7 +123,8 @@ namespace Game.Tests
         public void FlashARScansPlacesTheSpiderTurnsTheTorchOnAndOffAndLeavesThroughTheTutorialSkip()
         {
             string output = Flash(StartRunner.NewDevice(), FlashToAR + "flash ARUIMainButtonPressed\nwait 2\nflash MenuBarButtonPressed Light\n"
-                + "flash MenuBarButtonPressed Light\nflash MenuBarButtonPressed AR\nflash MenuBarButtonPressed Back\nflash ConfirmARTutorialSkip\n");
+                + "flash MenuBarButtonPressed Light\nflash MenuBarButtonPressed AR\nflash MenuBarButtonPressed Back\nflash ConfirmARTutorialSkip\n"
+                + "flash OnTransitionInStart\nflash OnTransitionInEnd\nwait 1\n");
 
             int video = At(output, "Leaving ARTutorial. loading ARScene and swapping to ARUI");
             int light = At(output, "flash> AddMenuButton(Light)", At(output, "Vuforia: CameraDevice.SetFlashTorchMode(False)", video));
@@ -132,9 +133,11 @@ namespace Game.Tests
             int on = At(output, "Vuforia: CameraDevice.SetFlashTorchMode(True)", placed);
             int off = At(output, "Vuforia: CameraDevice.SetFlashTorchMode(False)", on);
             int rescan = At(output, "Entering scanning mode.", off);
-            // The AR tutorial is not done: leaving asks to skip it, and the skip goes back to the habitat.
+            // The AR tutorial is not done: leaving asks to skip it, and the skip goes back to the habitat (not to the
+            // AR video again), which loads behind the closed curtains.
             int skip = At(output, "flash> ShowTutorialSkipPopup(NO)", rescan);
-            At(output, "flash> LoadNewMenu(SpiderUnlock)", skip);
+            int closed = At(output, "> flash OnTransitionInEnd", At(output, "flash> LoadNewMenu(SpiderUnlock)", skip));
+            At(output, "Init with bundle started.", At(output, "flash> SetLoadPercent(1)", closed));
         }
 
         [Fact]
@@ -159,6 +162,25 @@ namespace Game.Tests
             int post = At(output, "PostScreenshot called for file: " + photo, At(output, "PhotoPreview.instance.SetVisible() called", offer));
             At(output, "[FB] API POST me/photos", At(output, "[FB] LogInWithPublishPermissions(publish_actions)", post));
             Assert.Equal("True", StartRunner.Pref(device, "PostedImageToFb"));
+        }
+
+        [Fact]
+        public void ASecondAndThirdFlashARPhotoInOneVisitAreEachSavedOfferedAndCountedOnce()
+        {
+            // A player who has used Facebook takes three photos in one AR visit, the first and second offers declined.
+            string device = StartRunner.NewDevice();
+            File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"HasLoggedFb\":\"s:True\"}");
+            string photo = "flash MenuBarButtonPressed Camera\nflash EnterARScreenshotMode\nflash ARUIMainButtonPressed\nwait 2\n";
+            string output = Flash(device, FlashToAR + "flash ARUIMainButtonPressed\nwait 2\n" + photo
+                + "flash PhotoUploadPopupResponse false\nwait 1\n" + photo + "flash PhotoUploadPopupResponse false\nwait 1\n" + photo);
+
+            int third = output.LastIndexOf("> flash MenuBarButtonPressed Camera", StringComparison.Ordinal);
+            At(output, "flash> TriggerPhotoPopup(50)", At(output, "ScreenshotManager: saved " + Path.Combine(device, "RSPScreenshot.png"),
+                third));
+            Assert.Equal(3, output.Split("flash> TriggerPhotoPopup(50)").Length - 1);
+            Assert.Equal(3, output.Split("MoonBug: [Metrics] ScreenshotTaken").Length - 1);
+            Assert.DoesNotContain("Goal complete: TakePhoto-5", output);
+            Assert.DoesNotContain("NullReferenceException", output);
         }
 
         [Fact]
@@ -209,14 +231,14 @@ namespace Game.Tests
                 + "flash TRURetryRequest\nflash TRUQuitRequest\n");
 
             int opening = At(output, "flash> ShowTRUOpening()", At(output, "Box tap"));
-            int card = At(output, "flash> ShowTRUWaveCard(1|5|46 secs|NO)", At(output, "flash> ShowTRUScoreBoard()", opening));
+            int card = At(output, "flash> ShowTRUWaveCard(1|5|48 secs|NO)", At(output, "flash> ShowTRUScoreBoard()", opening));
             int flies = At(output, "Creating Fly Flyer", card);
             Assert.Equal(5, System.Text.RegularExpressions.Regex.Matches(output, "Adding flyer to all active list.").Count);
             // A fly out of the spider's reach is not webbed; the wave runs out with nothing caught.
             int tapped = At(output, "Fly tap", flies);
             Assert.DoesNotContain("ShootWeb called", output);
             int over = At(output, "flash> TriggerPopup(tru|0|0|1|0|0|NO)", At(output, "high score is: 0", tapped));
-            int retry = At(output, "flash> ShowTRUWaveCard(1|5|46 secs|NO)", At(output, "Restart the TRU Game", over));
+            int retry = At(output, "flash> ShowTRUWaveCard(1|5|48 secs|NO)", At(output, "Restart the TRU Game", over));
             At(output, "flash> LoadNewMenu(SpiderUnlock)", retry);
         }
 

@@ -38,7 +38,7 @@ namespace Game.Tests
         /// A part of the device's Flash save as GameDataController last wrote it (its newest slot file in 1.2.1, each
         /// byte XORed with the device's file key, "Guard" in its PlayerPrefs).
         /// </summary>
-        private static XDocument Saved(string device, string part)
+        internal static XDocument Saved(string device, string part)
         {
             int key = int.Parse(StartRunner.Pref(device, "Guard"));
             string file = Directory.GetFiles(Path.Combine(device, "1.2.1"), part + "_*.xml").OrderBy(File.GetLastWriteTimeUtc).Last();
@@ -202,6 +202,18 @@ namespace Game.Tests
             At(output, "flash> SetOverviewData(Spider 2|Blue Fang|", At(output, "Init with bundle started.", switched));
             Assert.Equal("Bluey", (string)SavedSpider(device, "BlueFang").Element("nickname"));
             Assert.Equal("Spider 1", (string)SavedSpider(device).Element("nickname"));
+        }
+
+        [Fact]
+        public void TheCameraButtonSavesAPhotoOfTheHabitat()
+        {
+            string device = StartRunner.NewDevice();
+            string output = Run(device, Launch + Skip + Habitat("MexicanRedknee") + "flash MenuBarButtonPressed Camera\nwait 2\n");
+
+            int camera = At(output, "> flash MenuBarButtonPressed Camera");
+            int saved = At(output, "ScreenshotManager: saved " + Path.Combine(device, "RSPScreenshot.png"), camera);
+            At(output, "[Metrics] ScreenshotTaken-HABITAT", At(output, "label UI/ImageSavedPopup/Text: Image saved to your photos!", saved));
+            Assert.True(File.Exists(Path.Combine(device, "RSPScreenshot.png")));
         }
 
         [Fact]
