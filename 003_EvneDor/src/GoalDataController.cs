@@ -379,6 +379,33 @@ public class GoalDataController
 	}
 
 	/// <summary>
+	/// The Flash scenes' shared stores (User, SpiderDataController) take the Flash player, the data the Flash save
+	/// points write (GameDataController.SaveAllUserData), through the mapping from the Flash save
+	/// (VersionUpdater.UpdateToPlayerPrefsSystem), or through its spider part alone; the spider data controller
+	/// then shows the movie's spider again. The loaded data is kept as it was.
+	/// </summary>
+	public static void UpdateFromFlashPlayer(bool lSpidersOnly = false)
+	{
+		GameData lKept = gameData;
+		if (SpiderInfoDatabase.unlockedSpiders.Count == 0)
+		{
+			SpiderInfoDatabase.LoadAllSpiderFiles();
+		}
+		gameData = new GameData { playerInfo = Player.instance.data, playerStats = Player.Stats,
+			spiders = SpiderInfoDatabase.unlockedSpiders, goalData = GoalSystem.instance.GetGoalDataPack() };
+		if (lSpidersOnly)
+		{
+			SingletonMonoBehaviour<SpiderDataController>.Instance.PopulateFromOld();
+		}
+		else
+		{
+			VersionUpdater.UpdateToPlayerPrefsSystem();
+		}
+		SingletonMonoBehaviour<SpiderDataController>.Instance.ShowFlashSpider();
+		gameData = lKept;
+	}
+
+	/// <summary>
 	/// Saves the index data to the player prefs and stores the json string in there. 
 	/// All saving and loading operations should now reference this class, so keep an
 	/// eye out for edge cases, for the loads especially.

@@ -206,9 +206,9 @@ public class GoalSystem : MonoBehaviour
 
 	#region Loading
 	/// <summary>
-	/// Reads the pool and takes the current goal data: GoalDataController's (loading it first if
-	/// needed) when the User store exists, else the Scaleform-era GameDataController's, else fresh
-	/// data.
+	/// Reads the pool and takes the current goal data: the Flash save's (GameDataController's) when
+	/// the Scaleform launch loaded it, as the Flash save points write it, else GoalDataController's
+	/// (loading it first if needed) when the User store exists, else fresh data.
 	/// </summary>
 	public void ReloadData()
 	{
@@ -229,17 +229,17 @@ public class GoalSystem : MonoBehaviour
 		}
 		_SetPool(lPool);
 
-		if (SingletonMonoBehaviour<User>.Instance != null)
+		if (GameDataController.gameData != null && GameDataController.gameData.goalData != null)
+		{
+			m_Data = GameDataController.gameData.goalData;
+		}
+		else if (SingletonMonoBehaviour<User>.Instance != null)
 		{
 			if (GoalDataController.m_GoalData == null)
 			{
 				GoalDataController.LoadGoalData();
 			}
 			m_Data = GoalDataController.m_GoalData;
-		}
-		else if (GameDataController.gameData != null && GameDataController.gameData.goalData != null)
-		{
-			m_Data = GameDataController.gameData.goalData;
 		}
 		else
 		{

@@ -428,6 +428,12 @@ public class ScaleformMovie : Movie
         }
         else if(RSPCore.currentScene == RSPCore.CurrentScene.SpiderUnlock)
         {
+            // The habitat's shared code steps the NGUI tutorial while the user store's tutorial is not done; it is
+            // started as the NGUI game starts it (GameLoader).
+            if(!SingletonMonoBehaviour<User>.Instance.GetBool("TutorialComplete"))
+            {
+                SingletonMonoBehaviour<TutorialUI>.Instance.Init();
+            }
             CrateDeliveryController.instance.CurtainsOpen();
             if(TutorialSystem.tutorialState >= (int)TutorialSystem.TS.introClean)
             {
@@ -3572,6 +3578,8 @@ public class ScaleformMovie : Movie
         GoalSystem.instance.ActivateGoalByID("CleanScreen-3");
         GoalSystem.instance.ActivateGoalByID("ARTime-5");
         GoalSystem.instance.ActivateGoalByID("SharePhoto-3");
+        // The shared code reads the skipped tutorial and the named spiders from the NGUI stores.
+        GoalDataController.UpdateFromFlashPlayer();
 
         isTutSkipInProgress = false;
         Debug.Log("Tutorial Skip Complete.");
@@ -3811,13 +3819,13 @@ public class ScaleformMovie : Movie
                             GoalSystem.instance.ModifyObjectiveValue("NAME_SPIDER", 1);
                             ShowMenuAndCurrency();
                         }
+                        SpiderInfoDatabase.SetFirstDeliveryFalse();
                         lastAnimal.SetNickname(Util.CapitalizeNames(outstring), true);
 
                         _SendStatsOverviewData();
                         _SendStatsAlerts(false);
                         RSPCore.instance.GenerateOrUpdateSpiderNotification();
 
-                        SpiderInfoDatabase.SetFirstDeliveryFalse();
                         SpiderInfoDatabase.activeUnlockData.SpiderActivated();
                         instance.ShowMenuAndCurrency();
                         if(SpiderInfoDatabase.IsSecondSpider() && TutorialSystem.tutorialState <= (int)TutorialSystem.TS.gotoClean1)

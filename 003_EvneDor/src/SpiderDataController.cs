@@ -53,13 +53,20 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 		if (!string.IsNullOrEmpty(SpiderInfoDatabase.activeSpiderSpecies))
 		{
 			PopulateString();
-			// The toy spider is in the roster only once the player has it.
-			int index = m_SpiderInfoList.FindIndex(info => info.species == SpiderInfoDatabase.activeSpiderSpecies);
-			if (index >= 0)
-			{
-				m_SpiderData = m_SpiderDataList[index];
-				m_SpiderInfo = m_SpiderInfoList[index];
-			}
+			ShowFlashSpider();
+		}
+	}
+
+	/// <summary>
+	/// Points at the movie's active spider (the toy spider is in the roster only once the player has it).
+	/// </summary>
+	public void ShowFlashSpider()
+	{
+		int index = m_SpiderInfoList.FindIndex(info => info.species == SpiderInfoDatabase.activeSpiderSpecies);
+		if (index >= 0)
+		{
+			m_SpiderData = m_SpiderDataList[index];
+			m_SpiderInfo = m_SpiderInfoList[index];
 		}
 	}
 

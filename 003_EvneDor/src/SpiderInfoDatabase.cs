@@ -311,7 +311,8 @@ public static class SpiderInfoDatabase
 		}
 
 		/// <summary>
-		/// saveNow writes the whole save at once, as a name typed by the player should not be lost.
+		/// saveNow writes the whole save at once, as a name typed by the player should not be lost, and
+		/// the Flash scene's shared stores take it.
 		/// </summary>
 		public void SetNickname(string name, bool saveNow)
 		{
@@ -320,6 +321,7 @@ public static class SpiderInfoDatabase
 			if (saveNow)
 			{
 				GameDataController.SaveAllUserData(false);
+				GoalDataController.UpdateFromFlashPlayer(true);
 			}
 		}
 

@@ -223,8 +223,8 @@ public class TutorialSystem : BaseObject
 	bool ignoreOne = false;
 	
 	/// <summary>
-	/// Loads the saved state, parses the popup texts and re-enters the current step.
-	/// Player.instance must exist here.
+	/// Loads the saved state, parses the popup texts and re-enters the current step; the shared stores
+	/// then take the player. Player.instance must exist here.
 	/// </summary>
 	public void Setup()
 	{
@@ -271,8 +271,8 @@ public class TutorialSystem : BaseObject
 			ScaleformMovie.instance.CompleteTutorialOnStart();
 		}
 		
-		
-		
+		// The Flash scenes' shared code reads the loaded player and its tutorial state from the NGUI stores.
+		GoalDataController.UpdateFromFlashPlayer();
 	}
 	/// <summary>
 	/// One popup text per line, indexed by _messages[n]. Pipes are replaced with '~', presumably

@@ -47,7 +47,7 @@ namespace Game.Tests
             using (MemoryStream stream = new MemoryStream(bytes)) return XDocument.Load(stream);
         }
 
-        private static XElement SavedSpider(string device, string species = "MexicanRedknee")
+        internal static XElement SavedSpider(string device, string species = "MexicanRedknee")
         {
             return Saved(device, "unlockedData").Descendants("SpiderUnlockData").First(s => (string)s.Element("spider") == species);
         }
@@ -74,6 +74,23 @@ namespace Game.Tests
             XElement spider = SavedSpider(device);
             Assert.Equal("Sparky", (string)spider.Element("nickname"));
             Assert.Equal("true", (string)spider.Element("hasBeenNamed"));
+            // The habitat's shared code runs on the user store, which holds the Flash player.
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void ASpiderNamedThroughTheMoviesPromptTakesATapOnItsNextVisitAndItsXPCounts()
+        {
+            // A third spider bought after the tutorial (336 of the 400 gold), its crate opened and named by the prompt.
+            string device = StartRunner.NewDevice();
+            Run(device, Launch + Skip + "flash TryPurchaseSpider {spiderName=RioGrandeGold,spiderPrice=336,premium=false}\n"
+                + Habitat("RioGrandeGold") + "tap Crate\nwait 8\nflash RenameCurrentSpider\nanswer Ok Goldie\n"
+                + Habitat("RioGrandeGold") + "tap Spider\nwait 1\npause\n");
+
+            // The habitat reads the name from the user store's record of the spider, where the tap's XP is kept.
+            System.Text.Json.JsonElement spider = HabitatTests.Spider(device, "RioGrandeGold");
+            Assert.Equal("Goldie", spider.GetProperty("m_SpiderNickname").GetString());
+            Assert.Equal(1, spider.GetProperty("m_SpiderExp").GetInt32());
         }
 
         [Fact]

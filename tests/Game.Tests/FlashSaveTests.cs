@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Xunit;
+using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
@@ -20,21 +21,38 @@ namespace Game.Tests
             return StartRunner.Run(device, Launch + input, environment, "--scene", "CloudLoading", "--server", Offline);
         }
 
+        /// <summary>The movie picks the first spider and loads its habitat behind the curtains, which then open.</summary>
+        private const string Habitat = "flash SetSpider MexicanRedknee\nflash LoadLevelByName SpiderUnlock\nflash OnTransitionInEnd\nwait 1\n"
+            + "flash OnTransitionOutStart\nflash OnTransitionOutEnd\nwait 1\n";
+
         [Fact]
-        public void PauseSavesTheFlashGoalsAndTheTimePlayedAndTheNextFlashLaunchShowsTheGoals()
+        public void PauseSavesTheTimePlayed()
         {
             string device = StartRunner.NewDevice();
-            // The movie reports the first crate opened: the first goal completes and the naming goal follows.
             string output = Run(device, "flash SetGoalObjective OPEN_CRATE 1\nwait 1\npause\nresume\nquit\n");
 
             Assert.Contains("[GoalSystem] Goal activated: TUT-NameSpider", output);
             Assert.DoesNotContain("Exception", output);
             Assert.True(float.Parse(StartRunner.Pref(device, "TotalTimePlayed"), System.Globalization.CultureInfo.InvariantCulture) > 0f);
-            Assert.Contains("TUT-NameSpider", StartRunner.Pref(device, "GoalDataXML"));
+        }
 
-            string second = Run(device, "flash RequestQuestData quests\nquit\n");
+        [Fact]
+        public void TheFirstCrateDropsAndPaysItsRevealOnceAlsoAfterARelaunchWhichShowsTheSavedGoals()
+        {
+            // Opened and named (the name saves the Flash save), then visited again: no crate.
+            string device = StartRunner.NewDevice();
+            string output = Run(device, Habitat + "tap Crate\nwait 8\nflash RenameCurrentSpider\nanswer Ok Sparky\n" + Habitat + "tap Crate\nquit\n");
 
-            Assert.Contains("flash> ProcessGoalData(Buy one get one free! Buy your first gems from the store and get twice the gems for free!~100~0~0~active|Name your fearsome spider.~200~100~1~active)", second);
+            int reveal = At(output, "[GoalSystem] Goal complete: TUT-RevealFirstSpider");
+            At(output, "tap: no active object named Crate", At(output, "> answer Ok Sparky", reveal));
+            Assert.Equal("false", (string)FlashHabitatTests.SavedSpider(device).Element("firstTimeDelivery"));
+
+            // The next launch takes the goals and the delivered spider from the Flash save.
+            string second = Run(device, "flash RequestQuestData quests\n" + Habitat + "tap Crate\nquit\n");
+
+            At(second, "flash> ProcessGoalData(Buy one get one free! Buy your first gems from the store and get twice the gems for free!~100~0~0~active|Use the touch screen");
+            At(second, "tap: no active object named Crate");
+            Assert.DoesNotContain("TUT-RevealFirstSpider", second);
         }
 
         [Fact]
@@ -68,21 +86,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheBackKeyInTheFlashMenuAsksOnceTheTutorialIsDoneAndOnOkSavesAndQuits()
+        public void TheBackKeyInTheFlashMenuAsksOnceTheFlashTutorialIsSkippedAndOnOkQuits()
         {
-            // A new player: the back key asks nothing while the user store's tutorial is not done.
+            // A new player: the back key asks nothing while the Flash tutorial is under way.
             string first = Run(StartRunner.NewDevice(), "key Escape\nframes 7\nquit\n");
             Assert.DoesNotContain("Close the application?", first);
             Assert.Contains("> frames 7", first);
 
-            // A player whose user store has the tutorial done.
+            // The Flash tutorial skipped: the shared back key reads it from the user store.
             string device = StartRunner.NewDevice();
-            File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"LocalDataStructureVersion\":\"i:1\",\"TutorialComplete\":\"s:True\"}");
-            string output = Run(device, "flash SetGoalObjective OPEN_CRATE 1\nkey Escape\nanswer OK\nframes 7\nquit\n");
+            string output = Run(device, "flash SkipTutorial\nanswer OK\nflash OnTransitionInEnd\nwait 1\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\n"
+                + "key Escape\nanswer OK\nframes 7\nquit\n");
 
             Assert.Contains("NativeDialogs: \"Quit\": Close the application? [OK] [Cancel]", output);
             Assert.DoesNotContain("> frames 7", output);
-            Assert.Contains("TUT-NameSpider", StartRunner.Pref(device, "GoalDataXML"));
+            Assert.Equal("True", StartRunner.Pref(device, "TutorialComplete"));
         }
     }
 }

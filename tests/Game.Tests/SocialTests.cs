@@ -150,8 +150,27 @@ namespace Game.Tests
             int scores = At(output, "flash> SetFriendData(NO_FRIENDS)", At(output, "[FB] API POST /me/scores", login));
             int share = At(output, "[Facebook]PostAboutLevelUp complete, checking error", At(output, "[FB] ShareLink posted as local-player_2", scores));
             At(output, "flash> SetFacebookStatus(NO)", At(output, "[FB] LogOut", At(output, "[FB] AppRequest cancelled", share)));
+            // The share's brag reads the friends already bragged to from the user store, which holds the Flash player's.
+            Assert.DoesNotContain("Exception", output);
             Assert.Equal("True", StartRunner.Pref(device, "HasLoggedFb"));
-            Assert.Null(StartRunner.Pref(device, "FBInviteIDs"));
+            Assert.Equal("", StartRunner.Pref(device, "FBInviteIDs"));
+        }
+
+        [Fact]
+        public void TheScaleformInviteOfTwoFriendsPaysAndRecordsThemACancelPaysNothingAndTheShareGivesTheFlashLevel()
+        {
+            // The Flash tutorial skipped (level 6, 400 gold), then logged in (250 gold).
+            string device = StartRunner.NewDevice();
+            string output = Flash(device, "flash SkipTutorial\nanswer OK\nflash OnTransitionInEnd\nwait 1\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\n"
+                + "flash LoginToFacebook\nanswer Continue\nanswer Post\nflash InviteFacebook\nanswer Send 3001 3002\nwait 1\n"
+                + "flash InviteFacebook\nanswer Cancel\nwait 1\nflash ShareLevelUpFacebook\nanswer Post\n");
+
+            int invited = At(output, "label UI/BoughtPopup/BoughtTweener/Text: 50 gold added!", At(output, "[FB] AppRequest sent to 3001,3002"));
+            int cancelled = At(output, "[FB] AppRequest cancelled", invited);
+            Assert.DoesNotContain("Text: 50 gold added!", output.Substring(cancelled));
+            At(output, "[FB] ShareLink posted as local-player_3: http://www.app-website.example/ title '', description 'I just achieved Spider Keeper Grade 2 Level 6 on Real VelreLor.'", cancelled);
+            Assert.Equal("3001|3002", StartRunner.Pref(device, "FBInviteIDs"));
+            Assert.Equal("700", StartRunner.Pref(device, "Coins"));
         }
 
         // F3 -----------------------------------------------------------------------------------------------------
