@@ -176,7 +176,12 @@ namespace Start
             Add(new GameObject("FacebookController"), "RSPCore");
             // A manager that stays across loads (FFAdverts) is not brought again by a later scene.
             foreach (string manager in new[] { "GoalSystem", "PopupManager", "TutorialSystem", "Tapsad", "VideoRecording", "FFAdverts", "SalesController" })
-                if (manager != "FFAdverts" || Object.FindObjectOfType<FFAdverts>() == null) Add(new GameObject(manager), manager);
+                if (manager != "FFAdverts" || Object.FindObjectOfType<FFAdverts>() == null)
+                {
+                    Component added = Add(new GameObject(manager), manager);
+                    // The tutorial's popup texts, one line per message, which it reads as it starts.
+                    if (added is TutorialSystem) ((TutorialSystem)added).tutorialMessages = Resources.Load<TextAsset>("TutorialMessages");
+                }
             // What the shared Facebook code (VelreLorFacebook) reaches: the user store, the player's currency, the popups
             // and their text; and what RSPCore's pause, resume and back-key code reaches: the spider data it saves and decays.
             foreach (string shared in new[] { "User", "PlayerDataController", "LocalisationManager", "SpiderDataController" })

@@ -35,6 +35,7 @@ public class PopupManager : BaseObject
 
 	private Queue<QueuedPopup> m_Queue = new Queue<QueuedPopup>();
 	private bool m_PopupOnScreen = false;
+	private bool m_TutorialOnScreen = false;
 
 	protected override void CustomAwake()
 	{
@@ -87,11 +88,17 @@ public class PopupManager : BaseObject
 	}
 
 	/// <summary>
-	/// The popup on screen has closed; the next one is shown.
+	/// The popup on screen has closed: a tutorial popup's step starts (TutorialSystem.SetTutorialQueued), and
+	/// the next one is shown.
 	/// </summary>
 	public void OnPopupComplete()
 	{
 		m_PopupOnScreen = false;
+		if (m_TutorialOnScreen)
+		{
+			m_TutorialOnScreen = false;
+			TutorialSystem.instance.SetTutorialQueued();
+		}
 		_ShowNext();
 	}
 
@@ -118,6 +125,7 @@ public class PopupManager : BaseObject
 
 		QueuedPopup lPopup = m_Queue.Dequeue();
 		m_PopupOnScreen = true;
+		m_TutorialOnScreen = lPopup.kind == PopupKind.Tutorial;
 		slamSoundIndx = 0;
 
 		switch (lPopup.kind)

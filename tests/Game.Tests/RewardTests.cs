@@ -232,6 +232,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFlashTutorialsStepsShowTheirTextAndStartOnceTheirPopupCloses()
+        {
+            string output = StartRunner.Run(StartRunner.NewDevice(), FlashMenu + "flash OnTransitionOutStart\nflash OnTransitionOutEnd\n"
+                + "flash WelcomeScreenComplete\nflash SetSpiderPageOpen\nwait 1\nflash SetNoPopupOnScreen\nwait 1\n"
+                + "flash SetSpider MexicanRedknee\nflash LoadLevelByName SpiderUnlock\nflash OnTransitionInEnd\nwait 1\nflash OnTransitionOutStart\n"
+                + "flash OnTransitionOutEnd\nwait 1\nflash TutorialProgression\nwait 1\nflash SetNoPopupOnScreen\nwait 1\nflash SetSpecialTrigger 1\nwait 1\nquit\n",
+                "--scene", "mainMenu", "--server", Offline);
+
+            // The spider store open after the welcome: the first step's text, and once it is closed the hand on the crate.
+            int first = At(output, "flash> TriggerPopup(TutorialPopup|A mysterious crate has been delivered to your spider store. Tap it to take it to its habitat.)");
+            At(output, "flash> SetHand(4)", At(output, "> flash SetNoPopupOnScreen", first));
+            // In the habitat the movie moves on to the naming step: its text, then its goal, and its box closed opens the prompt.
+            int naming = At(output, "flash> TriggerPopup(TutorialPopup|Your new spider needs a name. Close this box and give it one.)");
+            int goal = At(output, "[GoalSystem] Goal activated: TUT-NameSpider", At(output, "> flash SetNoPopupOnScreen", naming));
+            At(output, "NativeDialogs: prompt \"Name your Mexican Redknee\"", goal);
+        }
+
+        [Fact]
         public void TheFlashWelcomeScreenShowsAMessageThenOpensTheStore()
         {
             string output = StartRunner.Run(StartRunner.NewDevice(), FlashMenu + "flash TriggerWelcomeScreen\nflash WelcomeScreenComplete\nquit\n",
