@@ -143,10 +143,8 @@ namespace Game.Tests
         [Fact]
         public void AFlashARPhotoIsSavedCountsTowardsThePhotoGoalAndIsPostedToFacebook()
         {
-            // A player who has used Facebook (the game's own key) logs in from the menu (the install post declined), then
-            // takes a photo in AR.
+            // A player logs in to Facebook from the menu (the install post declined), then takes a photo in AR.
             string device = StartRunner.NewDevice();
-            File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"HasLoggedFb\":\"s:True\"}");
             string photo = Path.Combine(device, "RSPScreenshot.png");
             string output = Flash(device, FlashToAR.Replace("flash SetSpider", "flash LoginToFacebook\nanswer Continue\nanswer Cancel\nflash SetSpider")
                 + "flash ARUIMainButtonPressed\nwait 2\nflash MenuBarButtonPressed Camera\nflash EnterARScreenshotMode\n"
@@ -167,11 +165,11 @@ namespace Game.Tests
         [Fact]
         public void ASecondAndThirdFlashARPhotoInOneVisitAreEachSavedOfferedAndCountedOnce()
         {
-            // A player who has used Facebook takes three photos in one AR visit, the first and second offers declined.
+            // A player logged in to Facebook takes three photos in one AR visit, the first and second offers declined.
             string device = StartRunner.NewDevice();
-            File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"HasLoggedFb\":\"s:True\"}");
             string photo = "flash MenuBarButtonPressed Camera\nflash EnterARScreenshotMode\nflash ARUIMainButtonPressed\nwait 2\n";
-            string output = Flash(device, FlashToAR + "flash ARUIMainButtonPressed\nwait 2\n" + photo
+            string output = Flash(device, FlashToAR.Replace("flash SetSpider", "flash LoginToFacebook\nanswer Continue\nanswer Cancel\nflash SetSpider")
+                + "flash ARUIMainButtonPressed\nwait 2\n" + photo
                 + "flash PhotoUploadPopupResponse false\nwait 1\n" + photo + "flash PhotoUploadPopupResponse false\nwait 1\n" + photo);
 
             int third = output.LastIndexOf("> flash MenuBarButtonPressed Camera", StringComparison.Ordinal);
