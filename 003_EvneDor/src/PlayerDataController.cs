@@ -114,12 +114,18 @@ public class PlayerDataController : SingletonMonoBehaviour<PlayerDataController>
 	/// <summary>
 	/// Adds experience. Each level gained pays the level-up reward (level x 50 gold, and a gem above
 	/// level 2, as LevelUpPage shows it). lShowLevelUp shows the level-up card now; otherwise it is
-	/// left for the next GoalCompletePopup.CheckLevel.
+	/// left for the next GoalCompletePopup.CheckLevel. In a Flash launch the Flash player takes it
+	/// (Player.GiveXP), as GoalSystem._GiveRewards pays it.
 	/// </summary>
 	public void AddPlayerXP(int lXP, bool lShowLevelUp = true)
 	{
 		if (lXP <= 0)
 		{
+			return;
+		}
+		if (ScaleformMovie.instance != null)
+		{
+			Player.instance.GiveXP(lXP);
 			return;
 		}
 
@@ -168,10 +174,17 @@ public class PlayerDataController : SingletonMonoBehaviour<PlayerDataController>
 
 	#region Currency
 	/// <summary>
-	/// Adds gold, doubled while the gold doubler is owned. Returns the gold credited.
+	/// Adds gold, doubled while the gold doubler is owned. Returns the gold credited. In a Flash
+	/// launch it goes to the movie's gold (Tapsad), as GoalSystem._GiveRewards pays it.
 	/// </summary>
 	public int AddCoins(int lCoins)
 	{
+		if (ScaleformMovie.instance != null)
+		{
+			lCoins = Tapsad.instance.AwardSoftCurrency(lCoins, Player.instance.doubleGold);
+			ScaleformMovie.instance.SendCurrency();
+			return lCoins;
+		}
 		if (SingletonMonoBehaviour<User>.Instance.GetBool(User.m_CoinDoubler))
 		{
 			lCoins *= 2;
@@ -189,6 +202,12 @@ public class PlayerDataController : SingletonMonoBehaviour<PlayerDataController>
 
 	public void AddGems(int lGems)
 	{
+		if (ScaleformMovie.instance != null)
+		{
+			Tapsad.instance.AwardHardCurrency(lGems, true);
+			ScaleformMovie.instance.SendCurrency();
+			return;
+		}
 		User lUser = SingletonMonoBehaviour<User>.Instance;
 		lUser.SetSettingCloud(User.m_Gems, lUser.GetInt(User.m_Gems) + lGems);
 		lUser.SetSettingCloud(User.m_TotalGems, lUser.GetInt(User.m_TotalGems) + lGems);

@@ -305,6 +305,9 @@ public class RSPCore : GameCore
 			GoalDataController.SaveGoalData();
 				
 			SingletonMonoBehaviour<SpiderDataController>.Instance.SaveAllSpiderData();
+			// A Flash launch reads the Flash save, which the pause writes too.
+			if(ScaleformMovie.instance != null && GoalSystem.instance != null)
+				GameDataController.SaveAllUserData(false);
 
 			// Record the time played for this session
 			SingletonMonoBehaviour<User>.Instance.SetSettingCloud("TotalTimePlayed", SingletonMonoBehaviour<User>.Instance.GetFloat("TotalTimePlayed") + (Time.time - m_LastPauseTime));

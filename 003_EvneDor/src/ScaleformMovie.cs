@@ -2869,6 +2869,7 @@ public class ScaleformMovie : Movie
     public void LeaveARTutorial()
     {
         Debug.Log("Leaving ARTutorial. loading ARScene and swapping to ARUI");
+        Player.instance.data.SetData("HasWatchedARVideo", true);
         //Swap to AR scene now that the loading is done
         Application.LoadLevel("ARScene");
 
@@ -3118,6 +3119,8 @@ public class ScaleformMovie : Movie
     public void ShareLevelUpFacebook()
     {
         Debug.Log("C# informed of facebook share request: Level up");
+        // The post reads the level from the user store, which takes the Flash level as the launch maps it.
+        SingletonMonoBehaviour<User>.Instance.SetSettingCloud(User.m_Level, Player.Stats.level);
         VelreLorFacebook.PostAboutLevelUp();
     }
 

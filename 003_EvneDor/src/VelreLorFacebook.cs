@@ -154,6 +154,9 @@ public static class VelreLorFacebook
                     SpidersMetrics.LogEvent("First Screenshot Shared");
                 }
                 SingletonMonoBehaviour<User>.Instance.SetSettingCloud("PostedImageToFb", true);
+                // In a Flash launch the Flash player keeps these records too: the mapping at the next launch
+                // (VersionUpdater.UpdateToPlayerPrefsSystem) reads them from there.
+                if (ScaleformMovie.instance != null) { Player.instance.data.SetData("HasPostedImageToFacebook", true); }
             }
             else if (RSPCore.useAnalytics)
             {
@@ -263,6 +266,7 @@ public static class VelreLorFacebook
                 // Saving HasLoggedFb before the reward means the bonus is granted at most once,
                 // even if FB.IsLoggedIn is false and a login is triggered instead.
                 SingletonMonoBehaviour<User>.Instance.SetSettingCloud("HasLoggedFb", true);
+                if (ScaleformMovie.instance != null) { Player.instance.data.SetData("Has_Logged_Facebook", true); }
 
                 //Reward player for enabling facebook
                 if (FB.IsLoggedIn)
@@ -293,6 +297,7 @@ public static class VelreLorFacebook
 
                 //Don't post install if we just leveled up.
                 SingletonMonoBehaviour<User>.Instance.SetSettingCloud("PostedInstallToFb", true);
+                if (ScaleformMovie.instance != null) { Player.instance.data.SetData("HasPostedInstallToFacebook", true); }
             }
             //Share Install
             else if (!SingletonMonoBehaviour<User>.Instance.GetBool("PostedInstallToFb"))
@@ -300,6 +305,7 @@ public static class VelreLorFacebook
                 // Saved before the login check, so if the user is not logged in the install post
                 // is skipped for good.
                 SingletonMonoBehaviour<User>.Instance.SetSettingCloud("PostedInstallToFb", true); //don't ask again
+                if (ScaleformMovie.instance != null) { Player.instance.data.SetData("HasPostedInstallToFacebook", true); }
                 if (FFFacebook.IsLoggedIn())
                 {
                     FFFacebook.Post("I just installed Real VelreLor for " + (Application.platform == RuntimePlatform.IPhonePlayer ? "iOS" : "Android") + ". These tarantulas are awesome!", WEBSITE_URL, LOGO_URL, null);
@@ -445,6 +451,7 @@ public static class VelreLorFacebook
                     // The ID list is saved only when there are new invitees, so an unchanged list
                     // is never rewritten.
                     SingletonMonoBehaviour<User>.Instance.SetSettingCloud("FBInviteIDs", inviteString);
+                    if (ScaleformMovie.instance != null) { Player.instance.data.SetData("FBInviteIDs", inviteString); }
                 }
 
                 DebugLog("inviting complete");
@@ -581,9 +588,11 @@ public static class VelreLorFacebook
             }
 
             SingletonMonoBehaviour<User>.Instance.SetSettingCloud("FbBragIdList", lBraggedTo);
+            if (ScaleformMovie.instance != null) { Player.instance.data.SetData("FacebookBragIdList", lBraggedTo); }
 
             //Update the level, since we have done a brag
             SingletonMonoBehaviour<User>.Instance.SetSettingCloud("LastLevelBrag", SingletonMonoBehaviour<User>.Instance.GetInt("Level"));
+            if (ScaleformMovie.instance != null) { Player.instance.data.SetData("LastLevelBrag", SingletonMonoBehaviour<User>.Instance.GetInt("Level")); }
         }
     }
 

@@ -222,6 +222,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondFlashARVisitInOneLaunchGoesStraightToARWithTheInfoButton()
+        {
+            // The tutorial skipped; the first visit plays the video, then back to the habitat and AR again.
+            string output = Flash(StartRunner.NewDevice(), FlashToAR.Replace("flash SetSpider", "flash SkipTutorial\nanswer OK\nflash OnTransitionInEnd\nwait 1\n"
+                + "flash OnTransitionOutStart\nflash OnTransitionOutEnd\nflash SetSpider") + "flash MenuBarButtonPressed Back\nflash OnTransitionInEnd\nwait 1\n"
+                + "flash OnTransitionOutStart\nflash OnTransitionOutEnd\nflash GotoAR\nflash OnTransitionInEnd\nwait 1\n"
+                + "flash OnTransitionOutStart\nflash OnTransitionOutEnd\nflash RequestARInit\n");
+
+            int second = At(output, "flash> LoadNewMenu(AR)", At(output, "> flash GotoAR", At(output, "Leaving ARTutorial.")));
+            Assert.DoesNotContain("CloseCurtainsWithoutLoad", output.Substring(second));
+            At(output, "flash> AddMenuButton(Info)", At(output, "> flash RequestARInit", second));
+        }
+
+        [Fact]
         public void TheToySpidersFlyGameOpensItsBoxRunsAWaveTimesOutAndCanBeRetriedOrLeft()
         {
             string output = Flash(StartRunner.NewDevice(), FlashToAR.Replace("SetSpider MexicanRedknee", "SetSpider ToySpider")

@@ -16,13 +16,13 @@ namespace Game.Tests
         /// <summary>The Flash launch up to the main menu with its curtains open.</summary>
         private const string Launch = "wait 3\nflash OnTransitionInStart\nflash OnTransitionInEnd\nwait 1\nflash OnTransitionOutStart\nflash OnTransitionOutEnd\n";
 
-        private static string Run(string device, string input, IDictionary<string, string> environment = null)
+        internal static string Run(string device, string input, IDictionary<string, string> environment = null)
         {
             return StartRunner.Run(device, Launch + input, environment, "--scene", "CloudLoading", "--server", Offline);
         }
 
         /// <summary>The movie picks the first spider and loads its habitat behind the curtains, which then open.</summary>
-        private const string Habitat = "flash SetSpider MexicanRedknee\nflash LoadLevelByName SpiderUnlock\nflash OnTransitionInEnd\nwait 1\n"
+        internal const string Habitat = "flash SetSpider MexicanRedknee\nflash LoadLevelByName SpiderUnlock\nflash OnTransitionInEnd\nwait 1\n"
             + "flash OnTransitionOutStart\nflash OnTransitionOutEnd\nwait 1\n";
 
         [Fact]
@@ -83,6 +83,30 @@ namespace Game.Tests
             Assert.Contains("flash> SetHighQualityState(false)", second.Substring(panel));
             Assert.Contains("flash> SetChildLockState(true)", second.Substring(panel));
             Assert.Contains("flash> SetMuteState(true)", second.Substring(panel));
+        }
+
+        [Fact]
+        public void ASkippedFlashTutorialKeepsLevelSixAfterAPauseAndTheRelaunchItsDialogAsksFor()
+        {
+            string device = StartRunner.NewDevice();
+            Run(device, "flash SkipTutorial\nanswer OK\nwait 1\npause\nquit\n");
+            string second = Run(device, "flash SetMainMenuObject menu\nflash RequestMainMenuInit\nquit\n");
+
+            At(second, "flash> IsTutorialComplete(YES)", At(second, "flash> UpdateExperienceLevel(6|0|1500)", At(second, "flash> ReceiveFirstPlayFlag(NO)")));
+        }
+
+        [Fact]
+        public void TheFacebookLoginAndInvitePayTheMoviesGoldOnceAlsoAfterAPauseAndARelaunch()
+        {
+            string device = StartRunner.NewDevice();
+            string first = Run(device, "flash LoginToFacebook\nanswer Continue\nanswer Post\nflash InviteFacebook\nanswer Send 3001 3002\nwait 1\npause\nquit\n");
+            At(first, "flash> UpdateCurrency(300|0)", At(first, "flash> UpdateCurrency(250|0)"));
+
+            // Logged in, install posted, the same friends invited: nothing is paid or posted again, and the options show the login.
+            string second = Run(device, "flash LoginToFacebook\nanswer Continue\nflash InviteFacebook\nanswer Send 3001 3002\nwait 1\nflash SetOptionsPanel popup false\nquit\n");
+            Assert.DoesNotContain("gold added!", second);
+            Assert.DoesNotContain("I just installed", second);
+            At(second, "flash> SetFacebookStatus(true, true)");
         }
 
         [Fact]

@@ -170,7 +170,15 @@ namespace Game.Tests
             Assert.DoesNotContain("Text: 50 gold added!", output.Substring(cancelled));
             At(output, "[FB] ShareLink posted as local-player_3: http://www.app-website.example/ title '', description 'I just achieved Spider Keeper Grade 2 Level 6 on Real VelreLor.'", cancelled);
             Assert.Equal("3001|3002", StartRunner.Pref(device, "FBInviteIDs"));
-            Assert.Equal("700", StartRunner.Pref(device, "Coins"));
+            At(output, "flash> UpdateCurrency(700|2)", At(output, "[FB] AppRequest sent to 3001,3002"));
+        }
+
+        [Fact]
+        public void TheScaleformLevelUpShareRightAfterTheFirstLevelUpPostsThatLevel()
+        {
+            string output = FlashSaveTests.Run(StartRunner.NewDevice(), FlashSaveTests.Habitat + "tap Crate\nwait 8\nflash ShareLevelUpFacebook\nanswer Continue\nanswer Post\nquit\n");
+
+            At(output, "description 'I just achieved Arachnid Amateur Grade 2 Level 2 on Real VelreLor.'", At(output, "flash> TriggerPopup(LevelUp|2)"));
         }
 
         // F3 -----------------------------------------------------------------------------------------------------
