@@ -811,41 +811,30 @@ public class GoalSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Pays the rewards into the User store (PlayerDataController) or, in the Scaleform flow (a Flash
-	/// movie is up), into the Player and Tapsad. Returns the gold actually credited (doubled by the gold doubler).
+	/// Pays the rewards through PlayerDataController, which credits the User store or, in the Scaleform
+	/// flow (a Flash movie is up), the Player and Tapsad, and counts the goal in the same place.
+	/// Returns the gold actually credited (doubled by the gold doubler).
 	/// </summary>
 	private int _GiveRewards(int lXP, int lCoins, int lGems, bool lPopupWillShow)
 	{
 		PlayerDataController lPlayerData = SingletonMonoBehaviour<PlayerDataController>.Instance;
-		if (lPlayerData != null && ScaleformMovie.instance == null)
+		// With a popup the level-up card follows it (GoalCompletePopup.CheckLevel).
+		lPlayerData.AddPlayerXP(lXP, !lPopupWillShow);
+		if (lCoins > 0)
 		{
-			// With a popup the level-up card follows it (GoalCompletePopup.CheckLevel).
-			lPlayerData.AddPlayerXP(lXP, !lPopupWillShow);
-			if (lCoins > 0)
-			{
-				lCoins = lPlayerData.AddCoins(lCoins);
-			}
-			if (lGems > 0)
-			{
-				lPlayerData.AddGems(lGems);
-			}
-			SingletonMonoBehaviour<User>.Instance.IncrementSettingCloud(User.m_GoalsCompleted, 1);
-			return lCoins;
+			lCoins = lPlayerData.AddCoins(lCoins);
 		}
-
-		if (Player.instance != null)
+		if (lGems > 0)
 		{
-			Player.instance.GiveXP(lXP);
-			if (Tapsad.instance != null)
-			{
-				lCoins = Tapsad.instance.AwardSoftCurrency(lCoins, Player.instance.doubleGold);
-				Tapsad.instance.AwardHardCurrency(lGems, true);
-			}
+			lPlayerData.AddGems(lGems);
+		}
+		if (ScaleformMovie.instance != null)
+		{
 			Player.Stats.SetGoalsComplete(Player.Stats.goalsComplete + 1);
-			if (ScaleformMovie.instance != null)
-			{
-				ScaleformMovie.instance.SendCurrency();
-			}
+		}
+		else
+		{
+			SingletonMonoBehaviour<User>.Instance.IncrementSettingCloud(User.m_GoalsCompleted, 1);
 		}
 		return lCoins;
 	}

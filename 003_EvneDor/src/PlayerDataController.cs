@@ -115,7 +115,7 @@ public class PlayerDataController : SingletonMonoBehaviour<PlayerDataController>
 	/// Adds experience. Each level gained pays the level-up reward (level x 50 gold, and a gem above
 	/// level 2, as LevelUpPage shows it). lShowLevelUp shows the level-up card now; otherwise it is
 	/// left for the next GoalCompletePopup.CheckLevel. In a Flash launch the Flash player takes it
-	/// (Player.GiveXP), as GoalSystem._GiveRewards pays it.
+	/// (Player.GiveXP).
 	/// </summary>
 	public void AddPlayerXP(int lXP, bool lShowLevelUp = true)
 	{
@@ -175,7 +175,7 @@ public class PlayerDataController : SingletonMonoBehaviour<PlayerDataController>
 	#region Currency
 	/// <summary>
 	/// Adds gold, doubled while the gold doubler is owned. Returns the gold credited. In a Flash
-	/// launch it goes to the movie's gold (Tapsad), as GoalSystem._GiveRewards pays it.
+	/// launch it goes to the movie's gold (Tapsad).
 	/// </summary>
 	public int AddCoins(int lCoins)
 	{
