@@ -36,14 +36,13 @@ namespace SyteNix
 		}
 
 	    /// <summary>
-	    /// Deletes all keys of the user; the given key is not used.
+	    /// Deletes the given key of the user.
 	    /// </summary>
 	    /// <param name="key">The key to delete.</param>  
 		public void DeleteKey(string key)
 		{
-		   // The key argument is ignored: calling this clears every key of the user, exactly like
-		   // DeleteAll.
-		   user.DeleteKeyAll();
+		   // Only the named key is removed; other keys of the user are kept.
+		   user.DeleteKey(key);
 		}		
 		
 		/// <summary>
