@@ -184,8 +184,10 @@ public sealed class ApplicationInfo
 		
 		public override bool Equals (object obj)
 		{
-			// A null or non-VersionNumber obj leads to a null dereference in ==.
-			return (this == (obj as VersionNumber));
+			// A null or non-VersionNumber obj is never equal.
+			VersionNumber other = obj as VersionNumber;
+			if (ReferenceEquals(other, null)) return false;
+			return (this == other);
 		}
 		
 		public override int GetHashCode ()
