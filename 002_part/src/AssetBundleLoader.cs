@@ -247,6 +247,8 @@ public class AssetBundleLoader : BaseObject
 		{
 			if( excessiveDebugLogging ) Util.Log( "Initiating download via WWW" );
 
+			UnloadBundle();
+
 			// A version of -1 or disabled caching bypasses the cache, so the bundle is downloaded
 			// on every call.
 			if( ! Caching.enabled || _version == -1 )
@@ -277,6 +279,7 @@ public class AssetBundleLoader : BaseObject
 				// request is still live.
 				if( _failCallback != null ) _failCallback( _wwwRequest.error );
 				_wwwRequest.Dispose();
+				_wwwRequest = null;
 			}
 	      	else
 	      	{
