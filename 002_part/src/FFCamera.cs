@@ -10,6 +10,8 @@ public class FFCamera: BaseObject
 	private float _effectElapsedTime;
 
 	private bool _shakeActive;
+	private Coroutine _shakeRoutine;
+	private Vector3 _shakeStartPos;
 
 	public bool isEffectActive{ get; private set; }
 	
@@ -22,12 +24,18 @@ public class FFCamera: BaseObject
 
 	public void Shake(float strength, float duration)
 	{
+		if(_shakeActive && _shakeRoutine != null)
+		{
+			StopCoroutine(_shakeRoutine);
+			_transform.position = _shakeStartPos;
+		}
+
 		_shakeActive = true;
 
 		_effectDuration = duration;
 		_effectMagnitude = strength;
 
-		StartCoroutine(_Shake());
+		_shakeRoutine = StartCoroutine(_Shake());
 	}
 
 	public void Sway(float duration, float xStrength, float xSpeed, float yStrength, float ySpeed, float zStrength, float zSpeed)
@@ -79,6 +87,7 @@ public class FFCamera: BaseObject
 	{
 		_effectElapsedTime = 0;
 		Vector3 startPos = _transform.position;
+		_shakeStartPos = startPos;
 		float damper;
 		
 		while (_effectElapsedTime < _effectDuration || _effectDuration == -1)

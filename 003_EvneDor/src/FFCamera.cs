@@ -12,6 +12,8 @@ public class FFCamera : MonoBehaviour
     private float _effectElapsedTime;
 
     private bool _shakeActive;
+    private Coroutine _shakeRoutine;
+    private Vector3 _shakeStartPos;
 
     protected virtual void CustomAwake()
     {
@@ -23,11 +25,17 @@ public class FFCamera : MonoBehaviour
     // Quickly displace the camera in a random direction for a short period
     public void Shake(float strength, float duration)
     {
+        if(_shakeActive && _shakeRoutine != null)
+        {
+            StopCoroutine(_shakeRoutine);
+            transform.position = _shakeStartPos;
+        }
+
         _shakeActive = true;
         _effectDuration = duration;
         _effectMagnitude = strength;
 
-        StartCoroutine(_Shake());
+        _shakeRoutine = StartCoroutine(_Shake());
     }
 
     // Gently move the camera back and forth along its local axes
@@ -83,6 +91,7 @@ public class FFCamera : MonoBehaviour
         _effectElapsedTime = 0;
 
         Vector3 originalCamPos = transform.position;
+        _shakeStartPos = originalCamPos;
         while(_effectElapsedTime < _effectDuration || _effectDuration == -1)
         {
             _effectElapsedTime += Time.deltaTime;
