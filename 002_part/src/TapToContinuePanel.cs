@@ -58,6 +58,7 @@ public class TapToContinuePanel
 	{
 		// Restarts the fade from the mirror of its current point so a half-done fade-in reverses
 		// from the same opacity; e.g. value 0.3 restarts at 0.7.
+		if (!_fadeIn) return;
 		_fadeLerp.Trigger(1f-_fadeLerp.value);
 		_fadeIn = false;
 	}
@@ -76,7 +77,7 @@ public class TapToContinuePanel
 				tapPos = Input.mousePosition;
 			}
 			
-			if (tapped && ValidTap(tapPos))
+			if (tapped && _fadeIn && ValidTap(tapPos))
 			{
 				Util.Log("Panel tapped, closing");
 				if (OnTapped != null) OnTapped();
