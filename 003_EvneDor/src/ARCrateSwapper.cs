@@ -52,11 +52,12 @@ public class ARCrateSwapper : BaseObject
 
         // The prefab is loaded from Resources at "Crates/<crateType>AR", so a crate named "Web"
         // needs "Crates/WebAR".
-        GameObject newCrateGroup = (GameObject)GameObject.Instantiate(Resources.Load("Crates/" + crateType + "AR", typeof(GameObject)) as GameObject);
-        newCrateGroup.transform.parent = GameObject.FindWithTag("MainGame").transform;
+        GameObject cratePrefab = Resources.Load("Crates/" + crateType + "AR", typeof(GameObject)) as GameObject;
+        GameObject newCrateGroup = cratePrefab != null ? (GameObject)GameObject.Instantiate(cratePrefab) : null;
 
         if (newCrateGroup != null)
         {
+            newCrateGroup.transform.parent = GameObject.FindWithTag("MainGame").transform;
             // The new crates inherit the old ones' parent, local position and scale, then the old
             // objects are destroyed and the fields repointed.
             DeliveryCrate3 c1 = newCrateGroup.transform.FindChild("Crate_Primary").GetComponent<DeliveryCrate3>();
