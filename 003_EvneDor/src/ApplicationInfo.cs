@@ -146,7 +146,10 @@ public sealed class ApplicationInfo
 		
 		public override bool Equals(object obj)
 		{
-			return this == (obj as VersionNumber);
+			VersionNumber other = obj as VersionNumber;
+			if (ReferenceEquals(other, null))
+				return false;
+			return this == other;
 		}
 		
 		public override int GetHashCode()
@@ -154,7 +157,13 @@ public sealed class ApplicationInfo
 			if (_parts == null || _parts.Count == 0)
 				return 0;
 			
-			return _parts.GetHashCode();
+			int hash = 17;
+			unchecked
+			{
+				foreach (int part in _parts)
+					hash = hash * 31 + part;
+			}
+			return hash;
 		}
 		
 		public static bool operator< (VersionNumber a, VersionNumber b)
