@@ -161,7 +161,8 @@ public class CrateDeliveryCamera : BaseObject
 	
 	void OnDestroy()
 	{
-		instance = null;
+		if (instance == this)
+			instance = null;
 	}
 
     public void EnablePanning(bool enable) {
