@@ -88,11 +88,11 @@ public class DecayingAttribute
 
     /// <summary>
     /// The hours are cast to long before multiplying, so fractional hours are dropped; a value of 0
-    /// gives division by zero.
+    /// gives zero ticks.
     /// </summary>
     public long TicksToZero(float hourOffset = 0)
     {
-        return (long)(36000000000L * (long)(decayHours + hourOffset) / value);
+        return (long)(36000000000L * (long)(decayHours + hourOffset) * (double)value);
     }
 
 }
