@@ -341,7 +341,7 @@ public class DeliverySpider : BaseSpider
             // Flying food only counts once it is stunned. Non-flying food always passes.
             if (!(flyingFood != null) || flyingFood.isStunned)
             {
-                DebugLog("Triggering ground eating. special type: " + m_ActiveDataBundle.m_SpecialFeeding + "   allow special: " + _allowSpecialEating);
+                DebugLog("Triggering ground eating. special type: " + ((m_ActiveDataBundle == null) ? string.Empty : m_ActiveDataBundle.m_SpecialFeeding.ToString()) + "   allow special: " + _allowSpecialEating);
                 if (m_ActiveDataBundle != null && m_ActiveDataBundle.m_SpecialFeeding == SpiderDataBundle.SpecialFeedType.Sword && _allowSpecialEating)
                 {
                     _allowDecoration = false;
@@ -2130,6 +2130,7 @@ public class DeliverySpider : BaseSpider
         if (_renameOnDanceComplete && (SingletonMonoBehaviour<User>.Instance.GetBool("TutorialComplete") || 
                                        SingletonMonoBehaviour<SpiderDataController>.Instance.m_SpiderData.m_StoreIndex != 1))
         {
+            _renameOnDanceComplete = false;
             CrateDeliveryController.instance.TriggerRename();
         }
     }
