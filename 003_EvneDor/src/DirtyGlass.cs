@@ -169,6 +169,10 @@ public class DirtyGlass : SingletonMonoBehaviour<DirtyGlass>
 				m_LastPosition = mousePos;
 			}
 		}
+		else if(!Input.GetMouseButton(0))
+		{
+			m_LastPosition = Vector3.zero;
+		}
 		if(m_Splatters != null && m_Splatters.Count > 0)														/// Splat FX, old way of doing it.
 		{
 			// Walks backwards so that RemoveAt does not skip the element that shifts into the
