@@ -298,6 +298,7 @@ public class DropableFood : BaseObject {
 		isAlive = true;
 		onFloor = false;
 		_killStruggle = false;
+		_deadOnLanding = false;
 
 		beingDragged = true;
 	}
