@@ -205,6 +205,7 @@ public class FFAdverts : MonoBehaviour
 		// Only one display callback is kept; a second DisplayAdvert before the first finishes
 		// overwrites it.
 		_displayCallback = callback;
+		_activeSpace = data;
 
 		StartCoroutine(_InternalAdvertRequest(data, true));
 	}
@@ -293,7 +294,7 @@ public class FFAdverts : MonoBehaviour
 		// pass; with no requests it still yields one frame.
 		while (!complete && timeout < AVAILABILITY_TIMEOUT_SECONDS)
 		{
-			timeout += Time.deltaTime;
+			timeout += Time.unscaledDeltaTime;
 			complete = true;
             i = 0;
 			while (i < requests.Count)

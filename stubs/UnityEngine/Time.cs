@@ -9,6 +9,7 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
 
@@ -22,6 +23,7 @@ namespace UnityEngine
         {
             frameCount++;
             deltaTime = step * s_TimeScale;
+            unscaledDeltaTime = step;
             time += deltaTime;
             realtimeSinceStartup += step;
         }
