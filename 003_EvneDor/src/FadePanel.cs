@@ -65,9 +65,10 @@ public class FadePanel : MonoBehaviour
 		}
 
 		if (m_Callback != null) {
-			m_Callback ();
-			// Cleared after the call so a later completion does not run the same action twice.
+			System.Action lCallback = m_Callback;
+			// Cleared before the call so a later completion does not run the same action twice.
 			m_Callback = null;
+			lCallback ();
 		}
 	}
 }
