@@ -187,6 +187,8 @@ public class FixedSizeRenderCamera : MonoBehaviour {
         renderedTexture.Apply();
         Camera.main.targetTexture = savedTarget;
         RenderTexture.active = activeTexture;
+        screenTexture.Release();
+        Destroy(screenTexture);
         return renderedTexture;
     }
 }

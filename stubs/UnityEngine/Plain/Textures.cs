@@ -146,6 +146,7 @@ namespace UnityEngine
         public bool Create() { m_Created = true; return true; }
         public bool IsCreated() { return m_Created; }
         public void DiscardContents() { }
+        public void Release() { m_Created = false; }
     }
 
     /// <summary>CRC-32 (IEEE), as PNG chunks and Animator.StringToHash use it.</summary>
