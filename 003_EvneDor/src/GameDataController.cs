@@ -451,7 +451,7 @@ public class GameDataController {
 			if(pushToCloud) {
 				// The local stamp is written even when the cloud upload below fails or is skipped
 				// for lack of sign-in.
-				PlayerPrefs.SetString(GameDataController.LOCAL_TIME_STAMP, DateTime.Now.ToString(GameDataController.TIME_FORMAT));
+				PlayerPrefs.SetString(GameDataController.LOCAL_TIME_STAMP, DateTime.Now.ToString(GameDataController.TIME_FORMAT, CultureInfo.InvariantCulture));
 
 				//Minor dependency trick, since the timestamp needs to also be saved to the local prefs so the
 				//client device's current save differs from the cloud.
@@ -521,7 +521,10 @@ public class GameDataController {
 			//Local is overwritten with the cloud data.
 			else if(button.Equals("Use cloud data")) {
 				//Reload all game data from the grabbed cloud data.
-				GameDataController.LoadCloudData();
+				if(GameDataController.LoadCloudData().Ticks == 0) {
+					GameDataController.LoadAllUserData();
+					return;
+				}
 				GoalSystem.instance.ReloadData();
 				Player.instance.ReloadData();
 				
@@ -556,7 +559,7 @@ public class GameDataController {
 
 				// This stamp comes from a separate DateTime.Now call. It can differ from the local
 				// stamp set just before.
-				string timeStamp = DateTime.Now.ToString(GameDataController.TIME_FORMAT);
+				string timeStamp = DateTime.Now.ToString(GameDataController.TIME_FORMAT, CultureInfo.InvariantCulture);
 
 				string allData = timeStamp + "," + goalDataEnc + "," + statsDataEnc + "," + infoDataEnc + "," + spiderDataEnc+ "," +  RSPCore.XorKey;
 
