@@ -336,8 +336,9 @@ public class GameLoader : SingletonMonoBehaviour<GameLoader>
 
             if (SingletonMonoBehaviour<User>.Instance.GetBool("GotToSecondSpider"))
             {
-                // Unlike StartGame, the spider naming goal is not forced complete here.
+                // The same tutorial goals as in StartGame are forced complete here.
                 GoalSystem.instance.ForceGoalComplete("Reveal your first creepy arachnid by tapping the crate to smash it open.", false);
+                GoalSystem.instance.ForceGoalComplete("Name your fearsome spider.", false);
                 GoalSystem.instance.ForceGoalComplete("Use the touch screen to play with your spider by tapping and dragging.", false);
                 GoalSystem.instance.ForceGoalComplete("Unlock and view all the tabs on the information card.", false);
                 GoalSystem.instance.ForceGoalComplete("Spend coins to unlock the next crate and become the proud owner of a second spider.", false);
