@@ -77,6 +77,12 @@ public class HoppingFood : DropableFood
     {
         base.OnSpookedEnd();
         _mecanim.enabled = true;
+
+        isSpooked = false;
+        if (isAlive && !_moving)
+        {
+            Invoke("_RandomTarget", UnityEngine.Random.Range(_minDelay, _maxDelay));
+        }
     }
 
     /// <summary>
