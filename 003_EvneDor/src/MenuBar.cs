@@ -209,6 +209,6 @@ public class MenuBar : MonoBehaviour
         m_TweenActive = false;
         // The callback is cleared before the next action, so it runs at most once. A callback that
         // reopens the bar sets its own.
-        if (m_Callback != null) { m_Callback(); m_Callback = null; }
+        if (m_Callback != null) { var tCallback = m_Callback; m_Callback = null; tCallback(); }
     }
 }
