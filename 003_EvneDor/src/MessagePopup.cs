@@ -113,7 +113,7 @@ public class MessagesDatabase
                         break;
                     case WelcomeScreenCondition.ConditionType.SpiderNotPurchased:
                         string tmp;
-                        // Data is a setting key holding a spider's JSON; a missing or unbought
+                        // Data is a setting key holding a spider's JSON; a missing or bought
                         // spider makes the message ineligible.
                         User.Instance.GetSetting(conditions[i].data, out tmp);
                         tmpData = JsonUtility.FromJson<SpiderData>(tmp);
@@ -121,7 +121,7 @@ public class MessagesDatabase
                         {
                             return false;
                         }
-                        if (!tmpData.m_IsBought)
+                        if (tmpData.m_IsBought)
                         {
                             return false;
                         }
@@ -284,7 +284,7 @@ public class MessagesDatabase
         List<string> items = new List<string>();
 
         #region Filter for advert type and eligiblity
-        for (int i = 0; i < _messages.Count; i++)
+        for (int i = 0; _messages != null && i < _messages.Count; i++)
         {
             if (_messages[i] == null)
             {
