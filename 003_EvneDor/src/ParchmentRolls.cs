@@ -260,22 +260,24 @@ public class ParchmentRolls : MonoBehaviour {
 
   /// <summary>
   /// The state changes before the callback runs, so a callback that reopens or closes sees the
-  /// settled state. The callback is cleared afterwards so it runs once.
+  /// settled state. The callback is cleared before it runs so it runs once.
   /// </summary>
   private void _TweenComplete() {
     if (m_State == State.Opening) {
       m_State = State.Open;
 
-      if (m_CurrentFinishCallback != null) {
-        m_CurrentFinishCallback();
-        m_CurrentFinishCallback = null;
+      System.Action lCallback = m_CurrentFinishCallback;
+      m_CurrentFinishCallback = null;
+      if (lCallback != null) {
+        lCallback();
       }
     } else if (m_State == State.Closing) {
       m_State = State.Closed;
 
-      if (m_CurrentFinishCallback != null) {
-        m_CurrentFinishCallback();
-        m_CurrentFinishCallback = null;
+      System.Action lCallback = m_CurrentFinishCallback;
+      m_CurrentFinishCallback = null;
+      if (lCallback != null) {
+        lCallback();
       }
     }
 
