@@ -113,6 +113,7 @@ public class PickupEmitter : MonoBehaviour
     void OnDestroy()
     {
         _pickupObject = null;
-        instance = null;
+        if (instance == this)
+            instance = null;
     }
 }
