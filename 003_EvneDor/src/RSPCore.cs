@@ -164,7 +164,7 @@ public class RSPCore : GameCore
 
 	protected override void CustomAwake()
 	{
-		if(_instance != null)
+		if(_instance != null && _instance != this)
 		{
 			// problem will be if two instance of RSPcore both of which executed init and
 			// FF5 tries to use the DLL
