@@ -20,6 +20,7 @@ public class ScaleformMovie : Movie
     private enum TempHumidState {Humidity, Temperature, Final}
     public enum ActionOnGoalDismiss {None, LoadARScene, LoadSpiderUnlock}
     public const int MAX_USER_DEFINED_NAME = 18;
+    private const int MAX_EMAIL_LENGTH = 254;
     public static bool confirmFacebookLogin;
     public static bool isTransitionUnderway;
     public static bool isInputLocked;
@@ -3177,8 +3178,8 @@ public class ScaleformMovie : Movie
 
     #region Mail Chimp Newsletter Signup
     /// <summary>
-    /// The grabbed email is only logged. Both prompts, the email one included, limit input to
-    /// MAX_USER_DEFINED_NAME (18) characters.
+    /// The grabbed email is only logged. The name prompt limits input to MAX_USER_DEFINED_NAME
+    /// (18) characters, and the email prompt to MAX_EMAIL_LENGTH.
     /// </summary>
     public void NewsletterSignUp()
     {
@@ -3187,7 +3188,7 @@ public class ScaleformMovie : Movie
         Debug.Log("Email grabber returned: " + email);
 
         string[] buttons = new string[]{"Enter","Cancel"};
-        NativeDialogs.Instance.ShowPromptMessageBox("Enter email address", string.Empty, MAX_USER_DEFINED_NAME, 
+        NativeDialogs.Instance.ShowPromptMessageBox("Enter email address", string.Empty, MAX_EMAIL_LENGTH, 
             buttons, false, delegate(string outemail, string btn1) {
             if(btn1 == "Enter")
             {
