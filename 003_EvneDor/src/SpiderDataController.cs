@@ -31,6 +31,8 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 	[SerializeField]
 	Transform m_PolaroidGrid;
 
+	private Coroutine m_DecayRoutine;
+
 	/// <summary>
 	/// Roster order sets the store index and the Resources path "Spiders/&lt;name&gt;/Info".
 	/// Reordering this list changes prices and the tutorial slots, which are picked by position 1
@@ -191,7 +193,11 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 
 		SaveAllSpiderData();
 
-		StartCoroutine(DecayUpdate());
+		if (m_DecayRoutine != null)
+		{
+			StopCoroutine(m_DecayRoutine);
+		}
+		m_DecayRoutine = StartCoroutine(DecayUpdate());
 	}
 
 	/// <summary>
@@ -393,7 +399,11 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 
 		SaveAllSpiderData();
 
-		StartCoroutine(DecayUpdate());
+		if (m_DecayRoutine != null)
+		{
+			StopCoroutine(m_DecayRoutine);
+		}
+		m_DecayRoutine = StartCoroutine(DecayUpdate());
 	}
 
 	//This function initialzes all spiders.
@@ -401,18 +411,19 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 	{
 		m_SpiderDataList.Clear();
 		m_SpiderDataList = new List<SpiderData>();
+		m_SpiderInfoList = new List<SpiderInfo>();
 
 		for (int i = 0; i < m_SpiderOrder.Count; i++)
 		{
 			if (SingletonMonoBehaviour<User>.Instance.HasKey(m_SpiderOrder[i]))
 			{
 				m_SpiderDataList.Add(JsonUtility.FromJson<SpiderData>(SingletonMonoBehaviour<User>.Instance.GetSpidersData(m_SpiderOrder[i])));
-				m_SpiderDataList[i].SetTimerLeaveFromFile();
-				m_SpiderDataList[i].SetRewardDateFromFile();
+				m_SpiderDataList[m_SpiderDataList.Count - 1].SetTimerLeaveFromFile();
+				m_SpiderDataList[m_SpiderDataList.Count - 1].SetRewardDateFromFile();
 
 				TextAsset lSpiderInfoAsset = (TextAsset)Resources.Load("Spiders/" + m_SpiderOrder[i] + "/Info", typeof(TextAsset));
 				m_SpiderInfoList.Add(JsonUtility.FromJson<SpiderInfo>(lSpiderInfoAsset.text));
-				m_SpiderInfoList[i].SetLocalisedStrings();
+				m_SpiderInfoList[m_SpiderInfoList.Count - 1].SetLocalisedStrings();
 			}
 		}
 
