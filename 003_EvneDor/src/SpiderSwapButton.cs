@@ -35,6 +35,9 @@ public class SpiderSwapButton : MonoBehaviour
     /// Update runs before Init is called, so m_SpiderData would be null until then.
     /// </summary>
     private void Update() {
+        if(m_SpiderData == null) {
+            return;
+        }
         // Uses the same thresholds as SpiderAttributeGrid (health or mood below 50, screen
         // condition above 50, floored conditions out of range), but ignores the tutorial.
         if(m_SpiderData.m_Health < 50 ||
