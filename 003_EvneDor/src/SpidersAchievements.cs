@@ -98,6 +98,12 @@ public class SpidersAchievements
         {
             // No handler is subscribed in this branch.
             Debug.LogWarning("User already signed in to play services as : " + PlayGameServices.getLocalPlayerInfo().name);
+            authenticationInProgress = false;
+            if(_authCallback != null)
+            {
+                _authCallback(true);
+                _authCallback = null;
+            }
         }
         else
         {
@@ -190,10 +196,10 @@ public class SpidersAchievements
         // Quiet handlers come off and loud ones go on before authenticate() is called, so the
         // interactive result reaches the normal handlers and not the quiet failure path again.
         _ManageSubscriptionForQuietAuth(true);
-        _ManageSubscriptionForLoudAuth();
         
         if( _loudAuthOnQuietFail )
         {
+            _ManageSubscriptionForLoudAuth();
             PlayGameServices.authenticate();
         }
         else
