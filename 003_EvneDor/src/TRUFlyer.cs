@@ -292,7 +292,10 @@ public class TRUFlyer : BaseObject
 	{
 		if (_allFlyers != null) {
 			for (int i = _allFlyers.Count - 1; i >=0; i--) {
-				// Assumes no entry is null; a destroyed entry would throw here.
+				// Destroyed entries are skipped; the list is cleared below.
+				if (_allFlyers[i] == null) {
+					continue;
+				}
 				Destroy (_allFlyers[i].gameObject);
 			}
 			
