@@ -49,11 +49,12 @@ public class TRUScannerUI : BaseObject
 	}
 	
 	/// <summary>
-	/// Clears the static on destroy, which also runs when a newer instance replaces this one.
+	/// Clears the static on destroy, unless a newer instance has already replaced this one.
 	/// </summary>
 	void OnDestroy ()
 	{
-		instance = null;
+		if (instance == this)
+			instance = null;
 	}
 
 	// ===================================================================== //
