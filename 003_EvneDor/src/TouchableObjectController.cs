@@ -79,7 +79,8 @@ public class TouchableObjectController : BaseObject
 
     void OnDestroy()
     {
-        instance = null;
+        if ( instance == this )
+            instance = null;
     }
 
 	private void _Tap(Vector3 inputPos)
