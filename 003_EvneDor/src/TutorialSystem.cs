@@ -192,7 +192,7 @@ public class TutorialSystem : BaseObject
 	/// </summary>
 	protected override void CustomStart()
 	{
-		if(_instance == null)
+		if(_instance == null || _instance == this)
 		{
 			
 			
