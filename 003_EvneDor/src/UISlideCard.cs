@@ -30,6 +30,11 @@ public class UISlideCard : UIScreen
 		m_Tweener.onFinished.Clear();
 		if (m_Fader != null) {
 			m_Fader.Fade(0f, FADE_VALUE, m_ShowMenuCallback);
+		} else {
+			m_Tweener.onFinished.Add(new EventDelegate(()=>{
+				if( m_ShowMenuCallback != null)
+				     m_ShowMenuCallback();
+			}));
 		}
 		// The object must be active before the tween plays, since a disabled tween does not
 		// update.
@@ -69,9 +74,12 @@ public class UISlideCard : UIScreen
 				     m_HideMenuCallback();
 			});
 		} else {
-			// Without a fader only deactivation is queued and m_HideMenuCallback is never called.
+			// Without a fader deactivation and the hide callback wait for the slide to finish.
+			m_Tweener.onFinished.Clear();
 			m_Tweener.onFinished.Add(new EventDelegate(()=>{
 				gameObject.SetActive(false);
+				if( m_HideMenuCallback != null)
+				     m_HideMenuCallback();
 			}));
 		}
 		
