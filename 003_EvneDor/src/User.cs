@@ -4,6 +4,7 @@ using EvneDor.CloudDocument.Core;
 using EvneDor.CloudDocument.CloudDocumentManager;
 using SyteNix;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Holds every player setting key, decides which keys sync to the cloud, and reacts to cloud
@@ -186,7 +187,15 @@ public class User : UserBase<User>
         string lDateString = GetString(lDateKey);
         if (string.IsNullOrEmpty(lDateString) == false)
         {
-            lDateToSet = DateTime.Parse(lDateString);
+            DateTime lParsedDate;
+            if (DateTime.TryParse(lDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out lParsedDate))
+            {
+                lDateToSet = lParsedDate;
+            }
+            else
+            {
+                lDateToSet = DateTime.Parse(lDateString);
+            }
             return true;
         }
         else
@@ -196,13 +205,13 @@ public class User : UserBase<User>
     }
 
     /// <summary>
-    /// Saved with ToString in the current culture; SetDateFromString parses with it too, so the
-    /// culture has to match on both sides.
+    /// Saved in the invariant culture; SetDateFromString also reads older values written in the
+    /// current culture.
     /// </summary>
     public void SetDate(DateTime lNewTime, ref DateTime lDateToSet, string lDateKey)
     {
         lDateToSet = lNewTime;
-        SetSettingCloud(lDateKey, lNewTime.ToString());
+        SetSettingCloud(lDateKey, lNewTime.ToString(CultureInfo.InvariantCulture));
     }
 
     /// <summary>
