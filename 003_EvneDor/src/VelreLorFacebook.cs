@@ -199,9 +199,8 @@ public static class VelreLorFacebook
     
     public static void CheckPermissions(List<string> permissions, Action<bool> callback)
     {
-		// Reads CurrentAccessToken before any null check, so this needs an active Facebook
-		// session.
-		DebugLog("Request permissions check: userID = " + AccessToken.CurrentAccessToken.UserId);
+		// Logs the user ID only when CurrentAccessToken is set.
+		DebugLog("Request permissions check: userID = " + (AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.UserId : "none"));
 
         //Check permissions to see if fb login was successful
         if (callback != null)
