@@ -143,8 +143,8 @@ public class VideoRecording : MonoBehaviour {
                 _StartRecordingWithCommentary();
         }
 
-        // Any miss here, including "already recording" and the permission-pending case, schedules
-        // another attempt in 0.5 s, and that attempt runs this check again.
+        // Any miss here other than "already recording", such as the permission-pending case,
+        // schedules another attempt in 0.5 s, and that attempt runs this check again.
         if (startRecording && readyToRecord && !recording)
         {
             Debug.LogWarning("Started Everplay Recording");
@@ -152,7 +152,7 @@ public class VideoRecording : MonoBehaviour {
             Everyplay.StartRecording();
             StartCoroutine(_TakeAtLeastOneScreenshot());
         }
-        else
+        else if (!recording)
         {
             Debug.LogWarning("Failed to start recording, retrying in 0.5 seconds...");
             StartCoroutine(_RetryStartRecording());
