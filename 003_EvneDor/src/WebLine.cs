@@ -46,6 +46,8 @@ public class WebLine : BaseObject {
     private Animation _brokenWebTargetAnim;
     private Animation _brokenWebSpiderAnim;
 
+    private Coroutine _deactivateRoutine;
+
     /// <summary>
     /// Static, so it is one flag shared by every WebLine.
     /// </summary>
@@ -79,12 +81,18 @@ public class WebLine : BaseObject {
         Debug.Log("WebLine start called.");
         _tensionControl = new LerpValueControl(TRUController.instance.tensionTime);
         Debug.Log("web off");
-        _brokenWebTargetRenderer.enabled = false;
-        _brokenWebSpiderRenderer.enabled = false;
+        if (_brokenWebTargetRenderer != null && _brokenWebSpiderRenderer != null) {
+            _brokenWebTargetRenderer.enabled = false;
+            _brokenWebSpiderRenderer.enabled = false;
+        }
     }
 
     public void ShootWeb(Transform anchor, TRUFlyer target, System.Action callback) {
         Debug.Log("ShootWeb called");
+        if (_deactivateRoutine != null) {
+            StopCoroutine(_deactivateRoutine);
+            _deactivateRoutine = null;
+        }
         // If we still have a target, release it.
         if (_target != null)
             _target.Release();
@@ -140,8 +148,9 @@ public class WebLine : BaseObject {
         base.CustomLateUpdate();
 
         if (_target != null) {
-            // Update the capture scale based on the target's escape strength
-            if (isActive) {
+            // Update the capture scale based on the target's escape strength; not while a break
+            // plays out.
+            if (isActive && _deactivateRoutine == null) {
                 // Length grows each second by escape strength, scaled in boss waves. For example,
                 // strength 0.2 with mod 1.5 adds 0.3 per second.
                 _captureScale += TRUController.instance.flyerEscapeStrength * (TRUController.instance.isBossWave? TRUController.instance.bossDifficultyMod : 1f) * Time.deltaTime;
@@ -219,7 +228,7 @@ public class WebLine : BaseObject {
 
         // isActive stays true for 1.25 s, so CustomUpdate does not reset the web while the break
         // effect plays.
-        StartCoroutine(_DelayedDeactivate(1.25f));
+        _deactivateRoutine = StartCoroutine(_DelayedDeactivate(1.25f));
 
         // The broken pieces go back to tracking the live distance instead of the locked length.
         _needToUpdateTransform = true;
