@@ -40,12 +40,13 @@ public class WellBeing : MonoBehaviour
 	
 	public void HealButton()
 	{
-		// The heal price comes from SetHealthButton, so it must run first. The button is not
-		// refreshed here, so it keeps showing until the next Init or UpdateHappinessGUI.
+		// The heal price comes from SetHealthButton, so it must run first. The labels and
+		// button are refreshed after a heal.
 		if(SingletonMonoBehaviour<PlayerDataController>.Instance.GemCheck(m_HealPrice))
 		{
 			SingletonMonoBehaviour<SpiderDataController>.Instance.m_SpiderData.m_Health = 100;
 			SetHealthValue();
+			UpdateHappinessGUI();
 		}
 	}
 	
