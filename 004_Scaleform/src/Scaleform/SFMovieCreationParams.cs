@@ -28,7 +28,7 @@ namespace Scaleform
 			if(texture)
 			{
 				IntPtr texId = texture.GetNativeTexturePtr();
-				TextureId = (uint)((int)texId);
+				TextureId = unchecked((uint)texId.ToInt64());
 			}
 			else
 			{
