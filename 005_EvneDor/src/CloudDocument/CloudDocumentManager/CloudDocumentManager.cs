@@ -178,14 +178,15 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 
 			if (m_ImmediatelyRestartSyncWhenComplete)
 			{
-				// Synchronise runs before the flags are reset, and can complete synchronously,
-				// re-entering this method; the reset below then clears flags from any later queued
-				// call.
-				Synchronise(m_ImmediateRestartShouldPauseAfterDownload,
-				            m_ImmediateRestartCallbacks);
+				// The flags are reset before Synchronise runs, since it can complete synchronously
+				// and re-enter this method.
+				var shouldPause = m_ImmediateRestartShouldPauseAfterDownload;
+				var callbacks = m_ImmediateRestartCallbacks;
 				m_ImmediatelyRestartSyncWhenComplete = false;
 				m_ImmediateRestartShouldPauseAfterDownload = false;
 				m_ImmediateRestartCallbacks = null;
+				Synchronise(shouldPause,
+				            callbacks);
 			}
 		}
 
