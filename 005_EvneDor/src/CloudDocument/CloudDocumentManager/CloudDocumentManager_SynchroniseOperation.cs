@@ -118,6 +118,7 @@ namespace EvneDor.CloudDocument.CloudDocumentManager
 						                          		}
 						                          		hasRan = true;
 						                          		CDM.m_LocalDocument.content = newContent;
+						                          		CDM.m_LocalDocument.dataStructureVersion = CDM.m_DataStructureVersion;
 						                          		CDM.m_LocalDocument.lastSaveTime = FuzzNetTime.ConvertToEpoch(FuzzNetTime.UtcNow, true);
 						                                // The upgraded content is not saved here; the final
 						                                // step persists it.
