@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 [Serializable]
@@ -136,10 +137,13 @@ public class SpiderData
 
 	public void SetRewardDateFromFile()
 	{
-		// DateTime.Parse reads the string written by ToString in SetRewardDate, so both depend on
-		// the same culture format.
+		// SetRewardDate writes the invariant culture; a value written in the current culture
+		// still reads.
 		if(!string.IsNullOrEmpty(m_LastRewardString))
-			m_LastReward = DateTime.Parse(m_LastRewardString);			
+		{
+			if(!DateTime.TryParse(m_LastRewardString, CultureInfo.InvariantCulture, DateTimeStyles.None, out m_LastReward))
+				m_LastReward = DateTime.Parse(m_LastRewardString);
+		}
 		else
 			SetRewardDate(DateTime.Today.AddDays(-1));	//Set to yesterday to inforce first time login
 	}
@@ -147,7 +151,7 @@ public class SpiderData
 	public void SetRewardDate(DateTime lTime)
 	{
 		m_LastReward = lTime;
-		m_LastRewardString = m_LastReward.ToString();
+		m_LastRewardString = m_LastReward.ToString(CultureInfo.InvariantCulture);
 	}
 	
 	/// <summary>
@@ -156,7 +160,10 @@ public class SpiderData
 	public void SetTimerLeaveFromFile()
 	{
 		if(!string.IsNullOrEmpty(m_TimerLeaveString))
-			m_TimerLeaveTime = DateTime.Parse(m_TimerLeaveString);			
+		{
+			if(!DateTime.TryParse(m_TimerLeaveString, CultureInfo.InvariantCulture, DateTimeStyles.None, out m_TimerLeaveTime))
+				m_TimerLeaveTime = DateTime.Parse(m_TimerLeaveString);
+		}
 		else
 			SetTimerLeave(DateTime.Now);
 	}
@@ -164,6 +171,6 @@ public class SpiderData
 	public void SetTimerLeave(DateTime lTime)
 	{
 		m_TimerLeaveTime = lTime;
-		m_TimerLeaveString = m_TimerLeaveTime.ToString();
+		m_TimerLeaveString = m_TimerLeaveTime.ToString(CultureInfo.InvariantCulture);
 	}
 }
