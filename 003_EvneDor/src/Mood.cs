@@ -46,6 +46,7 @@ public class Mood : MonoBehaviour
         {
 			SingletonMonoBehaviour<SpiderDataController>.Instance.m_SpiderData.m_Mood = 100;
 			SetHappinessValue();
+			UpdateHappinessGUI();
 		}
     }
 
