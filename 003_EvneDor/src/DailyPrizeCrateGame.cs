@@ -434,7 +434,8 @@ public class DailyPrizeCrateGame : BaseObject {
 		// Clears the static references so a later game starts without a stale selection or
 		// singleton.
 		selectedCrate = null;
-		instance = null;
+		if (instance == this)
+			instance = null;
 	}
 	
 	private void ForceMaterialReset()
