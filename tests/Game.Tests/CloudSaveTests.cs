@@ -71,6 +71,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADownloadMadePastTheSecondSpiderCompletesTheFirstSpidersTutorialGoals()
+        {
+            string state;
+            using (ServerRunner server = new ServerRunner())
+            {
+                StartRunner.Run(StartRunner.NewDevice(), Launch + "quit\n", "--server", server.Address);
+                state = server.StateDir;
+            }
+            // The first device has since bought the second spider, mid-tutorial.
+            ServerRunner.EditAccount(state, json => json.Replace("\"GotToSecondSpider\": false", "\"GotToSecondSpider\": true"));
+            using (ServerRunner server = new ServerRunner(state))
+            {
+                string output = StartRunner.Run(StartRunner.NewDevice(), LaunchAndUpdate + "quit\n", "--server", server.Address);
+
+                int named = StartRunner.At(output, "[GoalSystem] Goal complete: TUT-NameSpider", StartRunner.At(output, "[GoalSystem] Goal complete: TUT-RevealFirstSpider"));
+                StartRunner.At(output, "[GoalSystem] Goal activated: TUT-RevealSecondSpider", StartRunner.At(output, "[GoalSystem] Goal complete: TUT-BuySecondSpider", named));
+            }
+        }
+
+        [Fact]
         public void ANewerCloudDocumentAsksForAClientUpdate()
         {
             string state;

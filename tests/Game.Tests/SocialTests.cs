@@ -200,6 +200,8 @@ namespace Game.Tests
                 int shown = At(output, "label UI Root/MenuUI/AdButton/RewardText: +5");
                 int played = At(output, "FFVungle: video shown for space MainMenuVideo and played to its end.", shown);
                 At(output, "label UI Root/UI/BoughtPopup/BoughtTweener/Text: 5 gems added!", played);
+                // The network that played it stocks the space again for the next showing.
+                At(output, "FFVungle: video ready for space MainMenuVideo", played);
                 Assert.Equal("6", StartRunner.Pref(device, "Gems"));
             }
         }
@@ -276,12 +278,13 @@ namespace Game.Tests
             string device = StartRunner.NewDevice();
             const string SignUp = "flash NewsletterSignUp\nanswer Enter {0}\nanswer Enter {1}\n";
             string output = Flash(device, string.Format(SignUp, "", "Ann") + "answer OK\n" + string.Format(SignUp, "ann@mail", "Ann")
-                + "answer OK\n" + string.Format(SignUp, "ann@mail.com", "Ann Lee"));
+                + "answer OK\n" + string.Format(SignUp, "ann.lee@example.com", "Ann Lee"));
 
-            // The empty and the malformed address are refused by the game's own check; the valid one is subscribed.
+            // The empty and the malformed address are refused by the game's own check; the valid one is subscribed
+            // whole, though longer than a name may be.
             int refused = At(output, "NativeDialogs: \"Email Failure\"", At(output, "> answer Enter Ann"));
             At(output, "NativeDialogs: \"Email Failure\"", At(output, "> answer Enter ann@mail", refused));
-            int subscribed = At(output, "FFMailChimp: subscribe ann@mail.com (Ann Lee) to list YOUR_MAILCHIMP_LIST_ID");
+            int subscribed = At(output, "FFMailChimp: subscribe ann.lee@example.com (Ann Lee) to list YOUR_MAILCHIMP_LIST_ID");
             At(output, "flash> ConfirmNewsletterSignup()", subscribed);
             Assert.Equal(output.IndexOf("FFMailChimp"), output.LastIndexOf("FFMailChimp"));
         }
