@@ -8,7 +8,7 @@ using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
-    /// <summary>AR, photos, replays and the toy-box scan (jobs E1-E4) from the start, in the NGUI game and the Flash scenes.</summary>
+    /// <summary>AR, photos, replays and the toy-box scan from the start, in the NGUI game and the Flash scenes.</summary>
     public class ARTests
     {
         /// <summary>The launch up to the roster.</summary>

@@ -12,7 +12,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Spider care in the NGUI habitat from the start: the gem refills, the info card's tabs, the stats card, swipes on
-    /// the spider and the food remains (jobs B7, B9, B10, B3, B4), and the rules they rest on.
+    /// the spider and the food remains, and the rules they rest on.
     /// </summary>
     public class CareTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The save and sync jobs (A2-A4, and A1 offline), each run from the start against the server stand-in.</summary>
+    /// <summary>The save and sync jobs (and the launch offline), each run from the start against the server stand-in.</summary>
     public class CloudSaveTests
     {
         /// <summary>The launch up to the roster: intro, sign-in, connect, sync, the first-load welcome, continue.</summary>

@@ -8,7 +8,7 @@ using static Game.Tests.StartRunner;
 namespace Game.Tests
 {
     /// <summary>
-    /// Spider care in the Scaleform habitat (the SpiderUnlock scene, jobs B1-B10 through the movie's callbacks) from
+    /// Spider care in the Scaleform habitat (the SpiderUnlock scene, through the movie's callbacks) from
     /// the start, and the rules they rest on.
     /// </summary>
     public class FlashHabitatTests

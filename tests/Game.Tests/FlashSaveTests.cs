@@ -6,7 +6,7 @@ using static Game.Tests.StartRunner;
 namespace Game.Tests
 {
     /// <summary>
-    /// The Scaleform game's save and load (jobs A5 and G1 in the Flash flow), each run from the Flash launch: the intro
+    /// The Scaleform game's save and load (in the Flash flow), each run from the Flash launch: the intro
     /// video loads the save, FirstScene starts the movie, whose curtains load the main menu.
     /// </summary>
     public class FlashSaveTests

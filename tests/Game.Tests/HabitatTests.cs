@@ -7,7 +7,7 @@ using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
-    /// <summary>Spider care in the habitat (jobs B1-B11) from the start, and the rules they rest on.</summary>
+    /// <summary>Spider care in the habitat from the start, and the rules they rest on.</summary>
     public class HabitatTests
     {
         private const string Offline = "127.0.0.1:1";

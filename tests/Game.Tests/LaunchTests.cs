@@ -4,7 +4,7 @@ using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
-    /// <summary>The launch (job A1) from the start, with the server stand-in, and the rules it rests on.</summary>
+    /// <summary>The launch from the start, with the server stand-in, and the rules it rests on.</summary>
     public class LaunchTests
     {
         private const string Launch = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n";

@@ -8,14 +8,13 @@ using static Game.Tests.StartRunner;
 namespace Game.Tests
 {
     /// <summary>
-    /// What the first round left of issues 10-14, from the start: the Flash flow's item advert, the adult spider's
-    /// achievement and the toy spider's fly catch.
+    /// From the start: the Flash flow's item advert, the adult spider's achievement and the toy spider's fly catch.
     /// </summary>
     public class LeftoverTests
     {
         private const string Offline = "127.0.0.1:1";
 
-        // Issue 10 C7 --------------------------------------------------------------------------------------------
+        // Store -------------------------------------------------------------------------------------------------
 
         [Fact]
         public void AnActiveSaleShowsTheAdvertAfterTheWelcomeScreenAndItsButtonBuysTheSpiderForGems()
@@ -43,7 +42,7 @@ namespace Game.Tests
             }
         }
 
-        // Issue 12 E4 --------------------------------------------------------------------------------------------
+        // Toy-box scan ------------------------------------------------------------------------------------------
 
         [Fact]
         public void AFlyTheToySpiderWebsIsReeledInEatenAndScored()
@@ -64,7 +63,7 @@ namespace Game.Tests
             At(output, "flash> TriggerPopup(tru|1|0|1|100|100|YES)", At(output, "high score is: 100", scored));
         }
 
-        // Issue 14 F1 --------------------------------------------------------------------------------------------
+        // Achievements ------------------------------------------------------------------------------------------
 
         /// <summary>The spider's stats card: growth sped up for gems, then the molt started.</summary>
         private const string Molt = "call SpiderAttributeGrid ButtonEvent_GrowthLevel\nwait 1\ncall GrowthLevel SpeedGrowSpider\nwait 1\n"

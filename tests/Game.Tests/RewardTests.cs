@@ -10,7 +10,7 @@ using static Game.Tests.StartRunner;
 namespace Game.Tests
 {
     /// <summary>
-    /// Rewards, goals, level-up, tutorial and welcome (jobs D1-D5) from the start, in the NGUI game and the Flash menu,
+    /// Rewards, goals, level-up, tutorial and welcome from the start, in the NGUI game and the Flash menu,
     /// and the rules they rest on.
     /// </summary>
     public class RewardTests

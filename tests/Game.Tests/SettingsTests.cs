@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Settings, the full reset, autosave and decay, navigation and the old cloud conflict (jobs G1, G2, A5, A6, A2),
+    /// Settings, the full reset, autosave and decay, navigation and the old cloud conflict,
     /// each run from the start.
     /// </summary>
     public class SettingsTests

@@ -7,7 +7,7 @@ using static Game.Tests.StartRunner;
 namespace Game.Tests
 {
     /// <summary>
-    /// Social and ads (jobs F1-F4) from the start, in the NGUI game and the Scaleform scenes: achievements, Facebook,
+    /// Social and ads from the start, in the NGUI game and the Scaleform scenes: achievements, Facebook,
     /// rewarded adverts, rating, the newsletter and cross-promotion, and the rules they rest on.
     /// </summary>
     public class SocialTests
@@ -33,7 +33,7 @@ namespace Game.Tests
             return device;
         }
 
-        // F1 -----------------------------------------------------------------------------------------------------
+        // Achievements -------------------------------------------------------------------------------------------
 
         [Fact]
         public void AchievementProgressReachesGooglePlayAndTheSocialButtonListsItOnALaterRun()
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.Contains("\"ACHIEVEMENT_ID_SPIDERS_5\":[1,1]", File.ReadAllText(Path.Combine(device, "PlayGameServices.json")));
         }
 
-        // F2 -----------------------------------------------------------------------------------------------------
+        // Facebook -----------------------------------------------------------------------------------------------
 
         [Fact]
         public void FacebookConnectFromSettingsRewardsThePlayerPostsTheInstallAndShowsTheInvite()
@@ -181,7 +181,7 @@ namespace Game.Tests
             At(output, "description 'I just achieved Arachnid Amateur Grade 2 Level 2 on Real VelreLor.'", At(output, "flash> TriggerPopup(LevelUp|2)"));
         }
 
-        // F3 -----------------------------------------------------------------------------------------------------
+        // Adverts ------------------------------------------------------------------------------------------------
 
         [Fact]
         public void TheMenusAdButtonShowsAVideoAndGivesTheServersGemReward()
@@ -242,7 +242,7 @@ namespace Game.Tests
             }
         }
 
-        // F4 -----------------------------------------------------------------------------------------------------
+        // Rating, newsletter and cross-promotion -----------------------------------------------------------------
 
         [Fact]
         public void TheRateTileOpensTheMarketOnceAndMarksTheAppRated()

@@ -7,7 +7,7 @@ using static Game.Tests.StartRunner;
 
 namespace Game.Tests
 {
-    /// <summary>The store and currency jobs (C1-C7) from the start, in the NGUI game and the Scaleform menu.</summary>
+    /// <summary>The store and currency jobs from the start, in the NGUI game and the Scaleform menu.</summary>
     public class StoreTests
     {
         private const string Menu = "wait 5\ncall WelcomeMessagePopup ButtonEvent_Continue\nwait 3\n";
