@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plugin's BasicApi types that the plugin pieces in 003_EvneDor/src/GooglePlayGames
+// Stand-in for the Google Play Games plugin's BasicApi types that the plugin pieces in src/GooglePlayGames
 // name (IClientImpl, TokenClient, Invitation.cs, EventVisibility.cs): CommonStatusCodes, ResponseStatus, PlayerStats,
 // Multiplayer.Invitation, Events.IEvent. No member of them is used, so they hold none.
 namespace GooglePlayGames.BasicApi

@@ -1,5 +1,5 @@
 // Stand-in for the Google Play Games plugin's Java wrappers (Com.Google.Android.Gms.*) that the pieces in
-// 003_EvneDor/src/Com name: GoogleApiClient, PendingResult<R>, Status, PlayerStats, Stats_LoadPlayerStatsResultObject.
+// src/Com name: GoogleApiClient, PendingResult<R>, Status, PlayerStats, Stats_LoadPlayerStatsResultObject.
 // They are named as types only; no member is called.
 namespace Com.Google.Android.Gms.Common.Api
 {

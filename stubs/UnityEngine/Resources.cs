@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Resources and TextAsset. A text file under the game's Resources folder
-// (003_EvneDor/Resources, copied to the output) loads as a TextAsset; any other asset that is asked for by type is a
+// (Resources/, copied to the output) loads as a TextAsset; any other asset that is asked for by type is a
 // blank placeholder of that type (a prefab is an inactive-in-nothing asset GameObject holding that component), made
 // once per path, since the art and prefabs are not part of the source. A prefab that the start's prefab table knows
 // (Engine.PrefabContents) is built by it: the game's components and named children it holds.

@@ -29,7 +29,7 @@ namespace UnityEngine.StandIn
 
         /// <summary>The folder that holds this device's data: PlayerPrefs and Application.persistentDataPath.</summary>
         public static string DataPath = Path.Combine(Path.GetTempPath(), "unity-standin-data");
-        /// <summary>The folder that Resources.Load reads (the game's 003_EvneDor/Resources, copied to the output).</summary>
+        /// <summary>The folder that Resources.Load reads (the game's Resources/, copied to the output).</summary>
         public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string LoadedScene { get; private set; }
         /// <summary>The start's prefab table: what a prefab at that Resources path holds (null: a blank placeholder).</summary>
