@@ -10,7 +10,7 @@ namespace Game.Tests
     /// <summary>
     /// From the start: the Flash flow's item advert, the adult spider's achievement and the toy spider's fly catch.
     /// </summary>
-    public class LeftoverTests
+    public class SaleAchievementAndFlyCatchTests
     {
         private const string Offline = "127.0.0.1:1";
 
@@ -24,7 +24,7 @@ namespace Game.Tests
                 // Past the tutorial (its own skip); the welcome screen closes while the server's sales are active.
                 Dictionary<string, string> paid = new Dictionary<string, string>
                 {
-                    ["DOTNET_STARTUP_HOOKS"] = typeof(LeftoverTests).Assembly.Location,
+                    ["DOTNET_STARTUP_HOOKS"] = typeof(SaleAchievementAndFlyCatchTests).Assembly.Location,
                     [StartupHook.PaidProducts] = "rss_gems_02",
                 };
                 string output = StartRunner.Run(StartRunner.NewDevice(), "wait 3\nflash SetMainMenuObject menu\nflash RequestMainMenuInit\n"
