@@ -354,7 +354,7 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 			{
 				// This is the same price curve as CalculateSpiderCost, written with literal
 				// values.
-				m_SpiderDataList[i].m_BuyPrice = Mathf.FloorToInt((((1000 * Mathf.Pow(1.2f, iter - 3)) - 1000) * 0.175f)) + 336;
+				m_SpiderDataList[i].m_BuyPrice = Mathf.FloorToInt((((m_COST_Y_STRETCH * Mathf.Pow(m_COST_RATE_OF_CHANGE, iter - 3)) - m_COST_Y_INTERCEPT) * m_COST_SCALAR)) + m_COST_BASE_OFFSET;
 				m_SpiderDataList[i].m_IsSpecial = false;
 			}
 
@@ -370,7 +370,7 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 			else if (!SingletonMonoBehaviour<User>.Instance.GetBool("TutorialComplete") && iter == 2) //Second spider in the roster (Blue Fang)
 			{
 				//Set the price.
-				m_SpiderDataList[i].m_BuyPrice = 336;
+				m_SpiderDataList[i].m_BuyPrice = m_COST_BASE_OFFSET;
 
 				//Set the Spider XP.
 				m_SpiderDataList[i].m_SpiderExp = 99;
@@ -436,7 +436,7 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 	/// </summary>
 	public int CalculateSpiderCost(int lStoreIndex)
 	{
-		return Mathf.FloorToInt((((1000 * Mathf.Pow(1.2f, lStoreIndex - 3)) - 1000) * 0.175f)) + 336;
+		return Mathf.FloorToInt((((m_COST_Y_STRETCH * Mathf.Pow(m_COST_RATE_OF_CHANGE, lStoreIndex - 3)) - m_COST_Y_INTERCEPT) * m_COST_SCALAR)) + m_COST_BASE_OFFSET;
 	}
 
 	/// <summary>
