@@ -107,7 +107,8 @@ public class IntroVideoController : MonoBehaviour
 		_cloudTimeStamp = GameDataController.LoadCloudData();
 		Debug.Log("Data hase been loaded from the cloud.");
 
-		_ContinueLoadingIntoGame(true);
+		// A copy that does not decode (tick 0) counts as not loaded, so the local save is taken.
+		_ContinueLoadingIntoGame(_cloudTimeStamp.Ticks != 0);
 	}
 
 	private void _droidAuthCallback (bool success)
