@@ -37,6 +37,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACloudCopyThatDoesNotDecodeLeavesTheLocalSaveAndIsOfferedAgainAtTheNextSave()
+        {
+            // The Google account's cloud copy was uploaded cut short; a new device of that account plays and saves.
+            string first = StartRunner.NewDevice(), device = StartRunner.NewDevice();
+            Run(first, "pause\nresume\nquit\n");
+            string slot = Path.Combine("PlayGameServices", "local-player", "slot0.txt");
+            string[] parts = File.ReadAllText(Path.Combine(first, slot)).Split(',');
+            parts[4] = parts[4].Substring(0, parts[4].Length / 2);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(device, slot)));
+            File.WriteAllText(Path.Combine(device, slot), string.Join(",", parts));
+
+            string output = Run(device, "pause\nresume\nanswer \"Use cloud data\"\nwait 1\npause\nresume\nquit\n");
+
+            int taken = At(output, "Error decoding cloud data", At(output, "> answer \"Use cloud data\""));
+            // The local save stays in use and unmarked as uploaded, so the next save asks again.
+            At(output, "NativeDialogs: \"Cloud Conflict\"", At(output, "> pause", taken));
+        }
+
+        [Fact]
         public void TheFirstCrateDropsAndPaysItsRevealOnceAlsoAfterARelaunchWhichShowsTheSavedGoals()
         {
             // Opened and named (the name saves the Flash save), then visited again: no crate.
