@@ -140,10 +140,7 @@ public class SpiderData
 		// SetRewardDate writes the invariant culture; a value written in the current culture
 		// still reads.
 		if(!string.IsNullOrEmpty(m_LastRewardString))
-		{
-			if(!DateTime.TryParse(m_LastRewardString, CultureInfo.InvariantCulture, DateTimeStyles.None, out m_LastReward))
-				m_LastReward = DateTime.Parse(m_LastRewardString);
-		}
+			m_LastReward = User.ParseStoredDate(m_LastRewardString);
 		else
 			SetRewardDate(DateTime.Today.AddDays(-1));	//Set to yesterday to inforce first time login
 	}
@@ -160,10 +157,7 @@ public class SpiderData
 	public void SetTimerLeaveFromFile()
 	{
 		if(!string.IsNullOrEmpty(m_TimerLeaveString))
-		{
-			if(!DateTime.TryParse(m_TimerLeaveString, CultureInfo.InvariantCulture, DateTimeStyles.None, out m_TimerLeaveTime))
-				m_TimerLeaveTime = DateTime.Parse(m_TimerLeaveString);
-		}
+			m_TimerLeaveTime = User.ParseStoredDate(m_TimerLeaveString);
 		else
 			SetTimerLeave(DateTime.Now);
 	}

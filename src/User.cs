@@ -187,21 +187,23 @@ public class User : UserBase<User>
         string lDateString = GetString(lDateKey);
         if (string.IsNullOrEmpty(lDateString) == false)
         {
-            DateTime lParsedDate;
-            if (DateTime.TryParse(lDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out lParsedDate))
-            {
-                lDateToSet = lParsedDate;
-            }
-            else
-            {
-                lDateToSet = DateTime.Parse(lDateString);
-            }
+            lDateToSet = ParseStoredDate(lDateString);
             return true;
         }
         else
         {
             return false;
         }
+    }
+
+    /// <summary>
+    /// Reads a stored date: written in the invariant culture, or by an older save in the current
+    /// culture.
+    /// </summary>
+    public static DateTime ParseStoredDate(string lDateString)
+    {
+        DateTime lParsedDate;
+        return DateTime.TryParse(lDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out lParsedDate) ? lParsedDate : DateTime.Parse(lDateString);
     }
 
     /// <summary>
