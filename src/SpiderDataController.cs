@@ -193,11 +193,7 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 
 		SaveAllSpiderData();
 
-		if (m_DecayRoutine != null)
-		{
-			StopCoroutine(m_DecayRoutine);
-		}
-		m_DecayRoutine = StartCoroutine(DecayUpdate());
+		_RestartDecayUpdate();
 	}
 
 	/// <summary>
@@ -399,6 +395,14 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 
 		SaveAllSpiderData();
 
+		_RestartDecayUpdate();
+	}
+
+	/// <summary>
+	/// Starts the decay coroutine, stopping the one a previous populate started.
+	/// </summary>
+	private void _RestartDecayUpdate()
+	{
 		if (m_DecayRoutine != null)
 		{
 			StopCoroutine(m_DecayRoutine);
