@@ -207,12 +207,7 @@ public class TutorialSystem : BaseObject
 		}
 		else
 		{
-			if(this != _instance)
-			{
-				
-				Destroy(gameObject);
-	
-			}
+			Destroy(gameObject);
 		}
 		
 		
