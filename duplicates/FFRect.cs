@@ -79,13 +79,10 @@ public class FFRect {
         return Intersects(rect.unityRect);
     }
     /// <summary>
-    /// True only when at least one corner of this rect lies inside rect. Rect.Contains excludes the
-    /// xMax and yMax edges, so a corner lying exactly on those edges does not count.
+    /// True when the two rects share some area: each starts before the other ends, on both axes.
     /// </summary>
     public bool Intersects(Rect rect) {
-        return (rect.Contains(new Vector2(unityRect.xMin, unityRect.yMin))
-            || rect.Contains(new Vector2(unityRect.xMax, unityRect.yMin))
-            || rect.Contains(new Vector2(unityRect.xMax, unityRect.yMax))
-            || rect.Contains(new Vector2(unityRect.xMin, unityRect.yMax)));
+        return (unityRect.xMin < rect.xMax && rect.xMin < unityRect.xMax
+            && unityRect.yMin < rect.yMax && rect.yMin < unityRect.yMax);
     }
 }

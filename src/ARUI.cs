@@ -85,11 +85,11 @@ public class ARUI : SingletonMonoBehaviour<ARUI>
 
         m_InitialScene.SetActive(true);
         m_ARButton.GetComponent<UISprite>().color = UI.Instance.Colour_AR;
-        // Adds a handler each call, so repeated setups stack button actions.
-        m_ARButton.gameObject.GetComponent<TweenScale>().onFinished.Add(new EventDelegate(delegate
+        // Added once: a repeated setup finds the handler already in the list.
+        EventDelegate.Add(m_ARButton.gameObject.GetComponent<TweenScale>().onFinished, delegate
         {
             ARTestController.instance.MainButtonClicked();
-        }));
+        });
         // Null tween target keeps UIButton from overriding the sprite colour set above.
         m_ARButton.gameObject.GetComponent<UIButton>().tweenTarget = null;
 
@@ -228,11 +228,11 @@ public class ARUI : SingletonMonoBehaviour<ARUI>
     void ScreenshotScene()
     {
         m_ScreenshotScene.SetActive(true);
-        // Also stacks a handler per visit to the screenshot scene.
-        m_CamButton.GetComponent<TweenScale>().onFinished.Add(new EventDelegate(delegate
+        // Added once: a later visit to the screenshot scene finds the handler already in the list.
+        EventDelegate.Add(m_CamButton.GetComponent<TweenScale>().onFinished, delegate
         {
             TakeScreenshot();
-        }));
+        });
         // HUD is hidden so it stays out of the captured image; ScreenshotTaken restores it.
         UI.Instance.CurrencyButton.gameObject.SetActive(false);
         UI.Instance.StoreButton.gameObject.SetActive(false);

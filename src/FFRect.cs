@@ -121,14 +121,11 @@ public class FFRect
     }
 
     /// <summary>
-    /// Only tests this rectangle's corners against the other, so a smaller rect lying wholly inside
-    /// this one, or a cross-shaped overlap, returns false.
+    /// True when the two rects share some area: each starts before the other ends, on both axes.
     /// </summary>
     public bool Intersects(Rect rect)
     {
-        return rect.Contains(new Vector2(unityRect.xMin, unityRect.yMin)) ||
-            rect.Contains(new Vector2(unityRect.xMax, unityRect.yMin)) ||
-                rect.Contains(new Vector2(unityRect.xMax, unityRect.yMax)) ||
-                    rect.Contains(new Vector2(unityRect.xMin, unityRect.yMax));
+        return unityRect.xMin < rect.xMax && rect.xMin < unityRect.xMax &&
+            unityRect.yMin < rect.yMax && rect.yMin < unityRect.yMax;
     }
 }

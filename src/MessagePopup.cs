@@ -231,8 +231,8 @@ public class MessagesDatabase
         DebugLog("Loading welcome messages from string");
         if (!string.IsNullOrEmpty(xmlString))
         {
-            _messages = new List<WelcomeMessage>(XmlStorage.LoadFromString(xmlString, typeof(WelcomeMessage[]), new Type[] { typeof(WelcomeScreenCondition) }) as WelcomeMessage[]);
-            // If the cast fails, the List constructor throws before this check.
+            WelcomeMessage[] loaded = XmlStorage.LoadFromString(xmlString, typeof(WelcomeMessage[]), new Type[] { typeof(WelcomeScreenCondition) }) as WelcomeMessage[];
+            _messages = loaded == null ? null : new List<WelcomeMessage>(loaded);
             if (_messages == null)
             {
                 DebugLog("Failed to load message data from xml string.");

@@ -39,11 +39,14 @@ public class SpiderAttributeData
 	}
 	
 	/// <summary>
-	/// Here the temperature is subtracted directly, so a value of 36 or more gives a zero or
-	/// negative divisor.
+	/// Returns a per-minute humidity decay rate that grows as the temperature moves away from the
+	/// range midpoint, faster than GetNewDecayMinute. Example: range 20..30, temp 35 gives
+	/// difference 10, so 100 / (26 * 60) ≈ 0.064.
 	/// </summary>
-	public static float GetHumidityDecayMinute(float lTemp)
+	public static float GetHumidityDecayMinute(float lTemp, int[] lTempRange)
 	{
-		return m_HUMIDITY_DECAY_HOURS / ((m_STANDARD_DECAY_HOURS - lTemp) * 60.0F);
+		float lDifference = Mathf.Abs(Mathf.Lerp(lTempRange[0], lTempRange[1], 0.5F) - lTemp);
+		
+		return m_HUMIDITY_DECAY_HOURS / ((m_STANDARD_DECAY_HOURS - lDifference) * 60.0F);
 	}
 }

@@ -931,9 +931,9 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 						m_SpiderDataList[i].m_ScreenCondition = 100;
 					}
 
-					if (m_SpiderDataList[i].m_Humidity - SpiderAttributeData.GetHumidityDecayMinute(m_SpiderDataList[i].m_Temp) * (float)timeAway.TotalMinutes > 0)
+					if (m_SpiderDataList[i].m_Humidity - SpiderAttributeData.GetHumidityDecayMinute(m_SpiderDataList[i].m_Temp, m_SpiderInfoList[i].temperatureRange) * (float)timeAway.TotalMinutes > 0)
 					{
-						m_SpiderDataList[i].m_Humidity -= SpiderAttributeData.GetHumidityDecayMinute(m_SpiderDataList[i].m_Temp) * (float)timeAway.TotalMinutes;
+						m_SpiderDataList[i].m_Humidity -= SpiderAttributeData.GetHumidityDecayMinute(m_SpiderDataList[i].m_Temp, m_SpiderInfoList[i].temperatureRange) * (float)timeAway.TotalMinutes;
 					}
 					else
 					{
@@ -993,9 +993,9 @@ public class SpiderDataController : SingletonMonoBehaviour<SpiderDataController>
 							m_SpiderDataList[i].m_ScreenCondition = 100;
 						}
 
-						if (m_SpiderDataList[i].m_Humidity - SpiderAttributeData.GetHumidityDecayMinute(m_SpiderDataList[i].m_Temp) > 0)
+						if (m_SpiderDataList[i].m_Humidity - SpiderAttributeData.GetHumidityDecayMinute(m_SpiderDataList[i].m_Temp, m_SpiderInfoList[i].temperatureRange) > 0)
 						{
-							m_SpiderDataList[i].m_Humidity -= SpiderAttributeData.GetHumidityDecayMinute(m_SpiderDataList[i].m_Temp);
+							m_SpiderDataList[i].m_Humidity -= SpiderAttributeData.GetHumidityDecayMinute(m_SpiderDataList[i].m_Temp, m_SpiderInfoList[i].temperatureRange);
 						}
 						else
 						{

@@ -100,6 +100,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMenuBarsARButtonPutsTheSpiderAwayAndTheNextTapScansOnce()
+        {
+            using (ServerRunner server = new ServerRunner())
+            {
+                string device = AdultSpiderDevice(server);
+                string output = StartRunner.Run(device, ToAR + "tap ARButton\nwait 2\ncall ARUI ResetupAR\nwait 2\ntap ARButton\nwait 2\nquit\n",
+                    "--server", server.Address);
+
+                At(output, "Vuforia: created trackable 2 'UserDefinedTarget-1'", At(output, "> call ARUI ResetupAR"));
+                Assert.DoesNotContain("created trackable 3", output);
+            }
+        }
+
+        [Fact]
         public void APhotoInARAndOneInTheHabitatAreSavedAndCountOnceTowardsThePhotoGoals()
         {
             using (ServerRunner server = new ServerRunner())

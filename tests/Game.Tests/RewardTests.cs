@@ -258,6 +258,10 @@ namespace Game.Tests
             int welcome = At(output, "flash> TriggerWelcomeScreen(normal|Welcome!|A mysterious crate has been delivered. Let's see what's inside.)");
             At(output, "flash> OpenParchmentStore(Spiders)", welcome);
             At(output, "flash> SetMenuBarVisible(YES)", welcome);
+
+            // A sheet that does not parse leaves no messages, so the screen gets the default welcome.
+            MessagesDatabase.InitMessagesFromString("<ArrayOfWelcomeMessage><WelcomeMessage>");
+            Assert.Equal("Welcome", MessagesDatabase.GetWelcomeMessage().title);
         }
     }
 }

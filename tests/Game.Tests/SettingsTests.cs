@@ -79,6 +79,7 @@ namespace Game.Tests
         {
             string device = PlayerAwayTwoHours();
             float played = float.Parse(StartRunner.Pref(device, "TotalTimePlayed"), CultureInfo.InvariantCulture);
+            float humidity = SpiderValue(device, "m_Humidity");
 
             string output = StartRunner.Run(device, Launch + "pause\nresume\nkey Escape\nanswer OK\nframes 7\nquit\n", "--server", Offline);
 
@@ -89,6 +90,8 @@ namespace Game.Tests
                 float minutes = (75 - SpiderValue(device, field)) / perMinute;
                 Assert.InRange(minutes, 120f, 126f);
             }
+            // Humidity falls by 100 over 36 hours less the degrees from the range's midpoint (one here).
+            Assert.InRange((humidity - SpiderValue(device, "m_Humidity")) / (100f / (35 * 60)), 120f, 126f);
             Assert.True(float.Parse(StartRunner.Pref(device, "TotalTimePlayed"), CultureInfo.InvariantCulture) > played);
             Assert.Contains("[Notification] scheduled #1 \"SpiderCare_1\"", output);
             // The back key asks before quitting; OK saves and quits (the lines after it are not read).
